@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using Bricscad.ApplicationServices;
-using Bricscad.EditorInput;
-using Teigha.Colors;
-using Teigha.DatabaseServices;
-using Teigha.Geometry;
-using DwgSubroutines;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Colors;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using static EvleTec.DwgSubroutines;
 
 namespace EvleTec
 {
@@ -303,7 +303,7 @@ namespace EvleTec
                     // unchanged markers are not modified.
                     if(pAtt.TextString != ID)
                     {
-                        pAtt.UpgradeOpen();
+                        if (!pAtt.IsWriteEnabled) pAtt.UpgradeOpen();
                         pAtt.TextString = ID;
                     }
                 }
@@ -313,7 +313,7 @@ namespace EvleTec
                     // setting, so a settings change reaches existing markers.
                     if(pAtt.TextString != CODE || pAtt.Invisible == CoordExSettings.CodeVisible)
                     {
-                        pAtt.UpgradeOpen();
+                        if (!pAtt.IsWriteEnabled) pAtt.UpgradeOpen();
                         pAtt.TextString = CODE;
                         pAtt.Invisible =  !CoordExSettings.CodeVisible;
                     }
@@ -322,7 +322,7 @@ namespace EvleTec
                 {
                     if (pAtt.TextString != STATION || pAtt.Invisible == CoordExSettings.StationOnAxisVisible)
                     {
-                        pAtt.UpgradeOpen();
+                        if (!pAtt.IsWriteEnabled) pAtt.UpgradeOpen();
                         pAtt.TextString = STATION;
                         pAtt.Invisible =  !CoordExSettings.StationOnAxisVisible;
                     }
@@ -331,7 +331,7 @@ namespace EvleTec
                 {
                     if(pAtt.TextString != TYPE)
                     {
-                        pAtt.UpgradeOpen();
+                        if (!pAtt.IsWriteEnabled) pAtt.UpgradeOpen();
                         pAtt.TextString = TYPE;
                     }
                 }
@@ -633,10 +633,10 @@ namespace EvleTec
             else
             {
                 pLayRec = new LayerTableRecord();
-                pLayRec.Color = Teigha.Colors.Color.FromColorIndex(Teigha.Colors.ColorMethod.ByAci, ColorIndex);
+                pLayRec.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, ColorIndex);
                 // The int is cast directly, so it must be a valid LineWeight value such as -3 for
                 // ByLineWeightDefault.
-                pLayRec.LineWeight = (Teigha.DatabaseServices.LineWeight)LineWeight;
+                pLayRec.LineWeight = (Autodesk.AutoCAD.DatabaseServices.LineWeight)LineWeight;
                 pLayRec.Name = Name;
                 try
                 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Teigha.Geometry;
+using Autodesk.AutoCAD.Geometry;
 
 
 namespace EvleTec

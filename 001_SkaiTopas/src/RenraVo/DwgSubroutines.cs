@@ -69,7 +69,7 @@ namespace RenraVo
         /// </summary>
         ~DwgSubroutines()
         {
-            Properties.Settings.Default.Save();
+            SkaiTopas.Properties.Settings.Default.Save();
         }
 
         [CommandMethod("KELD")]
@@ -429,8 +429,8 @@ namespace RenraVo
                                                                         }
                                                                         break;
                                                                     case ArcShapeFile.eFieldType.shpDate:
-                                                                        DateTime dateVal;
-                                                                        if (DateTime.TryParse(valuesList[valueName], out dateVal))
+                                                                        System.DateTime dateVal;
+                                                                        if (System.DateTime.TryParse(valuesList[valueName], out dateVal))
                                                                         {
                                                                             fld.Value = dateVal;
                                                                         }

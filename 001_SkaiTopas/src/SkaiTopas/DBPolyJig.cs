@@ -5,6 +5,7 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Geometry;
 using System;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using Polyline = Autodesk.AutoCAD.DatabaseServices.Polyline;
 
 namespace SkaiTopas
 {

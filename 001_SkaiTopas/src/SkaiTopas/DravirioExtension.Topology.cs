@@ -76,7 +76,7 @@ namespace SkaiTopas
                     // line it touches.
                     if (curPoint.Position64.IsInPolyTree64(GUnionedPolys))
                     {
-                        var errMarker = curPoint.Position.DrawTopologyErrorMarker(TopologyRules.PointCannotBeOnPolyline_23, acTrans, CurSpace);
+                        var errMarker = curPoint.Position.DrawTopologyErrorMarker(TopologyRules.PointCannotBeOnLine, acTrans, CurSpace);
                         TopologyRuleError oError = new TopologyRuleError();
 
                         foreach (ObjectId cId in errMarker)
@@ -142,7 +142,7 @@ namespace SkaiTopas
 
                 foreach (TopologyPoint2d curPoint in pointsHashSet)
                 {
-                    var errMarker = curPoint.Position.DrawTopologyErrorMarker(TopologyRules.PointMustBeOnHatch_21, acTrans, CurSpace);
+                    var errMarker = curPoint.Position.DrawTopologyErrorMarker(TopologyRules.PointMustBeOnHatch, acTrans, CurSpace);
                     TopologyRuleError oError = new TopologyRuleError();
 
                     foreach (ObjectId cId in errMarker)
@@ -216,7 +216,7 @@ namespace SkaiTopas
 
                 foreach (TopologyPoint2d curPoint in pointsHashSet)
                 {
-                    var errMarker = curPoint.Position.DrawTopologyErrorMarker(TopologyRules.PointMustBeInBoundary_25, acTrans, CurSpace);
+                    var errMarker = curPoint.Position.DrawTopologyErrorMarker(TopologyRules.PointMustBeInBoundary, acTrans, CurSpace);
                     TopologyRuleError oError = new TopologyRuleError();
 
                     foreach (ObjectId cId in errMarker)
@@ -281,7 +281,7 @@ namespace SkaiTopas
                 {
                     // The marker is drawn along the whole boundary rather than at a point, because
                     // there is no point to mark.
-                    var errMarker = new Paths64 { curPL.Path64 }.DrawTopologyErrorMarker(TopologyRules.BoundaryMustHaveAtLeast1Point_24, acTrans, CurSpace);
+                    var errMarker = new Paths64 { curPL.Path64 }.DrawTopologyErrorMarker(TopologyRules.BoundaryMustHaveAtLeastOnePointInside, acTrans, CurSpace);
                     TopologyRuleError oError = new TopologyRuleError();
 
                     foreach (ObjectId cId in errMarker)
@@ -335,7 +335,7 @@ namespace SkaiTopas
                             //if its on start or end point, it does not count as point break                           
                             if(!IsStartOrEnd)
                             {
-                                var errMarker = curPoint.Position.DrawTopologyErrorMarker(TopologyRules.PolylineMustBreakAtPoint_20, acTrans, CurSpace);
+                                var errMarker = curPoint.Position.DrawTopologyErrorMarker(TopologyRules.PolylineMustBreakAtPoint, acTrans, CurSpace);
                                 TopologyRuleError oError = new TopologyRuleError();
 
                                 foreach (ObjectId cId in errMarker)
@@ -396,7 +396,7 @@ namespace SkaiTopas
                         
                         if (PointsHashSet[i].IsNotJoinedWith(PointsHashSet[n], SquareTolerance,ref errMarkerPnt))
                         {
-                            var errMarker = errMarkerPnt.DrawTopologyErrorMarker( TopologyRules.PolylinesMustBeJoined_19,  acTrans, CurSpace);
+                            var errMarker = errMarkerPnt.DrawTopologyErrorMarker( TopologyRules.PolylinesMustBeJoined,  acTrans, CurSpace);
                             TopologyRuleError oError = new TopologyRuleError();
 
                             foreach (ObjectId cId in errMarker)
@@ -443,7 +443,7 @@ namespace SkaiTopas
 
                     if (curList.Count > 0)
                     {
-                        var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolylinesMustNoOverlap_1, acTrans, CurSpace);
+                        var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolylinesMustNoOverlap, acTrans, CurSpace);
                         TopologyRuleError oError = new TopologyRuleError();
 
                         foreach (ObjectId cId in errMarker)
@@ -472,7 +472,7 @@ namespace SkaiTopas
 
                         if (curList.Count > 0)
                         {
-                            var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolylinesMustNoOverlap_1,  acTrans, CurSpace);
+                            var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolylinesMustNoOverlap,  acTrans, CurSpace);
                             TopologyRuleError oError = new TopologyRuleError();
 
                             foreach (ObjectId cId in errMarker)
@@ -531,7 +531,7 @@ namespace SkaiTopas
 
                     if (curList.Count > 0)
                     {
-                        var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolyLinesMustOverlap_13, acTrans, CurSpace);
+                        var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolylinesMustOverlap, acTrans, CurSpace);
                         TopologyRuleError oError = new TopologyRuleError();
 
                         foreach (ObjectId cId in errMarker)
@@ -576,7 +576,7 @@ namespace SkaiTopas
                         {
                             foreach (Point64 curPnt in sections)
                             {
-                                var errMarker = curPnt.DrawTopologyErrorMarker(TopologyRules.PolylinesMustNoIntersect_2, acTrans, CurSpace);
+                                var errMarker = curPnt.DrawTopologyErrorMarker(TopologyRules.PolylinesMustNoIntersect, acTrans, CurSpace);
                                 TopologyRuleError oError = new TopologyRuleError();
 
                                 foreach (ObjectId cId in errMarker)
@@ -630,7 +630,7 @@ namespace SkaiTopas
                     {
                         foreach (Point64 curPnt in sections)
                         {
-                            var errMarker = curPnt.DrawTopologyErrorMarker(TopologyRules.PolylinesMustNoIntersect_2, acTrans, CurSpace);
+                            var errMarker = curPnt.DrawTopologyErrorMarker(TopologyRules.PolylineCannotSelfIntersect, acTrans, CurSpace);
                             TopologyRuleError oError = new TopologyRuleError();
 
                             foreach (ObjectId cId in errMarker)
@@ -685,7 +685,7 @@ namespace SkaiTopas
                     {
                         foreach (Point64 curPnt in sections)
                         {
-                            var errMarker = curPnt.DrawTopologyErrorMarker(TopologyRules.PolylinesCannotHaveFreeEnds_3, acTrans, CurSpace);
+                            var errMarker = curPnt.DrawTopologyErrorMarker(TopologyRules.PolylinesCannotHaveFreeEnds, acTrans, CurSpace);
                             TopologyRuleError oError = new TopologyRuleError();
 
                             foreach (ObjectId cId in errMarker)
@@ -742,7 +742,7 @@ namespace SkaiTopas
 
                     if (curList.Count > 0)
                     {
-                        var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolylinesMustBeHatchBoundary_11, acTrans, CurSpace);
+                        var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolylinesMustBeHatchBoundary, acTrans, CurSpace);
                         TopologyRuleError oError = new TopologyRuleError();
 
                         foreach (ObjectId cId in errMarker)
@@ -801,7 +801,7 @@ namespace SkaiTopas
 
                     if (curList.Count > 0)
                     {
-                        var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolylineMustSplitSameLayerHatch_22, acTrans, CurSpace);
+                        var errMarker = curList.DrawTopologyErrorMarker(TopologyRules.PolylineMustSplitSameLayerHatch, acTrans, CurSpace);
                         TopologyRuleError oError = new TopologyRuleError();
 
                         foreach (ObjectId cId in errMarker)

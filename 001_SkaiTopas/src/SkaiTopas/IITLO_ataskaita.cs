@@ -4,8 +4,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Clipper2Lib;
-using static SkaiTopas.UctZvelgimoKomandos.TZCheckReports;
-using static SkaiTopas.ZsurfersExtension.TopologyChecker;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace SkaiTopas {

@@ -3,12 +3,10 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
-using Dravirio.Maps.MapInfo;
 using System.Windows;
 using System.Security.Cryptography;
 using JalveBex;
 
-using Dravirio_TopogeoLib;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 
 namespace SkaiTopas

@@ -19,22 +19,10 @@ using RenraVo;
 
 namespace SkaiTopas
 {
-    public class MyCommands : IExtensionApplication
+    public partial class MyCommands : IExtensionApplication
     {
         public MyCommands() { }
         public static bool DrawingMode = true;
-
-        public static string MyAssemblyPath;
-        public static string MyAssemblyName;
-        public static Dravirio_License AppLicense;
-        public static SkaiTopasDataSet DataSet;
-        public static MyDwgSubroutines AppFunctions;
-        public static Autodesk.AutoCAD.DatabaseServices.Database TemplateDatabase;
-        public static ActivityDetails MyActivityDetails;
-        public static bool NetworksLineWeightBold;
-        public static Autodesk.AutoCAD.DatabaseServices.Database SKadaTemplateDatabase;
-        public static EvleTec.DwgSubroutines CoordExDwgSubroutines;
-        public static DwgSubroutines KELDDwgSubroutines;
 
         private readonly string mvar_Manufacturer = "ExampleMaker";
         private readonly string mvar_AppName = "SkaiTopas3";

@@ -12,7 +12,7 @@ using App = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 namespace SkaiTopas
 {
 
-    public class MyDwgSubroutines
+    public partial class MyDwgSubroutines
     {
         /// <summary>
         /// Changes a pipe height reading on a block to the other pipe diameter. The block must
@@ -310,7 +310,7 @@ namespace SkaiTopas
                                             // hatch made here.
                                             Hatch dbHatch = sol.ToDBHatch(trans, currSpace, 1000000);
                                             db.SetLayer(trans, intersectionsLayerName, 1, "continuous",
-                                                -3, "Laikinas teritorijų sankirtų sluoksnis");
+                                                -3, "Laikinas teritorijų sankirtų sluoksnis", false);
                                             dbHatch.Layer = intersectionsLayerName;
                                             dbHatch.SetHatchPattern(HatchPatternType.PreDefined, "SOLID");
                                             dbHatch.Transparency = new Autodesk.AutoCAD.Colors.Transparency(50);

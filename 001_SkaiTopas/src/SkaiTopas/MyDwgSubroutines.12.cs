@@ -12,7 +12,7 @@ using Clipper2Lib;
 
 namespace SkaiTopas
 {
-    public class MyDwgSubroutines
+    public partial class MyDwgSubroutines
     {
         /// <summary>
         /// Lets the user turn the underground network layers on or off, or select their objects in

@@ -12,7 +12,7 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace SkaiTopas
 {
-    public class MyDwgSubroutines
+    public partial class MyDwgSubroutines
     {
 
 

@@ -7,32 +7,15 @@ using Autodesk.Gis.Map;
 using Autodesk.Gis.Map.Constants;
 using Autodesk.Gis.Map.ObjectData;
 using Autodesk.Gis.Map.Utilities;
-using AutoCADTransactionBestPr;
 using Clipper2Lib;
-using MultiLeaderLib;
-using MyCommands;
-using MyCommands.DataSet;
-using MyCommands.Forms;
-using MyCommands.UserControls;
-using MyMessages;
-using MyStringClasses;
-using MyUnitsClasses;
-using MyUnitsClasses.MyUnits;
-using MyDravirioOffice;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using nlogging;
-using RasterDesNsUnits.Planuojamo;
-using SkaiTopas.Files;
-using SkaiTopas.MyAutocadTopas.SkaiTopas.Forms;
-using SkaiTopas.MyAutocadTopas.SkaiTopas.TranslationBuilder;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using static MyMessages.MyNotification;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using AcApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using AcPl = Autodesk.AutoCAD.PlottingServices;
@@ -56,7 +39,7 @@ namespace SkaiTopas {
 			Document mDoc = AcApp.DocumentManager.MdiActiveDocument;
 			Editor ed = mDoc.Editor;
 			Database db = mDoc.Database;
-			HashSet<string> KadastroDuomenys = TIO.CardNamesList;
+			HashSet<string> KadastroDuomenys = MyCommands.DataSet.TIO.CardNamesList;
 			/* Užpildome AutoCAD api reikalingą filtrą blokų atrinkimui */
 			TypedValue[] acTypValAr = new TypedValue[KadastroDuomenys.Count + 5];
 			acTypValAr.SetValue(new TypedValue(-4, "<AND"), 0);
@@ -83,7 +66,7 @@ namespace SkaiTopas {
 					BlockTableRecord acBlkTblRec = db.GetCurrentSpace(acTrans, OpenMode.ForWrite);
 					// The layer is set before any block is inserted so the new references pick it
 					// up as the current layer.
-					db.SetLayer(acTrans, "pazymejimai_NuotSalinTinkl", 7, "continuous", -3, "Nuotekų šalinimo tinklo kadastro duomenys");
+					db.SetLayer(acTrans, "pazymejimai_NuotSalinTinkl", 7, "continuous", -3, "Nuotekų šalinimo tinklo kadastro duomenys", true);
 					string NewBlockName = "NuotSalinTinkl_Sulinys";
 					foreach (SelectedObject selectedItem in res.Value) {
 						ObjectId idBlockRef = selectedItem.ObjectId;
@@ -177,7 +160,7 @@ namespace SkaiTopas {
 																double middleAukstis = ((aukstPradZP - aukstPrad) + (aukstGalP - aukstGal)) / 2;
 																BlockTable acBlkTbl = (BlockTable)acTrans.GetObject(db.BlockTableId, OpenMode.ForRead);
 																BlockTableRecord acBlkTblRec = db.GetCurrentSpace(acTrans, OpenMode.ForWrite);
-																db.SetLayer(acTrans, "_SKADA_VAMZDYNU_GYLIAI", 7, "continuous", -3, "Vamzdynų gyliai");
+																db.SetLayer(acTrans, "_SKADA_VAMZDYNU_GYLIAI", 7, "continuous", -3, "Vamzdynų gyliai", true);
 																DBText gylioText = new DBText();
 																gylioText.SetDatabaseDefaults();
 																gylioText.ColorIndex = 256;
@@ -221,7 +204,7 @@ namespace SkaiTopas {
 			Document mDoc = AcApp.DocumentManager.MdiActiveDocument;
 			Editor ed = mDoc.Editor;
 			Database db = mDoc.Database;
-			HashSet<string> nuotLinijosBlokai = TIO.VFLtinkluLinijos;
+			HashSet<string> nuotLinijosBlokai = MyCommands.DataSet.TIO.VFLtinkluLinijos;
 			/* Užpildome AutoCAD api reikalingą filtrą blokų atrinkimui */
 			TypedValue[] acTypValAr = new TypedValue[nuotLinijosBlokai.Count + 5];
 			acTypValAr.SetValue(new TypedValue(-4, "<AND"), 0);
@@ -257,7 +240,7 @@ namespace SkaiTopas {
 					zymejimoPpradzia = ed.GetInteger(acPromptIntegerOpts).Value;
 					BlockTable acBlkTbl = (BlockTable)acTrans.GetObject(db.BlockTableId, OpenMode.ForRead);
 					BlockTableRecord acBlkTblRec = db.GetCurrentSpace(acTrans, OpenMode.ForWrite);
-					db.SetLayer(acTrans, "pazymejimai_VandNuotSalinTinkl", 7, "continuous", -3, "Vandentiekio arba nuotekų šalinimo tinklo kadastro duomenys");
+					db.SetLayer(acTrans, "pazymejimai_VandNuotSalinTinkl", 7, "continuous", -3, "Vandentiekio arba nuotekų šalinimo tinklo kadastro duomenys", true);
 					string NewBlockName = "NuotSalinTinkl_NuotLinAtkarpa";
 					List<string> aptiktosSavybes = new List<string> { "Medziaga", "Diam_isor", "Diam_vid" };
 					foreach (SelectedObject selectedItem in res.Value) {

@@ -238,7 +238,7 @@ namespace SkaiTopas
                             br.NewBlockRefAppendAttribFromBlockDef(acTrans, btr);
 
 
-                            AttributeReference Altitude = br.GetAttributeReference(acTrans, "Altitude");
+                            AttributeReference Altitude = br.GetAttributeReference(acTrans, "Altitude", OpenMode.ForRead);
                             if (Altitude != null)
                             {
                                 Altitude.UpgradeOpen();
@@ -500,7 +500,7 @@ namespace SkaiTopas
                 if (selectedEntity.Status == PromptStatus.OK)
                 {
                     // The result layer is created or set up before any text is written to it.
-                    db.SetLayer(acTrans, "_interpoliacija", 2, "continuous", -3, @"Laikinas sluoksnis interpoliavimo tarp aukščio taškų rezultatams saugoti");
+                    db.SetLayer(acTrans, "_interpoliacija", 2, "continuous", -3, @"Laikinas sluoksnis interpoliavimo tarp aukščio taškų rezultatams saugoti", false);
 
                     // Here we have our selected reference point
                     SelectionSet set = selectedEntity.Value;

@@ -1,7 +1,6 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using SkaiTopas.Dialogs.AttributAssignment;
 using System.Collections.Generic;
 using System.Data;
 

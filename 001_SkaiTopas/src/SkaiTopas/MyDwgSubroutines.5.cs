@@ -562,7 +562,7 @@ namespace SkaiTopas
                 foreach (TIOentity tioEntity in carrier)
                 {
                     pm.MeterProgress();
-                    tioEntity.Renew(updateExisting: false, itampaVoltais: itampaVoltais);
+                    tioEntity.Renew(pagalKortDlg: false, itampaVoltais: itampaVoltais);
                 };
                 // The commit comes before the meter is stopped, so all renewals are saved in one
                 // transaction.

@@ -128,7 +128,7 @@ namespace SkaiTopas
                                 }
                                 // The layer, line type and block all take the code as their name,
                                 // so the layer must exist before properties are set from the row.
-                                db.SetLayer(tr, row.Kodas, row.Spalva, row.Kodas, row.Storis, row.Pavadinimas);
+                                db.SetLayer(tr, row.Kodas, row.Spalva, row.Kodas, row.Storis, row.Pavadinimas, false);
 
                                 ObjectId blockDefId = bt[toolKODAS];
                                 BlockTableRecord piketu = tr.GetObject(blockDefId, OpenMode.ForRead) as BlockTableRecord;

@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using MGeometry;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
 

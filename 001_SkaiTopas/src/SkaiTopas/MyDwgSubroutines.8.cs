@@ -7,7 +7,7 @@ using System;
 
 namespace SkaiTopas
 {
-    public class MyDwgSubroutines
+    public partial class MyDwgSubroutines
     {
         public void CreateEDRbySTtemplate()
         {

@@ -12,7 +12,7 @@ namespace SkaiTopas
     /// Commands that act on the active document. Each method opens one transaction on that
     /// document's database and commits it, even when the prompt is cancelled.
     /// </summary>
-    public class MyDwgSubroutines
+    public partial class MyDwgSubroutines
     {
         //Parodo layerius, linetypes, mlinestyles, texstyles, blokus ir jų atributus
         public void DrawingStructure()

@@ -18,7 +18,7 @@ using MapEntity = Autodesk.Gis.Map.ObjectData.MapEntity;
 
 namespace SkaiTopas
 {
-    public class MyDwgSubroutines
+    public partial class MyDwgSubroutines
     {
 
         // Kintamieji konstantos

@@ -11,16 +11,12 @@ using AcadApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using Autodesk.AutoCAD.LayerManager;
 using Autodesk.AutoCAD.Runtime.Interop;
 using System.Windows.Forms;
-using DravirioSurfaceExtension;
 using Autodesk.AutoCAD.GraphicsSystem;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using System.Windows;
 using System.Net.Http;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
-using DravirioEx3Main;
-using static SkaiTopas.MyFunctions;
-using static SkaiTopas.MyStatics;
 
 namespace SkaiTopas
 {

@@ -206,7 +206,7 @@ namespace SkaiTopas
         /// </summary>
         public static int GetDirPointNumber(this BlockReference BlockRef, Transaction acTrans)
         {
-            AttributeReference attr = BlockRef.GetAttributeReference(acTrans, "Imones_nr");
+            AttributeReference attr = BlockRef.GetAttributeReference(acTrans, "Imones_nr", OpenMode.ForRead);
             if (attr != null)
             {
                 bool success;

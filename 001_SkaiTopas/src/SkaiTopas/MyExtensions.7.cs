@@ -491,7 +491,7 @@ namespace SkaiTopas
 
                     if (!pntIsOnPolyline)
                     {
-                        ObjectIdCollection objIds = pnt.Position.DrawTopologyErrorMarker(TopologyRules.PointMustBeOnPolyline, acTrans, CurSpace);
+                        ObjectIdCollection objIds = pnt.Position.DrawTopologyErrorMarker(TopologyRules.PointMustBeOnLine, acTrans, CurSpace);
                         TopologyRuleError topologyRuleError = new TopologyRuleError();
                         foreach (ObjectId MissingPointObjID in objIds)
                             topologyRuleError.ErrorMarker.Add(MissingPointObjID);

@@ -23,7 +23,6 @@ using System.Net.Http;
 using System.IO.Compression;
 using Newtonsoft.Json;
 using Autodesk.AutoCAD.Internal.Calculator.EE;
-using System.IO.Enumeration;
 using EvleTec;
 using Point2D = System.Windows.Point;
 using Application1 = Autodesk.AutoCAD.Interop.AcadApplication;

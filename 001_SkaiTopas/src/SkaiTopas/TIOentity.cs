@@ -658,7 +658,7 @@ namespace SkaiTopas
                     // becomes "12.5". A value of three characters or fewer is kept whole.
                     if (input.StartsWith("%%") && input.Length > 3)
                     {
-                        input = input[3..];
+                        input = input.Substring(3);
                     }
                     input = input.TrimTrailingZeros(2);
                     XDATAValueCollection["Altitude"] = input;

@@ -502,22 +502,22 @@ namespace SkaiTopas
                         // Substring(8) drops the first eight characters of the constant's Name.
                         // Every Name used here must be longer than eight characters, or this
                         // throws.
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.managedPointCannotBeOutOfDrawingWorkspace].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.PointCannotBeOnLine].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_PointCannotBeOnPolyline(this.GoverningOG_IDs, tol, acTrans, CurSpace);
                         break;
 
                     case "mnhp":
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeNoHangingPolylines].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.PolylinesMustBeJoined].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_PolylinesMustBeJoined(tol, acTrans, CurSpace);
                         break;
 
                     case "mnhd":
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeNoHangingDraws].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.PolylinesCannotHaveFreeEnds].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_PolylinesCannotHaveFreeEnds(tol, acTrans, CurSpace);
                         break;
 
                     case "mnsi":
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeNoSelfIntersections].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.PolylineCannotSelfIntersect].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_PolylineCannotSelfIntersect(tol, acTrans, CurSpace);
                         break;
 
@@ -530,13 +530,13 @@ namespace SkaiTopas
                             case "point":
                                 if (this.GoverningOG_type == "point")
                                 {
-                                    this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeIdentical].Name.Substring(8);
+                                    this.Description += Constants.TopolgiesLayers[TopologyRules.PointMustBeOnPoint].Name.Substring(8);
                                     ErrorList = this.ManagedOG_IDs.Topology_PointMustBeOnPoint(this.GoverningOG_IDs, tol, acTrans, CurSpace);
                                 }
 
                                 if (this.GoverningOG_type == "line")
                                 {
-                                    this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeIncidents].Name.Substring(8);
+                                    this.Description += Constants.TopolgiesLayers[TopologyRules.PointMustBeOnLine].Name.Substring(8);
                                     ErrorList = this.ManagedOG_IDs.Topology_PointMustBeOnPolyline(this.GoverningOG_IDs, tol, acTrans, CurSpace);
                                 }
 
@@ -547,7 +547,7 @@ namespace SkaiTopas
                                     // the governing IDs.
                                     if (this.layers.Contains("Darbo teritorija"))
                                     {
-                                        this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeIn].Name.Substring(8);
+                                        this.Description += Constants.TopolgiesLayers[TopologyRules.PointMustBeInWorkingSpace].Name.Substring(8);
                                         ErrorList = this.ManagedOG_IDs.Topology_PointMustBeInWorkingSpace(tol, WorkingArea_Paths64, WorkingAreaIsMultiPart, acTrans, CurSpace);
                                     }
                                     else
@@ -567,12 +567,12 @@ namespace SkaiTopas
 
                                         if ( layersContainsWorksLayer )
                                         {
-                                            this.Description += Constants.TopolgiesLayers[TopologyRules.managedPointCannotBeOutOfBoundary].Name.Substring(8);
+                                            this.Description += Constants.TopolgiesLayers[TopologyRules.PointMustBeInBoundary].Name.Substring(8);
                                             ErrorList = this.ManagedOG_IDs.Topology_PointMustBeInBoundary( this.GoverningOG_IDs, tol, acTrans, CurSpace);
                                         }
                                         else
                                         {
-                                            this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeOn].Name.Substring(8);
+                                            this.Description += Constants.TopolgiesLayers[TopologyRules.PointMustBeOnHatch].Name.Substring(8);
                                             ErrorList = this.ManagedOG_IDs.Topology_PointMustBeOnHatch(this.GoverningOG_IDs, tol, acTrans, CurSpace);
                                         }                                        
                                     }
@@ -582,19 +582,19 @@ namespace SkaiTopas
                             case "line":
                                 if (this.GoverningOG_type == "line")
                                 {
-                                    this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeOverlaps].Name.Substring(8);
+                                    this.Description += Constants.TopolgiesLayers[TopologyRules.PolylinesMustOverlap].Name.Substring(8);
                                     ErrorList = this.ManagedOG_IDs.Topology_PolyLinesMustOverlap(this.GoverningOG_IDs, tol, acTrans, CurSpace);
                                 }
                                 if (this.GoverningOG_type == "polygon")
                                 {
                                     if (this.layers.Contains("Darbo teritorija"))
                                     {
-                                        this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeInWorkingSpace].Name.Substring(8);
+                                        this.Description += Constants.TopolgiesLayers[TopologyRules.PolylineMustBeInWorkingSpace].Name.Substring(8);
                                         ErrorList = this.ManagedOG_IDs.Topology_PolylineMustBeInWorkingSpace(tol, WorkingArea_Paths64, WorkingAreaIsMultiPart, acTrans, CurSpace);
                                     }
                                     else
                                     {
-                                        this.Description += Constants.TopolgiesLayers[TopologyRules.polylineMustBeOn].Name.Substring(8);
+                                        this.Description += Constants.TopolgiesLayers[TopologyRules.PolylineMustBeOnHatch].Name.Substring(8);
                                         ErrorList = this.ManagedOG_IDs.Topology_PolylineMustBeOnHatch( this.GoverningOG_IDs, tol, acTrans, CurSpace);
                                     }
                                     
@@ -604,7 +604,7 @@ namespace SkaiTopas
                             case "polygon":
                                 if (this.GoverningOG_type == "polygon")
                                 {
-                                    this.Description += Constants.TopolgiesLayers[TopologyRules.hatchesMustBeInWorkingSpace].Name.Substring(8);
+                                    this.Description += Constants.TopolgiesLayers[TopologyRules.HatchMustBeInWorkingSpace].Name.Substring(8);
                                     ErrorList = this.ManagedOG_IDs.Topology_HatchesMustBeInWorkingSpace(tol, WorkingArea_Paths64, WorkingAreaIsMultiPart, acTrans, CurSpace);
                                 }
 
@@ -618,13 +618,13 @@ namespace SkaiTopas
                     case "mno":
                         if (this.ManagedOG_type == "line")
                         {
-                            this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeNoOverlaps].Name.Substring(8);
+                            this.Description += Constants.TopolgiesLayers[TopologyRules.PolylinesMustNoOverlap].Name.Substring(8);
                             ErrorList = this.ManagedOG_IDs.Topology_PolyLinesMustNoOverlap(tol, acTrans, CurSpace);
                         }
 
                         if (this.ManagedOG_type == "polygon")
                         {
-                            this.Description += Constants.TopolgiesLayers[TopologyRules.hatchesMustNoOverlap].Name.Substring(8);
+                            this.Description += Constants.TopolgiesLayers[TopologyRules.HatchesMustNoOverlap].Name.Substring(8);
                             ErrorList = ManagedOG_IDs.Topology_HathesMustNoOverlap(tol, acTrans, CurSpace);
                         }
                         break;
@@ -632,58 +632,58 @@ namespace SkaiTopas
                     case "mni":
                         if (this.ManagedOG_type == "line")
                         {
-                            this.Description += Constants.TopolgiesLayers[TopologyRules.mustBeNoIntersections].Name.Substring(8);
+                            this.Description += Constants.TopolgiesLayers[TopologyRules.PolylinesMustNoIntersect].Name.Substring(8);
                             ErrorList = this.ManagedOG_IDs.Topology_PolylinesMustNoIntersect(tol, acTrans, CurSpace);
                         }
 
                         if (this.ManagedOG_type == "point")
                         {
-                            this.Description += Constants.TopolgiesLayers[TopologyRules.pointCannotBeSame].Name.Substring(8);
+                            this.Description += Constants.TopolgiesLayers[TopologyRules.PointMustBeSingle].Name.Substring(8);
                             ErrorList = this.ManagedOG_IDs.Topology_PointMustBeSingle(tol, acTrans, CurSpace);
                         }
                         break;
 
                     case "mcp":
 
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.boundaryMustHaveAtLeast1Point].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.BoundaryMustHaveAtLeastOnePointInside].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_BoundaryMustHaveAtLeast1Point(this.GoverningOG_IDs, tol, acTrans, CurSpace);
 
                         break;
 
                     case "mbsbsl":
 
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.hatchPolygonMustSplitSameLayerHatch].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.PolylineMustSplitSameLayerHatch].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_PolylineMustSplitSameLayerHatch(this.GoverningOG_IDs, tol, acTrans, CurSpace);
                         
                         break;
 
                     case "mbcbbol":
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.polylinesMustBeHatchBoundary].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.PolylinesMustBeHatchBoundary].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_PolylinesMustBeHatchBoundary(this.GoverningOG_IDs, tol, acTrans, CurSpace);
 
                         break;
 
                     case "mniotiw":
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.mustBreakAtPoint].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.PolylineMustBreakAtPoint].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_PolylineMustBreakAtPoint(this.GoverningOG_IDs, tol, acTrans, CurSpace);
 
                         break;
 
                     case "bmbcbl":
 
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.hatchesMustHaveBoundaryLayerPolylines].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.HathesMustHaveBoundaryPolylines].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_HathesMustHaveBoundaryPolylines(this.GoverningOG_IDs, tol, acTrans, CurSpace);
                         
                         break;
 
                     case "pg":
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.hatchesMustBeGeometricallyCorrect].Name.Substring(8); 
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.HathesMustBeGeometricallyCorrect].Name.Substring(8); 
                         ErrorList = this.ManagedOG_IDs.Topology_HathesMustBeGeometricallyCorrect(tol, acTrans, CurSpace);
 
                         break;
 
                     case "mbcbl":
-                        this.Description += Constants.TopolgiesLayers[TopologyRules.workingAreaNotFilled].Name.Substring(8);
+                        this.Description += Constants.TopolgiesLayers[TopologyRules.WorkingAreaMustBeFilled].Name.Substring(8);
                         ErrorList = this.ManagedOG_IDs.Topology_WorkingAreaNotFilled(this.GoverningOG_IDs, tol, WorkingArea_Paths64, WorkingAreaIsMultiPart, acTrans, CurSpace);
 
                         break;
@@ -691,12 +691,12 @@ namespace SkaiTopas
                     case "mbsp":
                         if (this.layers.Contains("Darbo teritorija"))
                         {
-                            this.Description += Constants.TopolgiesLayers[TopologyRules.workingSpaceMustBeSingleLoop].Name.Substring(8); 
+                            this.Description += Constants.TopolgiesLayers[TopologyRules.WorkingSpaceMustBeSingleLoop].Name.Substring(8); 
                             ErrorList = this.ManagedOG_IDs.Topology_WorkinSpaceMustBeSingleLoop(WorkingArea_Paths64, WorkingAreaIsMultiPart, acTrans, CurSpace);
                         }
                         else
                         {
-                            this.Description += Constants.TopolgiesLayers[TopologyRules.hatchesMustBeSingleLoop].Name.Substring(8);
+                            this.Description += Constants.TopolgiesLayers[TopologyRules.HathesMustBeSingleLoop].Name.Substring(8);
                             ErrorList = this.ManagedOG_IDs.Topology_HathesMustBeSingleLoop(acTrans, CurSpace);
                         }
                         break;

@@ -80,7 +80,7 @@ namespace SkaiTopas
                             }
                         }
                     }
-                    catch (Exception ex)
+                    catch (System.Exception ex)
                     {
                         throw new InvalidOperationException(
                             "Nepavyko patikrinti seno užpildo " + hatch.Handle + " persidengimo. "

@@ -125,7 +125,7 @@ namespace SkaiTopas
                     ed.WriteMessage(GetBoundaryErrorMessage(boundaryResult.Failure));
                     XHatchDiagnosticsWindow.Update(
                         doc,
-                        XHatchCadGeometry.CollectBoundaryErrorObjects(db, boundaryResult.Issues, includeNonselectableHandles: false),
+                        XHatchCadGeometry.CollectBoundaryErrorObjects(db, boundaryResult.Issues, modelSpace: false),
                         "XHATCH");
                     return;
                 }

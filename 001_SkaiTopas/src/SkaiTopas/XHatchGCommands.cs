@@ -80,7 +80,7 @@ namespace SkaiTopas
                 XHatchGeometry.HatchBoundaryCollection boundaries = XHatchGeometry.BuildAllHatchBoundaries(rawSegments);
                 // Replaces the model space issues, which are empty at this point, with the
                 // boundary issues.
-                incorrectObjects = XHatchCadGeometry.CollectBoundaryErrorObjects(db, boundaries.Issues, includeNonselectableHandles: true);
+                incorrectObjects = XHatchCadGeometry.CollectBoundaryErrorObjects(db, boundaries.Issues, modelSpace: true);
                 if (boundaries.UnfillableRegionCount > 0)
                 {
                     ed.WriteMessage(

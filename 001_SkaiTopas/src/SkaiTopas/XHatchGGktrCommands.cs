@@ -30,7 +30,7 @@ namespace SkaiTopas
                 throw new ArgumentException("Nekorektiški Id blokų vardų sąrašai.");
 
             // With no active drawing the command returns without touching the diagnostics window.
-            Document document = Application.DocumentManager.MdiActiveDocument;
+            Document document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             if (document == null)
                 return;
 

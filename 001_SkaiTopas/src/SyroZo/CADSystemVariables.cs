@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using System.Data.Common;
 
-namespace SyroZo
+namespace SkaiTopas
 {
     /// <summary>
     /// Vlastnosti structu

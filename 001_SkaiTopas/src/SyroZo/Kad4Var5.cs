@@ -11,8 +11,9 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Clipper2Lib;
 
-namespace SyroZo
+namespace SkaiTopas
 {
+#if false // left out: copy of KadastroDuomenys3x09.cs
     /// <summary>
     /// Builds one structure's data text from its block attributes. Every value is a string; a
     /// missing or unusable attribute gives "", except the size fields noted below.
@@ -187,6 +188,7 @@ namespace SyroZo
         }
 
     }
+#endif
     public class XCleanCommands
     {
         private const string CadPlatformName = "AutoCAD";

@@ -5,13 +5,11 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
 using JalveBex;
-using SyroZo;
 
-using ValvozoCivil3DLabelingExpress;
 
 using Acad = Autodesk.AutoCAD.ApplicationServices.Application;
 
-namespace SyroZo
+namespace SkaiTopas
 {
     public partial class MyCommands : IExtensionApplication
     {

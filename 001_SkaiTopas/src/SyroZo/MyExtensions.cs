@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices;
 
-namespace SyroZo
+namespace SkaiTopas
 {
     public static partial class MyExtensions
     {
@@ -40,7 +40,7 @@ namespace SyroZo
                     // a marker.
                     if (AllClips.Count == 0)
                     {
-                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(tpl.Path64, TopologyRules.M_AllOpenPolylinesMustBeOnG_Hatch, acTrans, CurSpace);
+                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(tpl.Path64, TopologyRules.PolylineMustBeOnHatch, acTrans, CurSpace);
                         TopologyRuleError tRuleError = new TopologyRuleError();
                         foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                         tRuleError.BadObjects.Add(tpl.ObjectId);
@@ -61,7 +61,7 @@ namespace SyroZo
                         cly.Execute(ClipType.Difference, FillRule.NonZero, openPaths, closedPaths);
                         if (openPaths.Count > 0)
                         {
-                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(openPaths, TopologyRules.M_AllOpenPolylinesMustBeOnG_Hatch, acTrans, CurSpace);
+                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(openPaths, TopologyRules.PolylineMustBeOnHatch, acTrans, CurSpace);
                             TopologyRuleError tRuleError = new TopologyRuleError();
                             foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                             tRuleError.BadObjects.Add(tpl.ObjectId);
@@ -71,7 +71,7 @@ namespace SyroZo
                         // closed still yields its own error entry.
                         if (closedPaths.Count > 0)
                         {
-                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(closedPaths, TopologyRules.M_AllOpenPolylinesMustBeOnG_Hatch, acTrans, CurSpace);
+                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(closedPaths, TopologyRules.PolylineMustBeOnHatch, acTrans, CurSpace);
                             TopologyRuleError tRuleError = new TopologyRuleError();
                             foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                             tRuleError.BadObjects.Add(tpl.ObjectId);
@@ -107,7 +107,7 @@ namespace SyroZo
                         Paths64 resultPath = DravirioExtension.GetMustOverlap(p, Subjects, Tol);
                         if (resultPath.Count > 0)
                         {
-                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(resultPath, TopologyRules.M_AllHatchesMustHaveBoundaryPolylines, acTrans, CurSpace);
+                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(resultPath, TopologyRules.HathesMustHaveBoundaryPolylines, acTrans, CurSpace);
                             TopologyRuleError tRuleError = new TopologyRuleError();
                             foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                             tRuleError.BadObjects.Add(TopHatch.ObjectId);
@@ -176,7 +176,7 @@ namespace SyroZo
                         {
                             // The marker is drawn from the hatch loop itself, not from its
                             // converted path.
-                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(hatch.GetLoopAt(i), TopologyRules.M_AllHatchesMustBeSingleLoop, acTrans, CurSpace);
+                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(hatch.GetLoopAt(i), TopologyRules.HathesMustBeSingleLoop, acTrans, CurSpace);
                             TopologyRuleError tRuleError = new TopologyRuleError();
                             foreach (ObjectId oid1 in EMarkers) tRuleError.ErrorMarker.Add(oid1);
                             tRuleError.BadObjects.Add(oid);
@@ -216,7 +216,7 @@ namespace SyroZo
 
                         if (ptPolyTree.Count > 0)
                         {
-                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(ptPolyTree, TopologyRules.M_Hatches_MustNotOverlap, acTrans, CurSpace);
+                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(ptPolyTree, TopologyRules.HatchesMustNoOverlap, acTrans, CurSpace);
                             // An error is only recorded when markers were drawn, so an overlap
                             // that yields no marker leaves no entry.
                             if (EMarkers.Count > 0)
@@ -256,7 +256,7 @@ namespace SyroZo
                     DravirioExtension.IsGeometricalyCorrect(TopHatch.Paths64, Tol, out Corrected, out IsIncorrect);
                     if (IsIncorrect)
                     {
-                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(TopHatch.Paths64, TopologyRules.M_Hatches_NotGeometricallyCorrect, acTrans, CurSpace);
+                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(TopHatch.Paths64, TopologyRules.HathesMustBeGeometricallyCorrect, acTrans, CurSpace);
                         TopologyRuleError tRuleError = new TopologyRuleError();
                         foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                         tRuleError.BadObjects.Add(TopHatch.ObjectId);
@@ -267,7 +267,7 @@ namespace SyroZo
                     {
                         if (Corrected.Count > 0)
                         {
-                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(Corrected, TopologyRules.M_Hatches_NotGeometricallyCorrect, acTrans, CurSpace);
+                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(Corrected, TopologyRules.HathesMustBeGeometricallyCorrect, acTrans, CurSpace);
                             TopologyRuleError tRuleError = new TopologyRuleError();
                             foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                             tRuleError.BadObjects.Add(TopHatch.ObjectId);
@@ -309,7 +309,7 @@ namespace SyroZo
                 Clipper.BooleanOp(ClipType.Difference, Subject, Clip, ptPolyTree, FillRule.NonZero);
                 DravirioExtension.RemovePolygonsByMinWidth(ptPolyTree, Tol);
 
-                ObjectIdCollection EMarkers = DrawTopologyErrorMarker(ptPolyTree, TopologyRules.M_PracovniProstor_MustBeFilled, acTrans, CurSpace);
+                ObjectIdCollection EMarkers = DrawTopologyErrorMarker(ptPolyTree, TopologyRules.WorkingAreaMustBeFilled, acTrans, CurSpace);
                 if (EMarkers.Count > 0)
                 {
                     TopologyRuleError tRuleError = new TopologyRuleError();
@@ -333,7 +333,7 @@ namespace SyroZo
             if (WorkingAreaIsMultiPart)
             {
 
-                ObjectIdCollection EMarkers = DrawTopologyErrorMarker(WorkingArea_Paths64, TopologyRules.M_PracovniProstor_MustBeSingle, acTrans, CurSpace);
+                ObjectIdCollection EMarkers = DrawTopologyErrorMarker(WorkingArea_Paths64, TopologyRules.WorkingSpaceMustBeSingleLoop, acTrans, CurSpace);
                 TopologyRuleError tRuleError = new TopologyRuleError();
                 foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                 foreach (ObjectId oid in WorkingAreaPolylines) tRuleError.BadObjects.Add(oid);
@@ -367,7 +367,7 @@ namespace SyroZo
                     DravirioExtension.RemovePolygonsByMinWidth(ptPolyTree, Tol);
                     if (ptPolyTree.Count > 0)
                     {
-                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(ptPolyTree, TopologyRules.M_Hatches_MustBeInsideWorkinSpace, acTrans, CurSpace);
+                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(ptPolyTree, TopologyRules.HatchMustBeInWorkingSpace, acTrans, CurSpace);
                         if (EMarkers.Count > 0)
                         {
                             TopologyRuleError tRuleError = new TopologyRuleError();
@@ -411,7 +411,7 @@ namespace SyroZo
                     c64.Execute(ClipType.Difference, FillRule.NonZero, openPaths, closedPaths);
                     if (openPaths.Count > 0)
                     {
-                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(openPaths, TopologyRules.M_Polyline_MustBeInsideWorkinSpace, acTrans, CurSpace);
+                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(openPaths, TopologyRules.PolylineMustBeInWorkingSpace, acTrans, CurSpace);
                         TopologyRuleError tRuleError = new TopologyRuleError();
                         foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                         tRuleError.BadObjects.Add(tpl.ObjectId);
@@ -419,7 +419,7 @@ namespace SyroZo
                     }
                     if (closedPaths.Count > 0)
                     {
-                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(closedPaths, TopologyRules.M_Polyline_MustBeInsideWorkinSpace, acTrans, CurSpace);
+                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(closedPaths, TopologyRules.PolylineMustBeInWorkingSpace, acTrans, CurSpace);
                         TopologyRuleError tRuleError = new TopologyRuleError();
                         foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                         tRuleError.BadObjects.Add(tpl.ObjectId);
@@ -454,7 +454,7 @@ namespace SyroZo
                     // position.
                     if (!DravirioExtension.IsInPolyTree64(tp.Position64, pt64))
                     {
-                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(tp.Position, TopologyRules.M_Points_MustBeInsideWorkinSpace, acTrans, CurSpace);
+                        ObjectIdCollection EMarkers = DrawTopologyErrorMarker(tp.Position, TopologyRules.PointMustBeInWorkingSpace, acTrans, CurSpace);
                         TopologyRuleError tRuleError = new TopologyRuleError();
                         foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                         tRuleError.BadObjects.Add(tp.ObjectId);

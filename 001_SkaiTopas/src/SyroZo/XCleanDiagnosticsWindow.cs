@@ -11,7 +11,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-namespace SyroZo
+namespace SkaiTopas
 {
     /// <summary>
     /// There is at most one window per document, tracked in Windows until the document or the

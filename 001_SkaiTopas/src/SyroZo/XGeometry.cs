@@ -1,6 +1,6 @@
 using System;
 
-namespace SyroZo
+namespace SkaiTopas
 {
     internal static class XGeometry
     {

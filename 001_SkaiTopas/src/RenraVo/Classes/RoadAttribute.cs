@@ -1,4 +1,4 @@
-using KELDDataSet;
+using static RenraVo.KELDDataSet;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Media;
-using RenraVo.Helpers;
 
 namespace RenraVo.Classes
 {

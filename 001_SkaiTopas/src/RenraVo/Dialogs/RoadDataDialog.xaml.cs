@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using RenraVo.Classes;
 using RenraVo.Helpers;
-using RenraVo.Properties;
+using SkaiTopas.Properties;
 
 namespace RenraVo.Dialogs
 {

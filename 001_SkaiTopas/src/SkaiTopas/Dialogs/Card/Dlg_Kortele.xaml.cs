@@ -15,7 +15,7 @@ using Autodesk.AutoCAD.EditorInput;
 
 using SkaiTopas;
 using SkaiTopas.Properties;
-using SkaiTopasDataSet;
+using static SkaiTopas.SkaiTopasDataSet;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 

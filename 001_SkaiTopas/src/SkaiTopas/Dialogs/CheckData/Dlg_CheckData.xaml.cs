@@ -7,17 +7,13 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-using SkaiTopas.Reports.TopologyReport;
 using System.Data;
 using DataTable = System.Data.DataTable;
 using SkaiTopas.Properties;
-using SkaiTopas.Api;
 
 using SkaiTopas.Dialogs.CheckData;
 using Color = System.Windows.Media.Color;
-using SkaiTopas.Reports.UnknownObjects;
 using Autodesk.AutoCAD.Geometry;
-using SkaiTopas.Reports.TopologyErrors;
 
 namespace SkaiTopas.Dialogs.CheckData
 {

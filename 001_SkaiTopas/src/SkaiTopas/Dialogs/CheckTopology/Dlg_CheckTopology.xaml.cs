@@ -6,15 +6,12 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using SkaiTopas.Reports.TopologyErrors;
 using Autodesk.AutoCAD.Geometry;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-using SkaiTopas.Reports.TopologyReport;
 using System.Data;
 using DataTable = System.Data.DataTable;
 using SkaiTopas.Properties;
 
-using SkaiTopas.Api;
 
 namespace SkaiTopas.Dialogs.CheckTopology
 {

@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Newtonsoft.Json;
-using SkaiTopas.ActivityDetails;
+using static SkaiTopas.ActivityDetails;
 using System;
 using System.Collections.Generic;
 using System.Linq;

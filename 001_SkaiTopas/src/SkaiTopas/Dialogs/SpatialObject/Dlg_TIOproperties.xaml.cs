@@ -18,7 +18,6 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 
-using SkaiTopas.SkaiTopasDataSetTableAdapters;
 using System.Windows.Markup;
 
 
