@@ -303,7 +303,7 @@ namespace EvleTec
                     // unchanged markers are not modified.
                     if(pAtt.TextString != ID)
                     {
-                        if (!pAtt.IsWriteEnabled) pAtt.UpgradeOpen();
+                        pAtt.UpgradeOpen();
                         pAtt.TextString = ID;
                     }
                 }
@@ -313,7 +313,7 @@ namespace EvleTec
                     // setting, so a settings change reaches existing markers.
                     if(pAtt.TextString != CODE || pAtt.Invisible == CoordExSettings.CodeVisible)
                     {
-                        if (!pAtt.IsWriteEnabled) pAtt.UpgradeOpen();
+                        pAtt.UpgradeOpen();
                         pAtt.TextString = CODE;
                         pAtt.Invisible =  !CoordExSettings.CodeVisible;
                     }
@@ -322,7 +322,7 @@ namespace EvleTec
                 {
                     if (pAtt.TextString != STATION || pAtt.Invisible == CoordExSettings.StationOnAxisVisible)
                     {
-                        if (!pAtt.IsWriteEnabled) pAtt.UpgradeOpen();
+                        pAtt.UpgradeOpen();
                         pAtt.TextString = STATION;
                         pAtt.Invisible =  !CoordExSettings.StationOnAxisVisible;
                     }
@@ -331,7 +331,7 @@ namespace EvleTec
                 {
                     if(pAtt.TextString != TYPE)
                     {
-                        if (!pAtt.IsWriteEnabled) pAtt.UpgradeOpen();
+                        pAtt.UpgradeOpen();
                         pAtt.TextString = TYPE;
                     }
                 }

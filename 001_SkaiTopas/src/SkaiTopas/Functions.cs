@@ -38,11 +38,11 @@ namespace SkaiTopas
             }
             else if (y > 0.0)
             {
-                return Math.PI;
+                return Math.PI / 2;
             }
             else if (y < 0.0)
             {
-                return -Math.PI;
+                return -Math.PI / 2;
             }
             else
             {

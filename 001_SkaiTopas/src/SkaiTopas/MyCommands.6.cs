@@ -28,8 +28,8 @@ namespace SkaiTopas
         private readonly string mvar_AppName = "SkaiTopas3";
         private readonly string mvar_UPassword = "U_PASSWORD_PLACEHOLDER";
         private readonly string mvar_MPassword = "M_PASSWORD_PLACEHOLDER";
-        private readonly string mvar_SubscriptionCommandName = "STK3__PRENUMERATA";
-        private readonly string mvar_ActivityDetailsCommandName = "STK3__0001";
+        private readonly string mvar_SubscriptionCommandName = "STK3_PRENUMERATA";
+        private readonly string mvar_ActivityDetailsCommandName = "STK3_0001";
         private readonly string mvar_BaseServerAddress = "https://www.licensing-portal.example";
         private readonly string mvar_UpdateLicInfoOnServerPHPaddress = "/dravirio_php/UpdateLicenseInfo.php";
         private readonly string mvar_UpdateLicInfoOnServerPHPauthorization = "AUTHORIZATION_PLACEHOLDER";

@@ -210,8 +210,8 @@ namespace SkaiTopas
                         string layerToFilter = hatch2.Layer;
                         // Clipper2 works on integer coordinates, so drawing units are multiplied
                         // by this factor before clipping; at 10000000 a coordinate of 1.2345678
-                        // becomes the integer 12345678. The same factor is used for the first zone
-                        // and for every hatch it is clipped against.
+                        // becomes the integer 12345678. The same factor is used for the first zone,
+                        // for every hatch it is clipped against and for the overlap hatch.
                         int unitMultiplier = 10000000;
                         Clipper2Lib.Paths64 convHatchBounds1 = hatch1.ToPaths64(unitMultiplier);
                         BlockTableRecord currSpace =
@@ -303,12 +303,8 @@ namespace SkaiTopas
                                         // hatch and no row are written for that zone.
                                         if (sol.Count > 0)
                                         {
-                                            // The factor passed back here differs from the one
-                                            // used to build the clip paths, so the two must be
-                                            // kept in step with the conversion helpers before this
-                                            // value is changed; the exported area is read from the
-                                            // hatch made here.
-                                            Hatch dbHatch = sol.ToDBHatch(trans, currSpace, 1000000);
+                                            // The exported area is read from the hatch made here.
+                                            Hatch dbHatch = sol.ToDBHatch(trans, currSpace, unitMultiplier);
                                             db.SetLayer(trans, intersectionsLayerName, 1, "continuous",
                                                 -3, "Laikinas teritorijų sankirtų sluoksnis", false);
                                             dbHatch.Layer = intersectionsLayerName;

@@ -213,7 +213,7 @@ namespace SkaiTopas
                 }
                 else
                 {
-                    redaktorius.WriteMessage("\nBrežinyje nėra TAŠKŲ (POINT)! Naudok komandą „STK2_TASKAI3D“! ");
+                    redaktorius.WriteMessage("\nBrežinyje nėra TAŠKŲ (POINT)! Naudok komandą „STK3_TASKAI3D“! ");
                     return;
                 }
             }

@@ -236,8 +236,12 @@ namespace SkaiTopas {
 					acPromptIntegerOpts.AllowNone = false;
 					// Zero and negative numbers are refused and an empty answer returns the
 					// default, so a typed value resets the sequence for this round only and the
-					// next round defaults to the continued count.
-					zymejimoPpradzia = ed.GetInteger(acPromptIntegerOpts).Value;
+					// next round defaults to the continued count. Esc ends the command.
+					PromptIntegerResult pradziosRes = ed.GetInteger(acPromptIntegerOpts);
+					if (pradziosRes.Status != PromptStatus.OK) {
+						break;
+					}
+					zymejimoPpradzia = pradziosRes.Value;
 					BlockTable acBlkTbl = (BlockTable)acTrans.GetObject(db.BlockTableId, OpenMode.ForRead);
 					BlockTableRecord acBlkTblRec = db.GetCurrentSpace(acTrans, OpenMode.ForWrite);
 					db.SetLayer(acTrans, "pazymejimai_VandNuotSalinTinkl", 7, "continuous", -3, "Vandentiekio arba nuotekų šalinimo tinklo kadastro duomenys", true);

@@ -69,7 +69,7 @@ namespace SkaiTopas
                     string dxfName = res.ObjectId.ObjectClass.DxfName;
                     if (dxfName == "ATTRIB" || ((dxfName == "TEXT" || dxfName == "MTEXT") && ((BlockTableRecord)trans.GetObject(ent.OwnerId, OpenMode.ForRead)).IsLayout))
                     {
-                        ent.UpgradeOpen();
+                        ent = (Entity)trans.GetObject(res.ObjectId, OpenMode.ForWrite);
                         if (ent is DBText text) { text.Rotation = (text.Rotation + Math.PI) % (2 * Math.PI); }
                         else if (ent is MText mtext) { mtext.Rotation = (mtext.Rotation + Math.PI) % (2 * Math.PI); }
                         pasukta++;
@@ -490,9 +490,12 @@ namespace SkaiTopas
                         foreach (SelectedObject so in psr.Value)
                         {
                             Polyline pl = (Polyline)trans.GetObject(so.ObjectId, OpenMode.ForRead);
-                            // Each polyline is offset on its own, so the orientation of one does
-                            // not turn another's offset inwards. Arcs are rounded to 1 cm.
-                            juostos.AddRange(Clipper.InflatePaths(new Paths64 { pl.ToPath64(unit) }, pdr.Value * unit, JoinType.Round, pl.Closed ? EndType.Polygon : EndType.Round, 2, 0.01 * unit));
+                            // All paths are turned counter-clockwise, so the union adds the bands
+                            // of clockwise polylines instead of cutting them out. Arcs of the
+                            // rounded corners deviate at most 1 cm.
+                            Path64 kelias = pl.ToPath64(unit);
+                            if (!Clipper.IsPositive(kelias)) { kelias.Reverse(); }
+                            juostos.AddRange(Clipper.InflatePaths(new Paths64 { kelias }, pdr.Value * unit, JoinType.Round, pl.Closed ? EndType.Polygon : EndType.Round, 2, 0.01 * unit));
                         }
                         foreach (Path64 konturas in Clipper.Union(juostos, FillRule.NonZero))
                         {

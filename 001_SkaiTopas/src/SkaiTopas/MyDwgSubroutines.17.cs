@@ -93,7 +93,7 @@ namespace SkaiTopas
             {
                 ObjectId dictId = RasterImageDef.GetImageDictionary(db);
                 if (dictId.IsNull) { dictId = RasterImageDef.CreateImageDictionary(db); }
-                DBDictionary imageDict = (DBDictionary)trans.GetObject(dictId, OpenMode.ForRead);
+                DBDictionary imageDict = (DBDictionary)trans.GetObject(dictId, OpenMode.ForWrite);
                 BlockTableRecord currentSpace = db.GetCurrentSpace(trans, OpenMode.ForWrite);
                 db.SetLayer(trans, Constants.ORT10LTSluoksnis, 7, "Continuous", -3, "Ortofotonuotraukos", false);
                 RasterImage.EnableReactors(true);
@@ -124,7 +124,6 @@ namespace SkaiTopas
                         continue;
                     }
 
-                    imageDict.UpgradeOpen();
                     ObjectId imageDefId = imageDict.SetAt(vardas, imageDef);
                     trans.AddNewlyCreatedDBObject(imageDef, true);
                     RasterImage image = new RasterImage();

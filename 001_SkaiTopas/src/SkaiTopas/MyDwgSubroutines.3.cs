@@ -394,7 +394,7 @@ namespace SkaiTopas
             }
 
             // Get the first displayed z
-            double startZ = A_z.Fix();
+            double startZ = Math.Floor(A_z / step) * step;
             double fromZ;
 
             // Add jump to z, so it isnt on the edge of first point

@@ -281,9 +281,10 @@ namespace SkaiTopas
                     // The tolerance must be positive; 0.02 is offered as the default.
                     disOpt.DefaultValue = 0.02;
                     disOpt.UseDefaultValue = true;
-                    // Value is read without checking the status, so the entered or default number
-                    // is used as the maximum deviation.
-                    double maxDistance = ed.GetDouble(disOpt).Value;
+                    // Esc at the tolerance ends the command with nothing changed.
+                    PromptDoubleResult disRes = ed.GetDouble(disOpt);
+                    if (disRes.Status != PromptStatus.OK) { return; };
+                    double maxDistance = disRes.Value;
                     foreach (SelectedObject so in res.Value)
                     {
                         Polyline pline = (Polyline)acTrans.GetObject(so.ObjectId, OpenMode.ForWrite);
@@ -579,11 +580,10 @@ namespace SkaiTopas
             };
             optRemoveIdPoints.Keywords.Add("Taip");
             optRemoveIdPoints.Keywords.Add("Ne");
-            // Pressing Enter picks "Ne", but the status is still OK, so the orphan search and its
-            // message also run for that answer.
             optRemoveIdPoints.Keywords.Default = "Ne";
 
-            if (ed.GetKeywords(optRemoveIdPoints).Status == PromptStatus.OK)
+            PromptResult removeIdPoints = ed.GetKeywords(optRemoveIdPoints);
+            if (removeIdPoints.Status == PromptStatus.OK && removeIdPoints.StringResult == "Taip")
             {
                 // A fresh instance is used for the orphan search, separate from the one passed to
                 // the renewal.

@@ -454,7 +454,7 @@ namespace SkaiTopas
             double wgs84_ep2 = (Math.Pow(wgs84_a, 2) - Math.Pow(wgs84_b, 2)) / (wgs84_b * wgs84_b);
             double wgs84_ep1 = System.Math.Sqrt(wgs84_ep2);
             double wgs84_n = (wgs84_a - wgs84_b) / (wgs84_a + wgs84_b);
-            double wgs84_C = wgs84_a * (1 - wgs84_n) * (1 - wgs84_n * wgs84_n) * (1 + 2 * wgs84_n * wgs84_n + 3 * System.Math.Pow(wgs84_n, 4)) * (pi / 180);
+            double wgs84_C = wgs84_a * (1 - wgs84_n) * (1 - wgs84_n * wgs84_n) * (1 + 9 * wgs84_n * wgs84_n / 4 + 225 * System.Math.Pow(wgs84_n, 4) / 64) * (pi / 180);
             double lks94_norm_y = (y - 0) * m0;
             // Removes the 500000 false easting, so a point on the central meridian gives 0 here
             // and its longitude comes out as exactly 24°.
@@ -465,8 +465,8 @@ namespace SkaiTopas
             // Footpoint latitude from the arc-length series in the third flattening n, in radians.
             // Every later term depends on it.
             double wgs84_phi_lat = wgs84_phi_next_value + (3 * wgs84_n / 2 - 27 * (System.Math.Pow(wgs84_n, 3)) / 32) * (System.Math.Sin(2 * wgs84_phi_next_value)) + (21 * wgs84_n * wgs84_n / 16 - 55 * System.Math.Pow(wgs84_n, 4) / 32) * System.Math.Sin(4 * wgs84_phi_next_value) + (151 * (System.Math.Pow(wgs84_n, 3)) / 96) * System.Math.Sin(6 * wgs84_phi_next_value) + (1097 * (System.Math.Pow(wgs84_n, 4)) / 512) * System.Math.Sin(8 * wgs84_phi_next_value);
-            // Meridian radius of curvature. The power of 1 leaves the divisor as it is.
-            double wgs84_M_2 = wgs84_a * (1 - wgs84_e2) / System.Math.Pow(1 - wgs84_e2 * System.Math.Sin(wgs84_phi_lat) * System.Math.Sin(wgs84_phi_lat), 1);
+            // Meridian radius of curvature.
+            double wgs84_M_2 = wgs84_a * (1 - wgs84_e2) / System.Math.Pow(1 - wgs84_e2 * System.Math.Sin(wgs84_phi_lat) * System.Math.Sin(wgs84_phi_lat), 1.5);
             double wgs84_N_2 = wgs84_a / (System.Math.Sqrt(1 - wgs84_e2 * System.Math.Sin(wgs84_phi_lat) * System.Math.Sin(wgs84_phi_lat)));
             double wgs84_divider_3 = (wgs84_N_2 / wgs84_M_2);
             double wgs84_tansPhi = System.Math.Tan(wgs84_phi_lat);

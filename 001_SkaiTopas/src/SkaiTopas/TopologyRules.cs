@@ -127,9 +127,9 @@ namespace SkaiTopas
                                             if (curType == "lwpolyline")
                                             {
                                                 // A polygon layer only takes closed polylines; an
-                                                // open polyline on a source layer is dropped without
-                                                // any error entry.
-                                                if (((Polyline)curEnt).Closed == true)
+                                                // open polyline or a multiline on a source layer is
+                                                // dropped without any error entry.
+                                                if (curEnt is Polyline polygonPl && polygonPl.Closed)
                                                 {
                                                     m_Topologies.layers[j].entitiesIDs.Add(curID);
                                                 }
@@ -174,10 +174,9 @@ namespace SkaiTopas
                                         // supplies the work area.
                                         layerForPolygonRing = j;
 
-                                        // The cast assumes objectTypes for a ring layer holds only
-                                        // "lwpolyline"; a hatch or block here would throw, and an
-                                        // MLINE would also fail the cast.
-                                        if (((Polyline)curEnt).Closed == true)
+                                        // Only closed polylines make the ring; a multiline, hatch
+                                        // or block here is dropped.
+                                        if (curEnt is Polyline ringPl && ringPl.Closed)
                                         {
                                             m_Topologies.layers[j].entitiesIDs.Add(curID);
                                         }

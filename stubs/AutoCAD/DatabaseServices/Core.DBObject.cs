@@ -37,9 +37,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         // Records the object's state in the open transactions before a change (for Abort).
         protected internal void Touch() => _db?.TransactionManager.Snapshot(this);
 
+        // Within a transaction an object already open for write stays so: upgrading it again is harmless.
         public void UpgradeOpen()
         {
-            if (_write) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.WasOpenedForWrite);
+            if (_write && (_db == null || _db.TransactionManager._open.Count == 0)) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.WasOpenedForWrite);
             _write = true;
             Touch();
         }

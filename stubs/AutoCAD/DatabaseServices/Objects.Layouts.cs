@@ -164,6 +164,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return order;
         }
 
+        public ObjectIdCollection GetFullDrawOrder(byte honorSortentsMask) => new ObjectIdCollection(Full().ToArray());
         public void MoveToBottom(ObjectIdCollection objectIds) => Move(objectIds, true);
         public void MoveToTop(ObjectIdCollection objectIds) => Move(objectIds, false);
 

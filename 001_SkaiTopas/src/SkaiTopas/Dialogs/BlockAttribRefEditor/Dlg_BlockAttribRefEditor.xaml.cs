@@ -189,7 +189,7 @@ namespace SkaiTopas.Dialogs.BlockAttribRefEditor
                         {
                             // The reference may already be write-enabled from the value change
                             // above, and upgrading it twice is not allowed.
-                            if (attrib.IsReadEnabled) attrib.UpgradeOpen();
+                            if (!attrib.IsWriteEnabled) attrib.UpgradeOpen();
                             attrib.Invisible = false;
                         }
                     }
@@ -197,7 +197,7 @@ namespace SkaiTopas.Dialogs.BlockAttribRefEditor
                     {
                         if (attrib.Invisible == false)
                         {
-                            if (attrib.IsReadEnabled) attrib.UpgradeOpen();
+                            if (!attrib.IsWriteEnabled) attrib.UpgradeOpen();
                             attrib.Invisible = true;
                         }
                     }

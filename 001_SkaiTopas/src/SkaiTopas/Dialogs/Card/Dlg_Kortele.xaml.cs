@@ -710,7 +710,7 @@ namespace SkaiTopas.Dialogs.Card
                             string obj_LinkGUID = _obj.LinkGUID;
 
                             // "Užmezginame" klasės DirPoint2020 objektą, kuris turės reikiamas savybes, tai yra ir įrašytas X-Data
-                            m_TIOentity.KorteleDirPoints[sklendesNr] = new IdPointsAnnotations.DirPoint2020(res.Value[0].ObjectId, m_CardGUID, obj_LinkGUID, obj_id);
+                            m_TIOentity.KorteleDirPoints[sklendesNr - 1] = new IdPointsAnnotations.DirPoint2020(res.Value[0].ObjectId, m_CardGUID, obj_LinkGUID, obj_id);
 
                             // Įrašome DirPoint LinkGUID reikšmę - (Sklendės taško - krypties_0-12 kintamojo identifikuojančio pijezometro numerį - LinkGUID savybės, kuri linkui turi rišti su įrenginiu. CARD), 
                             // additionalLinkValue, kuri sujungia kryptį su vamzdžiu
@@ -1344,7 +1344,7 @@ namespace SkaiTopas.Dialogs.Card
 
 
 
-                // KorteleDirPoints is indexed by direction number; eile counts every slot,
+                // KorteleDirPoints is indexed by direction number - 1; eile counts every slot,
                 // including null ones, so it stays equal to the slot index plus one.
                 foreach (IdPointsAnnotations.DirPoint2020 vamzdziai in m_TIOentity.KorteleDirPoints)
                 {
@@ -1392,9 +1392,7 @@ namespace SkaiTopas.Dialogs.Card
                     string pipeVirsausDiam = "";
                     string pipeAlsoDiam = "";
 
-                    // The eile-to-field mapping makes eile 1 read the card's pipe 1 fields
-                    // although the slot it came from is index 0, while the linking code stores
-                    // pipe number n at index n.
+                    // Slot eile - 1 holds pipe eile, so eile picks the card's fields of that pipe.
                     switch (eile)
                     {
                         case 1:
