@@ -78,13 +78,6 @@ namespace SkaiTopas
         public ObservableCollection<Specialistas> Specialistai { get; }
 
         /// <summary>
-        /// Positions offered in the dialog's combo; GetVadovoPareigosNaudininkas knows their
-        /// dative forms.
-        /// </summary>
-        [JsonIgnore]
-        public List<string> GalimosVadovoPareigos { get; } = new List<string>(m_VadovoPareigos.Keys);
-
-        /// <summary>
         /// One placeholder specialist, kept until a data file is opened.
         /// </summary>
         public void InitializeDefaultSpecialistai()
