@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace SkaiTopas.Tests
@@ -13,6 +14,28 @@ namespace SkaiTopas.Tests
             Assert.NotNull(row);
             Assert.Contains("Imones_nr", row.SavybiuSarasas);
             Assert.Null(MyCommands.DataSet.TIO.FindByKodas("9999"));
+        }
+
+        [Fact]
+        public void MissingDataFiles_LeaveTheTablesEmpty()
+        {
+            Plugin.Start();
+            string assemblyPath = MyCommands.MyAssemblyPath;
+            string empty = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(empty);
+            try
+            {
+                MyCommands.MyAssemblyPath = empty;
+                var dataSet = new SkaiTopasDataSet();
+
+                Assert.Null(dataSet.TIO);
+                Assert.NotNull(dataSet.GMExportRules);
+            }
+            finally
+            {
+                MyCommands.MyAssemblyPath = assemblyPath;
+                Directory.Delete(empty, true);
+            }
         }
     }
 }
