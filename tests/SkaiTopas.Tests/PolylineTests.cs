@@ -63,7 +63,7 @@ namespace SkaiTopas.Tests
             StringWriter messages = Messages();
             Answer(line);
             MyCommands.AppFunctions.PolylineTo3Dpolyline();
-            Assert.Contains("nėra TAŠKŲ (POINT)", messages.ToString());
+            Assert.Contains("nėra TAŠKŲ (POINT)! Naudok komandą „STK3_TASKAI3D“", messages.ToString());
             Assert.Empty(Of<Polyline3d>());
 
             Plugin.Add(new DBPoint(new Point3d(0, 0, 10)));

@@ -171,19 +171,6 @@ namespace SkaiTopas.Tests
         }
 
         [Fact]
-        public void PolylineTo3D_DrawingWithoutPoints_NamesTheCommandThatMakesThem()
-        {
-            Plugin.Start();
-            ScriptInput.Enqueue(Plugin.Add(Pline(0, 0, 10, 0)));
-            var output = new StringWriter();
-            ScriptInput.Output = output;
-
-            MyCommands.AppFunctions.PolylineTo3Dpolyline();
-
-            Assert.Contains("„STK3_TASKAI3D“", output.ToString());
-        }
-
-        [Fact]
         public void TopologyCheck_MultilineOnAPolygonLayer_DoesNotStopTheCheck()
         {
             Plugin.Start();
