@@ -283,7 +283,7 @@ namespace EvleTec
             {
                 lines.Add(gsi ? ToGSI16Line(points[i], i + 1) : ToTextLine(points[i]));
             }
-            File.WriteAllLines(Dialog.FileName, lines, System.Text.Encoding.UTF8);
+            File.WriteAllLines(Dialog.FileName, lines, new System.Text.UTF8Encoding(false));
         }
 
         // columns as TextFileColumnsOrder gives them, e.g. "ID/Y/X/Z/C"

@@ -93,6 +93,8 @@ namespace SkaiTopas.Tests
                 Assert.Equal(new[] { "1,-20.000,1234.500,0.000,K" }, File.ReadAllLines(txt));
                 Assert.Equal(new[] { "*110001+0000000000000001 81..00+0000000001234500 82..00-0000000000020000 83..00+0000000000000000 71....+000000000000000K " },
                     File.ReadAllLines(gsi));
+                // Both start with their first record, with no byte-order mark.
+                Assert.Equal(((byte)'1', (byte)'*'), (File.ReadAllBytes(txt)[0], File.ReadAllBytes(gsi)[0]));
             }
             finally
             {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
@@ -154,19 +155,23 @@ namespace SkaiTopas.Tests
         {
             Plugin.Start();
             Polyline2d old = Pl(0, 0, 10, 0, 10, 10).ConvertTo(false);
+            // A spline-fit one is rebuilt from its exploded lines, and counted too.
+            Polyline2d splineFit = Pl(0, 30, 10, 30, 10, 40).ConvertTo(false);
+            typeof(Polyline2d).GetField("_polyType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(splineFit, Poly2dType.CubicSplinePoly);
             var p3d = new Polyline3d();
             p3d.AppendVertex(new PolylineVertex3d(new Point3d(0, 20, 1)));
             p3d.AppendVertex(new PolylineVertex3d(new Point3d(10, 20, 2)));
-            string a = Plugin.Add(old), b = Plugin.Add(p3d);
+            string a = Plugin.Add(old), b = Plugin.Add(p3d), c = Plugin.Add(splineFit);
             StringWriter messages = Messages();
-            Answer(a + " " + b);
+            Answer(a + " " + b + " " + c);
 
             MyCommands.AppFunctions.Polyline2dToPolyline();
 
             Assert.Empty(Of<Polyline2d>());
             Assert.Single(Of<Polyline3d>());
-            Assert.Equal(new[] { new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10) }, Vertices(Of<Polyline>().Single()));
-            Assert.Contains("pakeistos į polilinijas: 1 vnt.", messages.ToString());
+            Assert.Equal(new[] { new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10) }, Vertices(Of<Polyline>()[0]));
+            Assert.Equal(new[] { new Point2d(0, 30), new Point2d(10, 30), new Point2d(10, 40) }, Vertices(Of<Polyline>()[1]));
+            Assert.Contains("pakeistos į polilinijas: 2 vnt.", messages.ToString());
         }
 
         [Fact]

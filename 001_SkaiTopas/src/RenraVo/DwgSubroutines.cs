@@ -405,9 +405,9 @@ namespace RenraVo
                                                                     case ArcShapeFile.eFieldType.shpLong:
                                                                         int intVal;
                                                                         // Text that does not parse is stored as null instead
-                                                                        // of failing the export. The parsing uses the
-                                                                        // current culture, so decimal separators and date
-                                                                        // formats follow the machine settings.
+                                                                        // of failing the export. Integers and dates parse in
+                                                                        // the current culture, decimals with "." as the KELD
+                                                                        // dialog writes them.
                                                                         if (int.TryParse(valuesList[valueName], out intVal))
                                                                         {
                                                                             fld.Value = intVal;
@@ -419,7 +419,7 @@ namespace RenraVo
                                                                         break;
                                                                     case ArcShapeFile.eFieldType.shpDouble:
                                                                         double doubleVal;
-                                                                        if(double.TryParse(valuesList[valueName], out doubleVal))
+                                                                        if(double.TryParse(valuesList[valueName], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out doubleVal))
                                                                         {
                                                                             fld.Value = doubleVal;
                                                                         }

@@ -110,6 +110,7 @@ namespace SkaiTopas
                                 polyline.Linetype = polyline2d.Linetype;
 
                                 polyline2d.Erase();
+                                converted++;
                             };
                         };
                     };
@@ -117,8 +118,6 @@ namespace SkaiTopas
                     // and created entities are committed together.
                     trans.Commit();
                 };
-                // The counter is incremented only on the ConvertFrom branch, so rebuilt polylines
-                // are not counted in this message.
                 ed.WriteMessage("\n2D polilinijų, kurios pakeistos į polilinijas: " + converted.ToString() + " vnt. ");
             };
         }

@@ -509,7 +509,7 @@ namespace SkaiTopas
                 }
                 topologies[0].CheckTopologies(ifPolygonIsFilled);
 
-                Dialogs.CheckTopology.Dlg_CheckTopology form = new Dialogs.CheckTopology.Dlg_CheckTopology(topologies);
+                Dialogs.CheckTopology.Dlg_CheckTopology form = new Dialogs.CheckTopology.Dlg_CheckTopology(topologies, ifPolygonIsFilled);
                 // The dialog is modeless, so it receives the topology groups after the check has
                 // already run and stays open while the user edits.
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModelessWindow(Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle, form, true);

@@ -23,13 +23,17 @@ namespace SkaiTopas.Dialogs.CheckTopology
         //---------------------------------------------------------
         private TopologiesGroup[] m_topologiesGroups;
         /// <summary>
+        /// The answer the command got to the working-area fill question; "Atnaujinti" checks with it again.
+        /// </summary>
+        private bool m_checkWorkingAreaNotFilled;
+        /// <summary>
         /// Margin in drawing units added on each side of the combined extents, so a zoom never
         /// clips the selected objects at the window edge. With bounds (10,20)-(40,50) the view
         /// becomes (7,17)-(43,53).
         /// </summary>
         Vector3d zoomExtentsIncreaseDistance = new Vector3d(3, 3, 0);
         //---------------------------------------------------------
-        public Dlg_CheckTopology(TopologiesGroup[] topologiesGroups)
+        public Dlg_CheckTopology(TopologiesGroup[] topologiesGroups, bool checkWorkingAreaNotFilled)
         {
             InitializeComponent();
             System.Windows.Media.Imaging.BitmapImage _logo = new System.Windows.Media.Imaging.BitmapImage(
@@ -37,6 +41,7 @@ namespace SkaiTopas.Dialogs.CheckTopology
             this.Resources["Logo"] = _logo;
             //---------------------------------------------------------
             m_topologiesGroups = topologiesGroups;
+            m_checkWorkingAreaNotFilled = checkWorkingAreaNotFilled;
             // The view model is built from the same groups the dialog keeps; the XAML bindings
             // read from this DataContext.
             TopologiesMainViewModel w = new TopologiesMainViewModel(m_topologiesGroups);
@@ -53,8 +58,23 @@ namespace SkaiTopas.Dialogs.CheckTopology
         }
 
         //---------------------------------------------------------
+        /// <summary>
+        /// Runs the check again as the command does: the earlier markers are erased and the rules are
+        /// read anew, because a checked TopologiesGroup keeps adding to its counts and collections.
+        /// </summary>
         private void Atnaujinti_Click(object sender, RoutedEventArgs e)
         {
+            TopologiesGroup topologiesGroup = new TopologiesGroup(MyCommands.MyAssemblyPath + "\\SkaiTopasTopologyRules.json");
+            if (topologiesGroup.IsValid)
+            {
+                using (Application.DocumentManager.MdiActiveDocument.LockDocument())
+                {
+                    MyCommands.AppFunctions.EraseTopologyCheckObjects();
+                    topologiesGroup.CheckTopologies(m_checkWorkingAreaNotFilled);
+                }
+                m_topologiesGroups = new TopologiesGroup[] { topologiesGroup };
+                this.DataContext = new TopologiesMainViewModel(m_topologiesGroups);
+            }
         }
 
         /// <summary>
@@ -79,8 +99,21 @@ namespace SkaiTopas.Dialogs.CheckTopology
         }
 
         //----------------------------------------------------------
+        /// <summary>
+        /// A double-click on an error selects and zooms to that error's objects, on a rule to all of
+        /// the rule's objects.
+        /// </summary>
         private void BadVMatrix_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            object item = ((TreeView)sender).SelectedItem;
+            if (item is TopologyRuleErrorViewModel oneError)
+            {
+                SelectAndZoom(oneError.RuleError.BadObjects);
+            }
+            else if (item is TopologyRuleViewModel oneEO)
+            {
+                SelectAndZoom(oneEO.ManagedBadObjects);
+            }
         }
 
         private void ParinkValdomusEO_Click(object sender, RoutedEventArgs e)
@@ -88,7 +121,18 @@ namespace SkaiTopas.Dialogs.CheckTopology
             // The command comes from a context menu item, so the rule row is taken from the item's
             // DataContext; any other row type gives null and nothing happens.
             TopologyRuleViewModel oneEO = ((System.Windows.Controls.MenuItem)sender).DataContext as TopologyRuleViewModel;
-            if (oneEO != null && oneEO.ManagedBadObjects.Count > 0)
+            if (oneEO != null)
+            {
+                SelectAndZoom(oneEO.ManagedBadObjects);
+            }
+        }
+
+        /// <summary>
+        /// Selects the objects and zooms to their combined extents; an empty collection does nothing.
+        /// </summary>
+        private void SelectAndZoom(ObjectIdCollection badObjects)
+        {
+            if (badObjects.Count > 0)
             {
                 Document doc = Application.DocumentManager.MdiActiveDocument;
                 Database db = doc.Database;
@@ -98,14 +142,14 @@ namespace SkaiTopas.Dialogs.CheckTopology
                 {
                     try
                     {
-                        // The earlier implied selection is cleared first, so only this rule's
+                        // The earlier implied selection is cleared first, so only these
                         // objects stay selected.
                         ed.SetImpliedSelection(new ObjectId[0]);
-                        // ManagedBadObjects is copied into an array because SetImpliedSelection
+                        // The collection is copied into an array because SetImpliedSelection
                         // takes an ObjectId array.
-                        ObjectId[] objIdsInRule = new ObjectId[oneEO.ManagedBadObjects.Count];
+                        ObjectId[] objIdsInRule = new ObjectId[badObjects.Count];
                         int q = -1;
-                        foreach (ObjectId id in oneEO.ManagedBadObjects)
+                        foreach (ObjectId id in badObjects)
                         {
                             q++;
                             objIdsInRule[q] = id;
