@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace SkaiTopas.Tests
@@ -14,6 +15,14 @@ namespace SkaiTopas.Tests
             Assert.NotNull(row);
             Assert.Contains("Imones_nr", row.SavybiuSarasas);
             Assert.Null(MyCommands.DataSet.TIO.FindByKodas("9999"));
+
+            // The codes the jobs' own lists name: height points, pipeline lines, cards.
+            Assert.True(MyCommands.DataSet.TIO.FindByKodas("2676").HasAltitude);
+            Assert.Contains("Diam_isor", MyCommands.DataSet.TIO.FindByKodas("3703").Savybes.Select(s => s.Pavadinimas));
+            SkaiTopasDataSet.TIO_Row card = MyCommands.DataSet.TIO.FindByKodas("3109");
+            Assert.True(card.IsKortele);
+            Assert.Contains("Kort_nr", card.Savybes.Select(s => s.Pavadinimas));
+            Assert.Equal("Elektros tinklas", MyCommands.DataSet.KTInklai.FindByKodas("3109").Pavadinimas);
         }
 
         [Fact]

@@ -167,7 +167,9 @@ namespace SkaiTopas.Tests
             Assert.Equal(new Point3d(5, 5, 0), added.Position);
             Assert.Equal("2131", added.Layer);
             Assert.Equal("12.34", Attribute(added, "Altitude").TextString);
-            Assert.Contains("Sukurta aukščio taškų: 1 vnt.", messages.ToString());
+            BlockReference added2132 = Of<BlockReference>().Single(br => br.Name == "2132");
+            Assert.Equal(("2132", "1.00"), (added2132.Layer, Attribute(added2132, "Altitude").TextString));
+            Assert.Contains("Sukurta aukščio taškų: 2 vnt.", messages.ToString());
         }
 
         [Fact]
