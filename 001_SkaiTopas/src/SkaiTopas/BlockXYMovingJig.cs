@@ -68,8 +68,9 @@ namespace SkaiTopas
                         if (ar != null)
                         {
                             // References are opened read-only, so they must be upgraded before
-                            // their text or position is written.
-                            ar.UpgradeOpen();
+                            // their text or position is written, unless an earlier sample already did.
+                            if (!ar.IsWriteEnabled)
+                                ar.UpgradeOpen();
 
                             // InvariantCulture keeps '.' as the decimal separator whatever the
                             // Windows locale.
