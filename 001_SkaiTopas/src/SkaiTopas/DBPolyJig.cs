@@ -17,6 +17,7 @@ namespace SkaiTopas
     {
         private Point3d _tempPoint;
         private bool _isArcSeg;
+        private bool _isClosing;
         private static bool _isUndoing;
 
         private Plane _plane;
@@ -95,6 +96,8 @@ namespace SkaiTopas
                     _isArcSeg = false;
                 else if (pointResult.StringResult.ToUpper() == "UNDO")
                     _isUndoing = true;
+                else if (pointResult.StringResult.ToUpper() == "CLOSE")
+                    _isClosing = true;
                 return SamplerStatus.OK;
             }
             else if (pointResult.Status == PromptStatus.OK)
@@ -119,7 +122,7 @@ namespace SkaiTopas
 
                     if (_pline.NumberOfVertices == 2)
                     {
-                        _pline.SetBulgeAt(_pline.NumberOfVertices - 1, bulg);
+                        _pline.SetBulgeAt(_pline.NumberOfVertices - 2, bulg);
                     }
                     else if (_pline.NumberOfVertices > 2)
                     {
@@ -239,6 +242,12 @@ namespace SkaiTopas
                     PromptStatus stat = ed.Drag(jig).Status;
                     if (stat == PromptStatus.Keyword)
                     {
+                        if (jig._isClosing)
+                        {
+                            jig.Close();
+                            break;
+                        }
+
                         if (IsUndoing)
                         {
                             jig.RemoveLastVertex();
@@ -249,7 +258,6 @@ namespace SkaiTopas
 
                     if (stat == PromptStatus.OK)
                     {
-                        trans.Commit();
                         // The pick stays as a fixed vertex and a fresh placeholder now follows the
                         // cursor.
                         jig.AddDummyVertex();
