@@ -438,6 +438,8 @@ namespace SkaiTopas
                     //in this case S gets recalculated to the upper lid
                     altitude = Data["H_virsus"];
                     altitudeValue = altitude.ToMyDouble(out success); //altitude of the top of well
+                    if (!success)
+                        return;
                 }
 
                 // Only a value of true switches the base to H_virsus; false and null both keep
