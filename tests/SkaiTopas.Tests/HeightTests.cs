@@ -150,6 +150,11 @@ namespace SkaiTopas.Tests
             Assert.Equal(new[] { 10.0, 20.0 }, added.Select(br => br.Position.X));
             Assert.Equal(11 + 1 / 3.0, added[1].Position.Z, 9);
             Assert.All(added, br => Assert.Equal("2131", br.Name));
+
+            // A point snapped onto an object with a height lies above the path.
+            Answer(first, second, "15,0,4", "*Cancel*");
+            MyCommands.AppFunctions.InterpolateByPath();
+            Assert.Equal(new Point3d(15, 0, 11), Of<BlockReference>().Last().Position);
         }
 
         [Fact]

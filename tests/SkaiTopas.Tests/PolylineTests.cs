@@ -203,6 +203,8 @@ namespace SkaiTopas.Tests
             HeightTests.Block("TASKAS", new Point3d(20, 10, 0), ("NR", "3"), ("KODAS", "b"));
             HeightTests.Block("TASKAS", new Point3d(50, 0, 0), ("NR", "5"), ("KODAS", "a"));
             string b4 = HeightTests.Block("TASKAS", new Point3d(30, 0, 0), ("NR", "4"), ("KODAS", "a"));
+            // Inserted without its attributes, so it has no number.
+            Plugin.Add(new BlockReference(new Point3d(25, 5, 0), Get<BlockReference>(b4).BlockTableRecord));
             StringWriter messages = Messages();
             Answer(b1, b1);
             MyCommands.AppFunctions.DrawPolylineByBlockRefPositions();

@@ -365,7 +365,7 @@ namespace SkaiTopas
                                                     if (btrf.Layer == layerFirst && btrf.Visible == true)
                                                     {
                                                         atRefNames = btrf.GetAllAttribRefValues(acTrans);
-                                                        string reference = atRefNames[AttTagName];
+                                                        string reference = atRefNames.ContainsKey(AttTagName) ? atRefNames[AttTagName] : "";
                                                         string CodeTagValue = "";
                                                         if (atRefNames.ContainsKey(CodeTagName))
                                                         {
@@ -525,7 +525,7 @@ namespace SkaiTopas
                                             // as ESC. No points means nothing is placed.
                                             while (pRes.Status == PromptStatus.OK)
                                             {
-                                                ppts.Add(pRes.Value);
+                                                ppts.Add(pRes.Value.TransformBy(ed.CurrentUserCoordinateSystem));
                                                 pRes = ed.GetPoint(ppro);
                                             }
 
@@ -562,7 +562,7 @@ namespace SkaiTopas
                                                 {
                                                     // Each picked point is a vertex of the path, so the
                                                     // distance is taken along all earlier segments.
-                                                    var dis = polyline.GetDistAtPoint(point);
+                                                    var dis = polyline.GetDistAtPoint(new Point3d(point.X, point.Y, 0));
 
                                                     // For example, with first 10.00, second 12.00 and a
                                                     // point 25 along a 100-long path: coef = 0.25,
