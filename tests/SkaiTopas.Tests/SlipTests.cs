@@ -70,6 +70,11 @@ namespace SkaiTopas.Tests
             MyCommands.AppFunctions.PolylineStraightenOut();
 
             Assert.Equal(20, OfLayer<Polyline>("_ST_IstiesintaLauzte").Single().Length, 6);
+
+            // Its segments lie on both sides of north, where the values of DKXY wrap around.
+            ScriptInput.Enqueue(Plugin.Add(Pline(0, 0, 1, 10, 0, 20)));
+            MyCommands.AppFunctions.PolylineStraightenOut();
+            Assert.All(OfLayer<Polyline>("_ST_IstiesintaLauzte"), pl => Assert.Equal(20, pl.Length, 6));
         }
 
         [Fact]

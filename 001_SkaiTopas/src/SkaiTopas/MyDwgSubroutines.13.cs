@@ -248,6 +248,7 @@ namespace SkaiTopas
                     if (verticesCount > 1)
                     {
                         double vidutinisPolitinijosKampas = 0;
+                        Vector2d kampuVektoriuSuma = new Vector2d();
                         double atstumasTarpPoTasku = parinktaPolilinija.Length;
 
                         Point2d startPoint = parinktaPolilinija.GetPoint2dAt(0);
@@ -256,12 +257,12 @@ namespace SkaiTopas
                         {
                             Point2d siRodyklePoint = parinktaPolilinija.GetPoint2dAt(i);
                             Point2d ziuriRodyklePoint = parinktaPolilinija.GetPoint2dAt(i + 1);
-                            vidutinisPolitinijosKampas += Functions.DKXY(siRodyklePoint.X, siRodyklePoint.Y, ziuriRodyklePoint.X, ziuriRodyklePoint.Y);
+                            kampuVektoriuSuma = kampuVektoriuSuma.Add(new Vector2d(1, 0).RotateBy(Functions.DKXY(siRodyklePoint.X, siRodyklePoint.Y, ziuriRodyklePoint.X, ziuriRodyklePoint.Y)));
                         }
 
-                        // The mean of the per-segment values from DKXY is used as the direction of
-                        // the straight line.
-                        vidutinisPolitinijosKampas /= verticesCount;
+                        // The mean direction of the per-segment values from DKXY, taken from the
+                        // sum of their unit vectors, is used as the direction of the straight line.
+                        vidutinisPolitinijosKampas = kampuVektoriuSuma.Angle;
                         // The vector is as long as the whole polyline, so the trial segment
                         // reaches at least as far as the last vertex's projection.
                         Vector2d krypties_Vektorius = new Vector2d(atstumasTarpPoTasku, 0).RotateBy(vidutinisPolitinijosKampas);
