@@ -94,6 +94,8 @@ namespace SkaiTopas
                     int countPolygons = 0;
                     int countTexts = 0;
 
+                    try
+                    {
                     //main transaction
                     using (Autodesk.AutoCAD.DatabaseServices.Transaction tr = db.TransactionManager.StartTransaction())
                     {
@@ -468,7 +470,7 @@ namespace SkaiTopas
                                                 hatchObjClone.ColorIndex = hatchObjOnScreen.ColorIndex;
 
                                                 //setting pattern
-                                                hatchObjClone.SetHatchPattern(Autodesk.AutoCAD.DatabaseServices.HatchPatternType.CustomDefined, hatchObjOnScreen.PatternName);
+                                                hatchObjClone.SetHatchPattern(hatchObjOnScreen.PatternType, hatchObjOnScreen.PatternName);
                                                 hatchObjClone.PatternScale = hatchObjOnScreen.PatternScale;
                                                 hatchObjClone.PatternSpace = hatchObjOnScreen.PatternSpace;
                                                 hatchObjClone.PatternDouble = hatchObjOnScreen.PatternDouble;
@@ -556,9 +558,12 @@ namespace SkaiTopas
                         //commit.. original
                         tr.Commit();
                     }
-
+                    }
+                    finally
+                    {
                     //restore workingdb to orig doc. Necesary because import/export layer options set context
                     Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase = db;
+                    }
                     //save..        
                     dbClone.SaveAs(saveFileDialog.FileName, Autodesk.AutoCAD.DatabaseServices.DwgVersion.Newest);
                     //open edr to be seen opened
