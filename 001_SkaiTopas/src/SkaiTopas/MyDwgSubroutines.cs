@@ -342,6 +342,7 @@ namespace SkaiTopas
                     Autodesk.AutoCAD.DatabaseServices.BlockTable acBlkTbl;
                     acBlkTbl = (Autodesk.AutoCAD.DatabaseServices.BlockTable)acTrans.GetObject(acCurDb.BlockTableId,
                                                                      Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                    cancelled = !acBlkTbl.Has(BlockName);
                     if (acBlkTbl.Has(BlockName))
                     {
                         Autodesk.AutoCAD.DatabaseServices.ObjectId blockId = acBlkTbl[BlockName];
@@ -418,6 +419,7 @@ namespace SkaiTopas
                     Autodesk.AutoCAD.DatabaseServices.BlockTable acBlkTbl;
                     acBlkTbl = (Autodesk.AutoCAD.DatabaseServices.BlockTable)acTrans.GetObject(acCurDb.BlockTableId,
                                                                 Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                    cancelled = !acBlkTbl.Has(BlockName);
                     if (acBlkTbl.Has(BlockName))
                     {
                         Autodesk.AutoCAD.DatabaseServices.ObjectId blockId = acBlkTbl[BlockName];
@@ -470,6 +472,7 @@ namespace SkaiTopas
                     Autodesk.AutoCAD.DatabaseServices.BlockTable acBlkTbl;
                     acBlkTbl = (Autodesk.AutoCAD.DatabaseServices.BlockTable)acTrans.GetObject(acCurDb.BlockTableId,
                                                                 Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                    cancelled = !acBlkTbl.Has(BlockName);
                     if (acBlkTbl.Has(BlockName))
                     {
                         Autodesk.AutoCAD.DatabaseServices.ObjectId blockId = acBlkTbl[BlockName];
