@@ -112,6 +112,13 @@ namespace SkaiTopas.Tests
                 }
                 // The folder the zip was unpacked to is gone.
                 Assert.False(Directory.Exists(Path.Combine(dir, "kelias")));
+
+                // A folder of the archive's name beside it keeps the user's own files.
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "kelias")).FullName, "mano.txt"), "-");
+                AnswerDialogs(("Open", zipFile));
+                MyCommands.AppFunctions.SHP_Import();
+                Assert.Equal(6, Plugin.ModelSpace().Length);
+                Assert.True(File.Exists(Path.Combine(dir, "kelias", "mano.txt")));
             }
             finally
             {

@@ -60,13 +60,20 @@ namespace SkaiTopas
                                     // archive's name. For example, "C:\data\roads.zip" extracts to
                                     // "C:\data\roads".
                                     string newDir = Path.GetDirectoryName(f) + @"\" + Path.GetFileNameWithoutExtension(f);
+                                    if (Directory.Exists(newDir))
+                                    {
+                                        // When a folder with that name already exists, it is left
+                                        // untouched and the archive is extracted to a new folder
+                                        // under the temporary path instead.
+                                        newDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+                                    }
                                     // The folder is recorded before extraction so that it is
                                     // deleted after the import, even if it ends up holding no
                                     // shapefile.
                                     zipdirs.Add(newDir);
                                     if (Directory.Exists(newDir))
                                     {
-                                        // An existing folder with that name is deleted with all
+                                        // A leftover folder at the chosen path is deleted with all
                                         // its contents first, because ExtractToDirectory throws
                                         // when a target file already exists.
                                         Directory.Delete(newDir, true);
