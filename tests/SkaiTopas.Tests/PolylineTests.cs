@@ -122,6 +122,15 @@ namespace SkaiTopas.Tests
             Point2d[] v = Vertices(fitted);
             foreach (var p in new[] { new Point2d(0, 0), new Point2d(10, 10), new Point2d(20, 0) }) Assert.Contains(p, v);
             Assert.Contains("nugludintos lankais: 1 vnt.", messages.ToString());
+
+            // Smoothing contours (DrawContour, "Gludinti") fits the same way, then turns the arcs into chords.
+            Polyline contour = Pl(0, 0, 10, 10, 20, 0);
+            contour.Linetype = "2121";
+            Answer("G", Plugin.Add(contour));
+            typeof(MyDwgSubroutines).GetMethod("DrawContour", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MyCommands.AppFunctions, null);
+            Polyline smoothed = Of<Polyline>().Last();
+            Assert.False(smoothed.HasBulges);
+            Assert.True(smoothed.NumberOfVertices > 3);
         }
 
         [Fact]

@@ -551,8 +551,8 @@ namespace SkaiTopas
                 // set only after this step.
                 acPline.RemoveBulges(0.02);
                 acPline.SetIsFitNoBulges(acTrans);
-                // ToFitPolyline has already erased pline. It must be open for write here.
-                pline.Erase();
+                // ToFitPolyline has already erased pline, so it is only erased here if still live.
+                if (!pline.IsErased) { pline.Erase(); }
             }
         }
 
@@ -771,7 +771,7 @@ namespace SkaiTopas
         {
             // UpgradeOpen is needed because the marker is written to an entity that may have been
             // opened for read.
-            pline.UpgradeOpen();
+            if (!pline.IsWriteEnabled) { pline.UpgradeOpen(); }
             if (pline.ExtensionDictionary.IsNull)
             {
                 pline.CreateExtensionDictionary();
