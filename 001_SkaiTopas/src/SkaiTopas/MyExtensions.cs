@@ -171,7 +171,10 @@ namespace SkaiTopas
                     RegAppTableRecord acRegAppTblRec = new RegAppTableRecord();
                     acRegAppTblRec.Name = fieldName;
 
-                    acRegAppTbl.UpgradeOpen();
+                    if (!acRegAppTbl.IsWriteEnabled)
+                    {
+                        acRegAppTbl.UpgradeOpen();
+                    }
                     acRegAppTbl.Add(acRegAppTblRec);
                     acTrans.AddNewlyCreatedDBObject(acRegAppTblRec, true);
                 }
@@ -273,7 +276,10 @@ namespace SkaiTopas
 
                 if (ent.ExtensionDictionary.IsNull)
                 {
-                    ent.UpgradeOpen();
+                    if (!ent.IsWriteEnabled)
+                    {
+                        ent.UpgradeOpen();
+                    }
                     // Creating the extension dictionary requires the entity to be open for write.
                     ent.CreateExtensionDictionary();
                 }
@@ -331,7 +337,10 @@ namespace SkaiTopas
 
                 if (ent.ExtensionDictionary.IsNull)
                 {
-                    ent.UpgradeOpen();
+                    if (!ent.IsWriteEnabled)
+                    {
+                        ent.UpgradeOpen();
+                    }
                     ent.CreateExtensionDictionary();
                 }
 
