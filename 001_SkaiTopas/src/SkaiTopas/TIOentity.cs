@@ -1066,7 +1066,7 @@ namespace SkaiTopas
                     ObjectId idPointAnnotationBlockId = ip.ObjectId;
                     BlockReference br = (BlockReference)m_acTrans.GetObject(idPointAnnotationBlockId, OpenMode.ForRead);
                     BlockRefParameters brp = new(br, m_acTrans);
-                    BlockReference newBr = new(Point3d.Origin, idBlockRefId);
+                    BlockReference newBr = new(Point3d.Origin, idBlock.ObjectId);
                     newBr.TransformBy(brp.BlockTransform);
                     ObjectId idBlockRefId2 = CurSpace.AppendEntity(newBr);
                     m_acTrans.AddNewlyCreatedDBObject(newBr, true);
