@@ -89,6 +89,7 @@ namespace EvleTec
                 attdef.Annotative = AnnotativeStates.True;
                 // Set the properties of the attribute
                 attdef.Justify = AttachmentPoint.MiddleCenter;
+                attdef.AlignmentPoint = new Point3d(-0.7 + 1.4, -0.7 + 1.4, 0);
                 attdef.Height = 2.0;
                 attdef.Rotation = 0;
                 attdef.WidthFactor = 0.8;
@@ -113,6 +114,7 @@ namespace EvleTec
                 attdef.Annotative = AnnotativeStates.True;
                 // Set the properties of the attribute
                 attdef.Justify = AttachmentPoint.MiddleCenter;
+                attdef.AlignmentPoint = new Point3d(-0.7 + 1.4, -1.5, 0);
                 attdef.Height = 1.5;
                 attdef.Rotation = 0;
                 attdef.WidthFactor = 0.8;
