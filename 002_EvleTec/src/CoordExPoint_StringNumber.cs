@@ -45,7 +45,9 @@ namespace EvleTec
 
         public override int GetHashCode()
         {
-            return -425505606 + EqualityComparer<Point3d>.Default.GetHashCode(Position);
+            // Equality is tolerance-based and not transitive, so only a constant hash stays
+            // consistent with Equals for every pair of points.
+            return -425505606;
         }
         public static bool operator ==(CoordExPoint_StringNumber left, CoordExPoint_StringNumber right)
         {
