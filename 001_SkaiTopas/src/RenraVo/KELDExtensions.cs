@@ -172,7 +172,10 @@ namespace RenraVo
                     acRegAppTblRec = new RegAppTableRecord();
                     acRegAppTblRec.Name = RegAppName;
 
-                    acRegAppTbl.UpgradeOpen();
+                    if (!acRegAppTbl.IsWriteEnabled)
+                    {
+                        acRegAppTbl.UpgradeOpen();
+                    }
                     acRegAppTbl.Add(acRegAppTblRec);
                     acTrans.AddNewlyCreatedDBObject(acRegAppTblRec, true);
                 }
