@@ -10,8 +10,8 @@ using WinForms = System.Windows.Forms;
 
 namespace SkaiTopas.Tests
 {
-    // Plain slips of the first commit: each test failed before its slip was mended.
-    public class SlipTests
+    // Faults found in the jobs: each test failed before its fault was mended.
+    public class RegressionTests
     {
         static Polyline Pline(params double[] xy)
         {
@@ -53,7 +53,7 @@ namespace SkaiTopas.Tests
 
         static string TempFile(string name)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "SlipTests_" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(Path.GetTempPath(), "RegressionTests_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return Path.Combine(dir, name);
         }
