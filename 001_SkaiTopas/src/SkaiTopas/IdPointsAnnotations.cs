@@ -706,8 +706,8 @@ namespace SkaiTopas
             }
             // The factor 1000000 turns one drawing unit into 1,000,000 integer units. A tolerance
             // of 0.01 units is therefore 10000, and squared it is 100000000.
-            StartPoint64 = StartPoint.ToPoint64(1000000);
-            EndPoint64 = EndPoint.ToPoint64(1000000);
+            StartPoint64 = StartPoint.ToPoint64(Constants.DefaulDoubleToLongMultiplier);
+            EndPoint64 = EndPoint.ToPoint64(Constants.DefaulDoubleToLongMultiplier);
             PlineObjectId = PolylineId;
         }
         public Point2d StartPoint { get; }
@@ -749,7 +749,7 @@ namespace SkaiTopas
         {
             BlockReference blkRef = acTrans.GetObject(BlkRefId, OpenMode.ForRead) as BlockReference;
             Position = blkRef.Position.ToPoint2d();
-            Position64 = Position.ToPoint64(1000000);
+            Position64 = Position.ToPoint64(Constants.DefaulDoubleToLongMultiplier);
             ObjectId = BlkRefId;
         }
         public Point2d Position { get; }
@@ -786,7 +786,7 @@ namespace SkaiTopas
         public TopologyHatch2d(ObjectId HatchId, Transaction acTrans, bool linearTopology = false)
         {
             Hatch hatch = acTrans.GetObject(HatchId, OpenMode.ForRead) as Hatch;
-            Paths64 = hatch.ToPaths64(1000000, linearTopology);
+            Paths64 = hatch.ToPaths64(Constants.DefaulDoubleToLongMultiplier, linearTopology);
             Layer = hatch.Layer;
             ObjectId = HatchId;
         }

@@ -75,7 +75,7 @@ namespace SkaiTopas
 
                     Paths64 p_Sklypai = new Paths64();
                     ObjectId id_ZemesSklypas = acSSPrompt.Value[0].ObjectId;
-                    Path64 p_SklypaiZemesSklypas = ((Polyline)acTrans.GetObject(id_ZemesSklypas, OpenMode.ForRead)).ToPath64(1000000);
+                    Path64 p_SklypaiZemesSklypas = ((Polyline)acTrans.GetObject(id_ZemesSklypas, OpenMode.ForRead)).ToPath64(Constants.DefaulDoubleToLongMultiplier);
 
                     // The outer boundary is forced to positive orientation. Nested plots below are
                     // forced to the opposite orientation, so the NonZero union treats them as
@@ -95,7 +95,7 @@ namespace SkaiTopas
                             // so it is skipped here to avoid adding it a second time as a hole.
                             if (ent.ObjectId != id_ZemesSklypas)
                             {
-                                Path64 tempPath = ((Polyline)acTrans.GetObject(ent.ObjectId, OpenMode.ForRead)).ToPath64(1000000);
+                                Path64 tempPath = ((Polyline)acTrans.GetObject(ent.ObjectId, OpenMode.ForRead)).ToPath64(Constants.DefaulDoubleToLongMultiplier);
                                 // Only same-layer closed polylines lying inside the chosen
                                 // boundary become holes. Plots elsewhere in the drawing are
                                 // ignored.
@@ -139,23 +139,23 @@ namespace SkaiTopas
                             {
                                 // Paths are scaled by 1e6, the same factor as the plot boundaries,
                                 // so clipping in danguLietuiHatch compares like with like.
-                                p_KietaDangos.AddRange(entity.ToPaths64(1000000, false));
+                                p_KietaDangos.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
                             }
                             else if (MyCommands.DataSet.TIO.DP_StoguDangos.Contains(layerName) || MyCommands.DataSet.TIO.DP_StoguDangos.Contains(linetype))
                             {
-                                p_StogaiDangos.AddRange(entity.ToPaths64(1000000, false));
+                                p_StogaiDangos.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
                             }
                             else if (MyCommands.DataSet.TIO.DP_AkmenuGrindinioDangos.Contains(layerName) || MyCommands.DataSet.TIO.DP_AkmenuGrindinioDangos.Contains(linetype))
                             {
-                                p_KietaDanga.AddRange(entity.ToPaths64(1000000, false));
+                                p_KietaDanga.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
                             }
                             else if (MyCommands.DataSet.TIO.DP_DalinaiLaidziosDangos.Contains(layerName) || MyCommands.DataSet.TIO.DP_DalinaiLaidziosDangos.Contains(linetype))
                             {
-                                p_DalinaiLaidziosDangos.AddRange(entity.ToPaths64(1000000, false));   
+                                p_DalinaiLaidziosDangos.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));   
                             }
                             else if (MyCommands.DataSet.TIO.DP_LaidziosDangos.Contains(layerName) || MyCommands.DataSet.TIO.DP_LaidziosDangos.Contains(linetype))
                             {
-                                p_LaidziosDangos.AddRange(entity.ToPaths64(1000000, false));
+                                p_LaidziosDangos.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
                             }
                             else
                             {
@@ -174,15 +174,15 @@ namespace SkaiTopas
 
                                         if (MyCommands.DataSet.TIO.DP_KietosDangosMedziaga.Contains(dengimoMedziaga))
                                         {
-                                            p_KietaDangos.AddRange(entity.ToPaths64(1000000, false));
+                                            p_KietaDangos.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
                                         }
                                         else if (MyCommands.DataSet.TIO.DP_DalinaiLaidziosDangosMedziaga.Contains(dengimoMedziaga))
                                         {
-                                            p_DalinaiLaidziosDangos.AddRange(entity.ToPaths64(1000000, false));
+                                            p_DalinaiLaidziosDangos.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
                                         }
                                         else if (MyCommands.DataSet.TIO.DP_AkmenuGrindinioDangosMedziaga.Contains(dengimoMedziaga))
                                         {
-                                            p_KietaDanga.AddRange(entity.ToPaths64(1000000, false));
+                                            p_KietaDanga.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
                                         }
                                     }
                                 }

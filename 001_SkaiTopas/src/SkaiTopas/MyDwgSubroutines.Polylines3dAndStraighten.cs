@@ -364,7 +364,7 @@ namespace SkaiTopas
             if (dangos_InnerAreasTree64.Count > 0)
             {
                 MyExtensions.SetLayer(acCurDb, acTrans, sluoksnioPavadinimas, sluoksnioSpalvosIndeksas, "Continuous", -3, "", false, false);
-                Hatch atlietuDangosŠtrichuotePlociaipaviršiai = dangos_InnerAreasTree64.ToDBHatch(acTrans, BTR, 1000000);
+                Hatch atlietuDangosŠtrichuotePlociaipaviršiai = dangos_InnerAreasTree64.ToDBHatch(acTrans, BTR, Constants.DefaulDoubleToLongMultiplier);
                 if (atlietuDangosŠtrichuotePlociaipaviršiai != null)
                 {
                     atlietuDangosŠtrichuotePlociaipaviršiai.Layer = sluoksnioPavadinimas;

@@ -10,7 +10,7 @@ namespace SkaiTopas
     {
         // Clipper2 ρητές LOOPS από POLYTREE
 
-        public static HashSet<HatchLoop> ToHatchLoops(this PolyPath64 polyPath64, out int ExternalLoopCount, int DblToLngMultiplier = 1000000)
+        public static HashSet<HatchLoop> ToHatchLoops(this PolyPath64 polyPath64, out int ExternalLoopCount, int DblToLngMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             // επιστρέφει total HatchLoops
 
@@ -58,7 +58,7 @@ namespace SkaiTopas
         /// IsMultiPolygon is true only when more than one External loop exists across all top-level
         /// nodes; an empty tree gives false and an empty set.
         /// </summary>
-        public static HashSet<HatchLoop> ToHatchLoops(this PolyTree64 polyTree64, out bool IsMultiPolygon, int DblToLngMultiplier = 1000000)
+        public static HashSet<HatchLoop> ToHatchLoops(this PolyTree64 polyTree64, out bool IsMultiPolygon, int DblToLngMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             // έξοδος HashSet from HatchLoop
 
@@ -89,7 +89,7 @@ namespace SkaiTopas
         /// Returns null when the tree yields no loops; otherwise the hatch is already appended to
         /// CurSpace and added to the transaction.
         /// </summary>
-        public static Hatch ToDBHatch(this PolyTree64 polyTree64, Transaction acTrans, BlockTableRecord CurSpace, int DblToLngMultiplier = 1000000)
+        public static Hatch ToDBHatch(this PolyTree64 polyTree64, Transaction acTrans, BlockTableRecord CurSpace, int DblToLngMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             Hatch hatch = null;
 
@@ -115,7 +115,7 @@ namespace SkaiTopas
         /// Vertices are scaled back by DblToLngMultiplier, e.g. 1234567890 becomes 1234.56789 at
         /// the default 1000000; bulges and widths are zero, so arcs arrive as straight segments.
         /// </summary>
-        public static Polyline ToPolyline(this Path64 path64, int DblToLngMultiplier = 1000000)
+        public static Polyline ToPolyline(this Path64 path64, int DblToLngMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             Polyline polyline = new Polyline();
             for (int pntCnt = 0; pntCnt < path64.Count; pntCnt++)

@@ -560,26 +560,26 @@ namespace SkaiTopas
 
             return trimmed;
         }
-        public static Clipper2Lib.Point64 ToPoint64(this Point2d p2d, int DoubleToLongMultiplier = 1000000)
+        public static Clipper2Lib.Point64 ToPoint64(this Point2d p2d, int DoubleToLongMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             // The Point64 constructor rounds the scaled double to an integer. A step of 1 equals
             // 1/DoubleToLongMultiplier drawing units.
             return new Clipper2Lib.Point64(p2d.X * DoubleToLongMultiplier, p2d.Y * DoubleToLongMultiplier);
         }
-        public static Point2d ToPoint2d(this Clipper2Lib.Point64 point64, int DoubleToLongMultiplier = 1000000)
+        public static Point2d ToPoint2d(this Clipper2Lib.Point64 point64, int DoubleToLongMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             return new Point2d(((double)point64.X / (double)DoubleToLongMultiplier), ((double)point64.Y / (double)DoubleToLongMultiplier));
         }
-        public static Point3d ToPoint3d(this Clipper2Lib.Point64 point64, int DoubleToLongMultiplier = 1000000)
+        public static Point3d ToPoint3d(this Clipper2Lib.Point64 point64, int DoubleToLongMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             return new Point3d(((double)point64.X / (double)DoubleToLongMultiplier), ((double)point64.Y / (double)DoubleToLongMultiplier), 0);
         }
-        public static Clipper2Lib.Point64 ToPoint64(this Point3d p3d, int DoubleToLongMultiplier = 1000000)
+        public static Clipper2Lib.Point64 ToPoint64(this Point3d p3d, int DoubleToLongMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             return new Clipper2Lib.Point64(p3d.X * DoubleToLongMultiplier, p3d.Y * DoubleToLongMultiplier);
         }
 
-        public static Clipper2Lib.Path64 ToPath64(this Polyline pline, int DoubleToLongMultiplier = 1000000)
+        public static Clipper2Lib.Path64 ToPath64(this Polyline pline, int DoubleToLongMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             Clipper2Lib.Path64 ListPoints64 = new Clipper2Lib.Path64();
 
@@ -617,7 +617,7 @@ namespace SkaiTopas
         /// islands correctly. One loop is always made positive. With several loops, orientation
         /// follows the same grouping as GetSingleHatchLoopGroups.
         /// </summary>
-        public static Clipper2Lib.Paths64 ToPaths64(this Hatch H, int DoubleToLongMultiplier = 1000000, bool linearTopology = false)
+        public static Clipper2Lib.Paths64 ToPaths64(this Hatch H, int DoubleToLongMultiplier = Constants.DefaulDoubleToLongMultiplier, bool linearTopology = false)
         {
             Clipper2Lib.Paths64 ListPoints64Arrays = new Clipper2Lib.Paths64();
 
@@ -731,7 +731,7 @@ namespace SkaiTopas
             return ListPoints64Arrays;
         }
 
-        public static Clipper2Lib.Path64 ToPath64(this HatchLoop hl, int DoubleToLongMultiplier = 1000000, bool linearTopology = false)
+        public static Clipper2Lib.Path64 ToPath64(this HatchLoop hl, int DoubleToLongMultiplier = Constants.DefaulDoubleToLongMultiplier, bool linearTopology = false)
         {
             Clipper2Lib.Path64 ListPoints64 = new Clipper2Lib.Path64();
             // Curved edges are flattened with a 0.001 tolerance before scaling.
@@ -778,7 +778,7 @@ namespace SkaiTopas
         /// </summary>
         public static HatchLoop ToHatchLoop(this Clipper2Lib.Path64 SinglePolygonContour,
                                             HatchLoopTypes HatchLoopType = (HatchLoopTypes.Polyline),
-                                            int DblToLngMultiplier = 1000000)
+                                            int DblToLngMultiplier = Constants.DefaulDoubleToLongMultiplier)
         {
             HatchLoop hl = new HatchLoop(HatchLoopType);
             int n = SinglePolygonContour.Count - 1;

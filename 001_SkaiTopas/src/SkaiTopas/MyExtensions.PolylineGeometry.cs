@@ -197,14 +197,13 @@ namespace SkaiTopas
         {
             // Clipper works in integer coordinates, so points are scaled by 1e6. The inflate
             // distance gets the same scale so that Tolerance stays in drawing units.
-            int _tolerance = 1000000;
-            var plPaths = Clipper.InflatePaths(h.ToPaths64(_tolerance, false), Tolerance * 1000000, JoinType.Round, EndType.Polygon, 2);
+            var plPaths = Clipper.InflatePaths(h.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false), Tolerance * Constants.DefaulDoubleToLongMultiplier, JoinType.Round, EndType.Polygon, 2);
 
             var solution = new PolyTree64();
             // The union merges the overlapping inflated loops, so holes and islands resolve by
             // NonZero winding before the point test.
             Clipper.BooleanOp(ClipType.Union, plPaths, null, solution, FillRule.NonZero);
-            return pt.ToPoint64(_tolerance).IsInPolyTree64(solution);
+            return pt.ToPoint64(Constants.DefaulDoubleToLongMultiplier).IsInPolyTree64(solution);
         }
 
         public static string Nomenklatura(this Point3d pt, double Ltscale, bool IntegerStyle = false)

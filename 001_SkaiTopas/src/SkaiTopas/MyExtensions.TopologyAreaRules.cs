@@ -24,7 +24,7 @@ namespace SkaiTopas
             {
                 // Tolerance is in millimetres and geometry is scaled by 1000000 into Clipper
                 // integer space, so a Tolerance of 0.5 becomes 500000 integer units.
-                double Tol = Tolerance * 1000000;
+                double Tol = Tolerance * Constants.DefaulDoubleToLongMultiplier;
                 List<TopologyPolyline2d> topologyPolylines = new List<TopologyPolyline2d>();
                 foreach (ObjectId oid in M_PolylineObjects) topologyPolylines.Add(new TopologyPolyline2d(oid, acTrans));
                 Paths64 AllClips = new Paths64();
@@ -91,7 +91,7 @@ namespace SkaiTopas
             HashSet<TopologyRuleError> errorResult = new HashSet<TopologyRuleError>();
             if (M_HatchObjects.Count > 0)
             {
-                double Tol = Tolerance * 1000000;
+                double Tol = Tolerance * Constants.DefaulDoubleToLongMultiplier;
                 List<TopologyHatch2d> Hatches = new List<TopologyHatch2d>();
                 foreach (ObjectId oid in M_HatchObjects) Hatches.Add(new TopologyHatch2d(oid, acTrans, true));
                 Paths64 Subjects = new Paths64();
@@ -148,7 +148,7 @@ namespace SkaiTopas
                                 // external; if loop 0 is not external, firstLoop stays empty.
                                 if (i == 0)
                                 {
-                                    firstLoop = ToPath64(hsl, 1000000, false);
+                                    firstLoop = ToPath64(hsl, Constants.DefaulDoubleToLongMultiplier, false);
                                     continue;
                                 }
                                 else
@@ -158,7 +158,7 @@ namespace SkaiTopas
                                         // A later external loop lying inside the first one is
                                         // accepted; one outside it marks the fill as having
                                         // several parts.
-                                        if (!DravirioExtension.IsInPolygon(ToPath64(hsl, 1000000, false), firstLoop))
+                                        if (!DravirioExtension.IsInPolygon(ToPath64(hsl, Constants.DefaulDoubleToLongMultiplier, false), firstLoop))
                                             listVnitrni.Add(i);
                                     }
                                     else
@@ -199,7 +199,7 @@ namespace SkaiTopas
             // Overlap needs a pair, so one fill or none yields no error.
             if (Count > 1)
             {
-                double Tol = Tolerance * 1000000;
+                double Tol = Tolerance * Constants.DefaulDoubleToLongMultiplier;
                 List<TopologyHatch2d> Hatches = new List<TopologyHatch2d>();
                 foreach (ObjectId oid in M_HatchObjects) Hatches.Add(new TopologyHatch2d(oid, acTrans, false));
                 // Each unordered pair is tested once; with n fills that is n*(n-1)/2
@@ -244,7 +244,7 @@ namespace SkaiTopas
             HashSet<TopologyRuleError> errorResult = new HashSet<TopologyRuleError>();
             if (M_HatchObjects.Count > 0)
             {
-                double Tol = Tolerance * 1000000;
+                double Tol = Tolerance * Constants.DefaulDoubleToLongMultiplier;
                 List<TopologyHatch2d> Hatches = new List<TopologyHatch2d>();
                 foreach (ObjectId oid in M_HatchObjects) Hatches.Add(new TopologyHatch2d(oid, acTrans, true));
                 foreach (TopologyHatch2d TopHatch in Hatches)
@@ -288,7 +288,7 @@ namespace SkaiTopas
             // With no work area paths there is nothing to test for coverage.
             if (WorkingArea_Paths64.Count > 0)
             {
-                double Tol = Tolerance * 1000000;
+                double Tol = Tolerance * Constants.DefaulDoubleToLongMultiplier;
                 Paths64 Subject = new Paths64();
 
                 // All work area parts are joined into one subject, so a multi-part area is tested
@@ -301,7 +301,7 @@ namespace SkaiTopas
                         Hatch hatch = (Hatch)acTrans.GetObject(oid, OpenMode.ForRead);
                         // Fills are read straight from their loops here, not through
                         // TopologyHatch2d.
-                        Clip.AddRange(ToPaths64(hatch, 1000000, false));
+                        Clip.AddRange(ToPaths64(hatch, Constants.DefaulDoubleToLongMultiplier, false));
                     }
                 PolyTree64 ptPolyTree = new PolyTree64();
                 // What remains of the work area after removing all fills is the uncovered area;
@@ -350,7 +350,7 @@ namespace SkaiTopas
             HashSet<TopologyRuleError> errorResult = new HashSet<TopologyRuleError>();
             if (M_HatchObjects.Count > 0 && WorkingArea_Paths64.Count > 0)
             {
-                double Tol = Tolerance * 1000000;
+                double Tol = Tolerance * Constants.DefaulDoubleToLongMultiplier;
                 Paths64 Clip = new Paths64();
                 HashSet<TopologyHatch2d> Hatches = new HashSet<TopologyHatch2d>();
                 // The work area is grown by the tolerance so fills touching or slightly crossing
@@ -389,7 +389,7 @@ namespace SkaiTopas
             HashSet<TopologyRuleError> errorResult = new HashSet<TopologyRuleError>();
             if (M_PolylineObjects.Count > 0 && WorkingArea_Paths64.Count > 0)
             {
-                double Tol = Tolerance * 1000000;
+                double Tol = Tolerance * Constants.DefaulDoubleToLongMultiplier;
                 Paths64 Clip = new Paths64();
                 HashSet<TopologyPolyline2d> Polylines2d = new HashSet<TopologyPolyline2d>();
                 Clipper64 c64 = new Clipper64();
@@ -440,7 +440,7 @@ namespace SkaiTopas
             {
                 HashSet<TopologyPoint2d> Points = new HashSet<TopologyPoint2d>();
                 foreach (ObjectId oid in M_PointObjects) Points.Add(new TopologyPoint2d(oid, acTrans));
-                double Tol = Tolerance * 1000000;
+                double Tol = Tolerance * Constants.DefaulDoubleToLongMultiplier;
                 Paths64 Clip = new Paths64();
                 PolyTree64 pt64 = new PolyTree64();
                 foreach (Paths64 ps in WorkingArea_Paths64) Clip.AddRange(Clipper.InflatePaths(ps, Tol, JoinType.Round, EndType.Polygon));

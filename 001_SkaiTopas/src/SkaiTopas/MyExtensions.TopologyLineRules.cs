@@ -35,7 +35,7 @@ namespace SkaiTopas
                 // Tolerance is in drawing units and becomes the buffer width in integer units. For
                 // example, a tolerance of 0.01 gives an inflate delta of 10000, which matches the
                 // 1000000 scale used for the paths below.
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
                 Paths64 ExpandedPolygon;
                 foreach (ObjectId cl in G_PolylineObjects)
                 {
@@ -49,7 +49,7 @@ namespace SkaiTopas
                     }
                     else
                     {
-                        curPath = ToPath64(acTrans.GetObject(cl, OpenMode.ForRead) as Polyline, 1000000);
+                        curPath = ToPath64(acTrans.GetObject(cl, OpenMode.ForRead) as Polyline, Constants.DefaulDoubleToLongMultiplier);
                     }
                     
                     Paths64 curPaths = new Paths64();
@@ -115,14 +115,14 @@ namespace SkaiTopas
                     Paths64 GClipperPolygons = new Paths64();
                     PolyTree64 GUnionedPolys = new PolyTree64();
 
-                    double GInflateV = (Tolerance * 1000000);
+                    double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
                     Paths64 ExpandedPolygon;
                     foreach (ObjectId curHatchId in G_HatchObjects)
                     {
                         // EndType.Polygon inflates the hatch area itself, unlike the open-line
                         // buffer above. The final argument false is passed straight to ToPaths64
                         // and is kept as the call requires.
-                        ExpandedPolygon = Clipper.InflatePaths(ToPaths64(acTrans.GetObject(curHatchId, OpenMode.ForRead) as Hatch, 1000000, false), GInflateV, JoinType.Round, EndType.Polygon, 2);
+                        ExpandedPolygon = Clipper.InflatePaths(ToPaths64(acTrans.GetObject(curHatchId, OpenMode.ForRead) as Hatch, Constants.DefaulDoubleToLongMultiplier, false), GInflateV, JoinType.Round, EndType.Polygon, 2);
                       
                         GClipperPolygons.AddRange(ExpandedPolygon);
                     }
@@ -180,7 +180,7 @@ namespace SkaiTopas
                     Paths64 GClipperPolygons = new Paths64();
                     PolyTree64 GUnionedPolys = new PolyTree64();
 
-                    double GInflateV = (Tolerance * 1000000);
+                    double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
                     Paths64 ExpandedPolygon;
                     foreach (ObjectId curPLId in G_ClosedPolylineObjects)
                     {
@@ -189,7 +189,7 @@ namespace SkaiTopas
                         Paths64 curPaths = new Paths64();
                         // Only one ring per polyline is converted, so each boundary contributes a
                         // single outer path before inflation.
-                        curPaths.Add(curPl.ToPath64(1000000));
+                        curPaths.Add(curPl.ToPath64(Constants.DefaulDoubleToLongMultiplier));
 
                         ExpandedPolygon = Clipper.InflatePaths(curPaths, GInflateV, JoinType.Round, EndType.Polygon, 2) ;
 
@@ -257,7 +257,7 @@ namespace SkaiTopas
                     pointsHashSet.Add(new TopologyPoint2d(curPointId, acTrans));
                 }
 
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
                 // Both loops run backwards because items are removed from both lists while
                 // iterating.
                 for (int i = PolylinesHashSet.Count - 1; i >= 0; i--)
@@ -322,7 +322,7 @@ namespace SkaiTopas
                     PolylinesHashSet.Add(new TopologyPolyline2d(curPLId, acTrans));
                 }
 
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
 
                 foreach (TopologyPoint2d curPoint in pointsHashSet) 
@@ -382,7 +382,7 @@ namespace SkaiTopas
                 // a tolerance of 0.01 gives a scaled value of 10000 and a squared threshold of
                 // 100000000. This is in the 1000000-scaled space, so the endpoints must be in that
                 // space too.
-                double SquareTolerance = ((Tolerance * 1000000) * (Tolerance * 1000000));
+                double SquareTolerance = ((Tolerance * Constants.DefaulDoubleToLongMultiplier) * (Tolerance * Constants.DefaulDoubleToLongMultiplier));
 
                 // Each unordered pair is visited once (n > i), so a pair produces at most one
                 // error, and that error lists both polylines.
@@ -428,7 +428,7 @@ namespace SkaiTopas
 
             if (M_PolylineObjects.Count > 0)
             {
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
                 List<TopologyPolyline2d> PolylinesHashSet = new List<TopologyPolyline2d>();
                 foreach (ObjectId curPLId in M_PolylineObjects)
@@ -507,7 +507,7 @@ namespace SkaiTopas
 
             if (M_PolylineObjects.Count > 0)
             {
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
                 List<TopologyPolyline2d> PolylinesHashSet = new List<TopologyPolyline2d>();                
                 foreach (ObjectId curPLId in M_PolylineObjects)
@@ -564,7 +564,7 @@ namespace SkaiTopas
                     PolylinesHashSet.Add(new TopologyPolyline2d(curPLId, acTrans));
                 }
 
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
                 for (int i = 0; i < PolylinesHashSet.Count - 1; i++)
                 {
@@ -620,7 +620,7 @@ namespace SkaiTopas
 
               
 
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
                 foreach (TopologyPolyline2d curPl in PolylinesHashSet)
                 {
@@ -673,7 +673,7 @@ namespace SkaiTopas
                     pProcessing.Add(cur.Path64);
                 }                          
 
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
                 for (int i = 0; i < PolylinesHashSet.Count ; i++)
                 {                       
@@ -718,7 +718,7 @@ namespace SkaiTopas
 
             if (M_PolylineObjects.Count > 0)
             {
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
                 List<TopologyPolyline2d> PolylinesHashSet = new List<TopologyPolyline2d>();
 
@@ -770,7 +770,7 @@ namespace SkaiTopas
 
             if (M_PolylineObjects.Count > 0)
             {
-                double GInflateV = (Tolerance * 1000000);
+                double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
                 HashSet<TopologyPolyline2d> PolylinesHashSet = new HashSet<TopologyPolyline2d>();
 

@@ -117,7 +117,7 @@ namespace SkaiTopas
 
             // Point64 coordinates are divided by the fixed 1000000 scale, which must match the
             // scale used when the paths were built.
-            Circle circle = new Circle(ToPoint3d(pnt64, 1000000), new Vector3d(0, 0, 1), 0.25 * db.Ltscale);
+            Circle circle = new Circle(ToPoint3d(pnt64, Constants.DefaulDoubleToLongMultiplier), new Vector3d(0, 0, 1), 0.25 * db.Ltscale);
             circle.Layer = layerName;
             circle.LineWeight = LineWeight.ByLayer;
             circle.ColorIndex = 256;
@@ -142,7 +142,7 @@ namespace SkaiTopas
 
             foreach (Point64 point64 in points64)
             {
-                Circle circle = new Circle(ToPoint3d(point64, 1000000), new Vector3d(0, 0, 1), 0.25 * db.Ltscale);
+                Circle circle = new Circle(ToPoint3d(point64, Constants.DefaulDoubleToLongMultiplier), new Vector3d(0, 0, 1), 0.25 * db.Ltscale);
                 circle.Layer = layerName;
                 circle.LineWeight = LineWeight.ByLayer;
                 circle.ColorIndex = 256;
@@ -191,7 +191,7 @@ namespace SkaiTopas
             {
                 for (int Paths_cnt = 0; Paths_cnt <= ClosedPaths64[PolyTree_cnt].Count - 1; Paths_cnt++)
                 {
-                    HatchLoop hatchLoop = ClosedPaths64[PolyTree_cnt][Paths_cnt].ToHatchLoop(HatchLoopTypes.Polyline, 1000000);
+                    HatchLoop hatchLoop = ClosedPaths64[PolyTree_cnt][Paths_cnt].ToHatchLoop(HatchLoopTypes.Polyline, Constants.DefaulDoubleToLongMultiplier);
                     hatch.AppendLoop(hatchLoop);
                 }
             }
@@ -353,7 +353,7 @@ namespace SkaiTopas
                 // Tolerance is scaled into the 1000000-per-unit integer space and squared, e.g.
                 // 0.01 gives 10000 and a squared value of 100000000, so distances compare without
                 // a square root.
-                double ToleranceSquared = (Tolerance * 1000000) * (Tolerance * 1000000);
+                double ToleranceSquared = (Tolerance * Constants.DefaulDoubleToLongMultiplier) * (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
                 foreach (TopologyPoint2d pnt in MTopologyPoints)
                 {
@@ -398,7 +398,7 @@ namespace SkaiTopas
                 foreach (ObjectId objID in M_PointObjects)
                     MTopologyPoints.Add(new TopologyPoint2d(objID, acTrans));
 
-                double ToleranceSquared = (Tolerance * 1000000) * (Tolerance * 1000000);
+                double ToleranceSquared = (Tolerance * Constants.DefaulDoubleToLongMultiplier) * (Tolerance * Constants.DefaulDoubleToLongMultiplier);
 
                 // Each unordered pair is compared once, since j starts after i.
                 for (int i = 0; i <= MTopologyPoints.Count - 2; i++)
@@ -447,7 +447,7 @@ namespace SkaiTopas
                 PolyTree64 polyTree64 = new PolyTree64();
 
                 // With the 1000000 scale a tolerance of 0.005 is a 5000-unit offset.
-                double tolerance64 = Tolerance * 1000000;
+                double tolerance64 = Tolerance * Constants.DefaulDoubleToLongMultiplier;
                 bool GExists = (G_PolylineObjects.Count > 0);
                 if (GExists)
                 {
@@ -463,7 +463,7 @@ namespace SkaiTopas
                         }
                         else
                         {
-                            polyline64 = ToPath64((Polyline)acTrans.GetObject(G_PolylineObjectID, OpenMode.ForRead), 1000000);
+                            polyline64 = ToPath64((Polyline)acTrans.GetObject(G_PolylineObjectID, OpenMode.ForRead), Constants.DefaulDoubleToLongMultiplier);
                         }
 
                         Paths64 GPaths64 = new Paths64();

@@ -735,7 +735,7 @@ namespace SkaiTopas
             else
             {
                 Polyline pLine = (Polyline)acTrans.GetObject(PolylineId, OpenMode.ForRead);
-                Path64 = MyExtensions.ToPath64(pLine, 1000000);
+                Path64 = MyExtensions.ToPath64(pLine, Constants.DefaulDoubleToLongMultiplier);
             }
             
             ObjectId = PolylineId;
