@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 
 using Clipper2Lib;
-using image = Clipper2Lib.Clipper;
 
 namespace SkaiTopas
 {
@@ -195,7 +194,7 @@ namespace SkaiTopas
                     if (p_Sklypai.Count > 0)
                     {
                         PolyTree64 PT = new PolyTree64();
-                        image.BooleanOp(ClipType.Union, p_Sklypai, null, PT, FillRule.NonZero);
+                        Clipper.BooleanOp(ClipType.Union, p_Sklypai, null, PT, FillRule.NonZero);
 
 
                         // Coordinates were scaled by 1e6, so areas scale by the square, 1e12. For

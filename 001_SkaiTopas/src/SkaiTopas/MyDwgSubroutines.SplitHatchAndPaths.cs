@@ -8,9 +8,6 @@ using Autodesk.AutoCAD.EditorInput;
 using SkaiTopas;
 using System.Linq;
 using Clipper2Lib;
-using OforcePoints2020 = Clipper2Lib.Paths64;
-using OforcePoint2020 = Clipper2Lib.Point64;
-using OforceLine2020 = Clipper2Lib.Path64;
 
 namespace SkaiTopas
 {

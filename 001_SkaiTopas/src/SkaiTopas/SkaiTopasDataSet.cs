@@ -24,8 +24,6 @@ using System.IO.Compression;
 using Newtonsoft.Json;
 using Autodesk.AutoCAD.Internal.Calculator.EE;
 using EvleTec;
-using Point2D = System.Windows.Point;
-using Application1 = Autodesk.AutoCAD.Interop.AcadApplication;
 using ODLenteles = SkaiTopas.SkaiTopasDataSet.ODLenteles_DataTable;
 using GMExportRules = SkaiTopas.SkaiTopasDataSet.GeoMapExportRules;
 

@@ -4,5 +4,4 @@ namespace Autodesk.AutoCAD.LayerManager { internal static class Placeholder { } 
 namespace Autodesk.AutoCAD.Runtime.Interop { internal static class Placeholder { } }
 namespace Autodesk.AutoCAD.GraphicsSystem { internal static class Placeholder { } }
 namespace Autodesk.AutoCAD.Publishing { internal static class Placeholder { } }
-namespace Autodesk.AutoCAD.Interop { public partial interface AcadApplication { } }
 namespace Autodesk.AutoCAD.Interop.Common { internal static class Placeholder { } }
