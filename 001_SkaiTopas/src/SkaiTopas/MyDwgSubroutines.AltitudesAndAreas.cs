@@ -221,8 +221,7 @@ namespace SkaiTopas
                         foreach (ObjectId objId in currSpace)
                         {
                             Entity ent = (Entity)trans.GetObject(objId, OpenMode.ForRead);
-                            string currLayerName = ent.Layer;
-                            if (currLayerName == intersectionsLayerName)
+                            if (ent.Layer == intersectionsLayerName)
                             {
                                 ent.UpgradeOpen();
                                 ent.Erase();
@@ -233,12 +232,12 @@ namespace SkaiTopas
                         System.Text.Encoding encoding = new System.Text.UTF8Encoding(false);
                         // The suggested file name carries today's date in the machine's short date
                         // format, so its characters depend on the local culture.
-                        string currentDate = "Teritoriju_sankirtos_duomenys_" + DateTime.Today.ToShortDateString();
+                        string defaultFileName = "Teritoriju_sankirtos_duomenys_" + DateTime.Today.ToShortDateString();
                         WinForms.SaveFileDialog dialog = new WinForms.SaveFileDialog()
                         {
                             Filter = "CSV file|*.csv",
                             Title = "Save CSV file",
-                            FileName = currentDate,
+                            FileName = defaultFileName,
                             RestoreDirectory = true,
                             InitialDirectory = Path.GetDirectoryName(doc.Name)
                         };

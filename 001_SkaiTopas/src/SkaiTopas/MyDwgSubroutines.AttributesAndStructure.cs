@@ -42,8 +42,8 @@ namespace SkaiTopas
                     Point3d firstPnt = new Point3d(startPnt.X, startPnt.Y, startPnt.Z);
 
                     //Padalinimo transliacijos pradžioje, struktūros aprašymas
-                    Vector3d widthVector = new Vector3d(0, -5,0);
-                    Vector3d heightVector = new Vector3d(5, 0, 0);
+                    Vector3d rowStepVector = new Vector3d(0, -5,0);
+                    Vector3d indentVector = new Vector3d(5, 0, 0);
 
                     //Layers
                     LayerTable acLyrTbl = (LayerTable)trans.GetObject(db.LayerTableId, OpenMode.ForRead);
@@ -62,13 +62,13 @@ namespace SkaiTopas
                     // Each section is 80 units wide along X: layers at 0, linetypes at 80,
                     // multiline styles at 160, text styles at 240, blocks at 320, object data at
                     // 400.
-                    firstPnt = firstPnt.Add(heightVector);
+                    firstPnt = firstPnt.Add(indentVector);
 
                     foreach (ObjectId acObjId in acLyrTbl)
                     {
                         LayerTableRecord acLyrTblRec;
                         acLyrTblRec = (LayerTableRecord)trans.GetObject(acObjId, OpenMode.ForRead);
-                        firstPnt = firstPnt.Add(widthVector);
+                        firstPnt = firstPnt.Add(rowStepVector);
                         myText = new DBText();
                         // The label is placed on the layer it names, so it shows that layer's
                         // colour, linetype and weight through the ByLayer settings. On a frozen or
@@ -97,12 +97,12 @@ namespace SkaiTopas
                     btr.AppendEntity(myText);
                     trans.AddNewlyCreatedDBObject(myText, true);
                     myText.Linetype = "ByLayer";
-                    firstPnt = firstPnt.Add(heightVector);
+                    firstPnt = firstPnt.Add(indentVector);
                     foreach (ObjectId acObjId in acLinTbl)
                     {
                         LinetypeTableRecord acLinTblRec;
                         acLinTblRec = (LinetypeTableRecord)trans.GetObject(acObjId, OpenMode.ForRead);
-                        firstPnt = firstPnt.Add(widthVector);
+                        firstPnt = firstPnt.Add(rowStepVector);
                         myText = new DBText();
                         myText.Layer = "0";
                         myText.LineWeight = LineWeight.ByLayer;
@@ -139,7 +139,7 @@ namespace SkaiTopas
                     btr.AppendEntity(myText);
                     trans.AddNewlyCreatedDBObject(myText, true);
                     myText.Linetype = "ByLayer";
-                    firstPnt = firstPnt.Add(heightVector);
+                    firstPnt = firstPnt.Add(indentVector);
 
                     DBDictionary OurDic = (DBDictionary)trans.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
                     // GetAt throws if the named object dictionary has no ACAD_MLINESTYLE entry.
@@ -148,7 +148,7 @@ namespace SkaiTopas
                     foreach (DBDictionaryEntry element in rt_Dic)
                     {
                         string name = element.Key;
-                        firstPnt = firstPnt.Add(widthVector);
+                        firstPnt = firstPnt.Add(rowStepVector);
                         myText = new DBText();
                         myText.Layer = "0";
                         myText.LineWeight = LineWeight.ByLayer;
@@ -192,7 +192,7 @@ namespace SkaiTopas
                     btr.AppendEntity(myText);
                     trans.AddNewlyCreatedDBObject(myText, true);
                     myText.Linetype = "ByLayer";
-                    firstPnt = firstPnt.Add(heightVector);
+                    firstPnt = firstPnt.Add(indentVector);
                     foreach (ObjectId acObjId in txtstylTbl)
                     {
                         TextStyleTableRecord txtstylTblRec;
@@ -201,7 +201,7 @@ namespace SkaiTopas
                         // them and no row is used.
                         if (!txtstylTblRec.Name.Length.Equals(0))
                         {
-                            firstPnt = firstPnt.Add(widthVector);
+                            firstPnt = firstPnt.Add(rowStepVector);
                             myText = new DBText();
                             myText.Layer = "0";
                             myText.LineWeight = LineWeight.ByLayer;
@@ -230,7 +230,7 @@ namespace SkaiTopas
                     btr.AppendEntity(myText);
                     trans.AddNewlyCreatedDBObject(myText, true);
                     myText.Linetype = "ByLayer";
-                    firstPnt = firstPnt.Add(heightVector);
+                    firstPnt = firstPnt.Add(indentVector);
                     foreach (ObjectId blockId in bt)
                     {
                         //Gauname blokų aprašymų lentelės eilutę
@@ -239,7 +239,7 @@ namespace SkaiTopas
                         // other non-layout definitions are still inserted.
                         if (!blockDef.IsLayout) //Ignoruojame sheet'ų vaizdus
                         {
-                            firstPnt = firstPnt.Add(widthVector);
+                            firstPnt = firstPnt.Add(rowStepVector);
                             myText = new DBText();
                             myText.Layer = "0";
                             myText.LineWeight = LineWeight.ByLayer;
@@ -277,7 +277,7 @@ namespace SkaiTopas
                     btr.AppendEntity(myText);
                     trans.AddNewlyCreatedDBObject(myText, true);
                     myText.Linetype = "ByLayer";
-                    firstPnt = firstPnt.Add(heightVector);
+                    firstPnt = firstPnt.Add(indentVector);
 
                     //Paimame aktyvaus map projekto objektų duomenų lenteles
                     Autodesk.Gis.Map.ObjectData.Tables mObjTables = Autodesk.Gis.Map.HostMapApplicationServices.Application.ActiveProject.ODTables;
@@ -288,7 +288,7 @@ namespace SkaiTopas
                     // label.
                     foreach (string str in mObjTables.GetTableNames())
                     {
-                        firstPnt = firstPnt.Add(widthVector);
+                        firstPnt = firstPnt.Add(rowStepVector);
                         myText = new DBText();
                         myText.Layer = "0";
                         myText.LineWeight = LineWeight.ByLayer;

@@ -243,12 +243,12 @@ namespace SkaiTopas
                                     // set, and it is removed afterwards only when this code added
                                     // it.
                                     int osmode = Convert.ToInt32(Application.GetSystemVariable("OSMODE"));
-                                    bool osmodeUKychanged = false;
+                                    bool osmodeChanged = false;
                                     if (osmode < 16384)
                                     {
                                         osmode += 16384; // running object snaps must be off
                                         Application.SetSystemVariable("OSMODE", osmode);
-                                        osmodeUKychanged = true;
+                                        osmodeChanged = true;
                                     }
                                     // Snap spacing follows the drawing scale: Ltscale 0.5 gives a
                                     // 50 unit step, so crosses fall on the grid. Snap is switched
@@ -256,7 +256,7 @@ namespace SkaiTopas
                                     acCurDb.SetSnap(acCurDb.Ltscale * 100,true);
                                     InsertMyBlocksJig(Code, false, false);
                                     acCurDb.SetSnap(1, false);
-                                    if (osmodeUKychanged)
+                                    if (osmodeChanged)
                                     {
                                         osmode -= 16384;
                                         Application.SetSystemVariable("OSMODE", osmode);
@@ -414,8 +414,7 @@ namespace SkaiTopas
                         {
                             // The current layer and properties are reset to layer 0 and ByLayer so
                             // the inserted arrow takes them from its layer.
-                            ObjectId idd = ((LayerTable)tr.GetObject(acCurDb.LayerTableId, OpenMode.ForRead))["0"];
-                            acCurDb.Clayer = idd;
+                            acCurDb.Clayer = ((LayerTable)tr.GetObject(acCurDb.LayerTableId, OpenMode.ForRead))["0"];
                             acCurDb.Cecolor = Color.FromColorIndex(ColorMethod.ByAci, 256);
                             acCurDb.SetLinetype(tr, "ByLayer", true);
                             acCurDb.Celtscale = 1d;

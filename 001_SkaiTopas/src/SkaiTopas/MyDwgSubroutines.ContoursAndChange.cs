@@ -25,15 +25,15 @@ namespace SkaiTopas
             Database db = doc.Database;
             Editor ed = doc.Editor;
 
-            PromptKeywordOptions vent_planas = new PromptKeywordOptions("");
-            vent_planas.Message = "\nPasirink veiksmą: ";
-            vent_planas.Keywords.Add("Brėžti");
-            vent_planas.Keywords.Add("Gludinti ir keisti laužtėmis");
-            vent_planas.AllowNone = true; // Null
+            PromptKeywordOptions veiksmoParinktys = new PromptKeywordOptions("");
+            veiksmoParinktys.Message = "\nPasirink veiksmą: ";
+            veiksmoParinktys.Keywords.Add("Brėžti");
+            veiksmoParinktys.Keywords.Add("Gludinti ir keisti laužtėmis");
+            veiksmoParinktys.AllowNone = true; // Null
             // Input that matches neither keyword comes back as OK and falls through to the default
             // case, which does nothing.
-            vent_planas.AllowArbitraryInput = true; // Terminate if out of range
-            PromptResult res = ed.GetKeywords(vent_planas);
+            veiksmoParinktys.AllowArbitraryInput = true; // Terminate if out of range
+            PromptResult res = ed.GetKeywords(veiksmoParinktys);
             if (res.Status == PromptStatus.OK)
             {
                 // Only the first letter is compared, so "B" chooses drawing and "G" chooses
@@ -337,8 +337,8 @@ namespace SkaiTopas
             SelectionFilter plotaiArNuorodosFilter = new SelectionFilter(plotaiArNuorodos);
             PromptSelectionOptions opts = new PromptSelectionOptions();
             opts.MessageForAdding = "\nParink plotinius EO, keičiamus į „" + NewTIOrow.Kodas + "“: ";
-            PromptSelectionResult TaskaiArNuorodosSelection = ed.GetSelection(opts, plotaiArNuorodosFilter);
-            if (TaskaiArNuorodosSelection.Status == PromptStatus.OK)
+            PromptSelectionResult plotaiSelection = ed.GetSelection(opts, plotaiArNuorodosFilter);
+            if (plotaiSelection.Status == PromptStatus.OK)
             {
                 IdPointsAnnotations IdPointsAnnotationsObject = new IdPointsAnnotations();
 
@@ -347,9 +347,9 @@ namespace SkaiTopas
                     BlockTable acBlkTbl = (BlockTable)acTrans.GetObject(db.BlockTableId, OpenMode.ForRead);
                     BlockTableRecord acCurSpaceBlkTblRec = db.GetCurrentSpace(acTrans, OpenMode.ForWrite);
 
-                    foreach (SelectedObject TaskasArNuoroda in TaskaiArNuorodosSelection.Value)
+                    foreach (SelectedObject plotas in plotaiSelection.Value)
                     {
-                        TIOentity entity = new TIOentity(TaskasArNuoroda.ObjectId, acTrans, ref IdPointsAnnotationsObject);
+                        TIOentity entity = new TIOentity(plotas.ObjectId, acTrans, ref IdPointsAnnotationsObject);
                         // Hatches never swap between polyline and multiline kinds, so false is
                         // passed.
                         entity.ChangeLineAreaObject(NewTIOrow, acBlkTbl, ref acCurSpaceBlkTblRec, false);

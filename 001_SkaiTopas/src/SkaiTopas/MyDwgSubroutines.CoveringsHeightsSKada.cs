@@ -24,12 +24,12 @@ namespace SkaiTopas
             Database db = doc.Database;
             Editor ed = doc.Editor;
 
-            string v = "0000_8";
+            string sklypoSluoksnis = "0000_8";
             var pavadinimai = new List<string>() { "_DP01 Stogų dangos", "_DP02 Kietos dangos", "_DP03 Akmenų grindinys", "_DP04 Iš dalies vandeniui laidūs paviršiai", "_DP05 Žalieji plotai" };
 
             TypedValue[] acTypValAr = new TypedValue[8];
             acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<AND"), 0);
-            acTypValAr.SetValue(new TypedValue((int)DxfCode.LayerName, v), 1);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.LayerName, sklypoSluoksnis), 1);
             acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "LWpolyline"), 2);
             acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<OR"), 3);
             // These are closed-flag values of group 70: 1 for closed, and 129 for closed with
@@ -119,7 +119,7 @@ namespace SkaiTopas
                     BlockTableRecord btr = (BlockTableRecord)acTrans.GetObject(bt1[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
                     Paths64 p_StogaiDangos = new Paths64();
                     Paths64 p_KietaDangos = new Paths64();
-                    Paths64 p_KietaDanga = new Paths64();
+                    Paths64 p_AkmenuGrindinys = new Paths64();
                     Paths64 p_DalinaiLaidziosDangos = new Paths64();
                     Paths64 p_LaidziosDangos = new Paths64();
                     foreach (ObjectId id in btr)
@@ -128,8 +128,8 @@ namespace SkaiTopas
                         {
                             var entity = (Hatch)acTrans.GetObject(id, OpenMode.ForRead);
 
-                            string layerName = ((Entity)entity).Layer;
-                            string linetype = ((Entity)entity).Linetype;
+                            string layerName = entity.Layer;
+                            string linetype = entity.Linetype;
                             // The first matching category wins, tested by layer name or linetype.
                             // A hatch listed in more than one set goes to hard surfaces first,
                             // then roofs, stone paving, partly permeable surfaces, and green
@@ -146,7 +146,7 @@ namespace SkaiTopas
                             }
                             else if (MyCommands.DataSet.TIO.DP_AkmenuGrindinioDangos.Contains(layerName) || MyCommands.DataSet.TIO.DP_AkmenuGrindinioDangos.Contains(linetype))
                             {
-                                p_KietaDanga.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
+                                p_AkmenuGrindinys.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
                             }
                             else if (MyCommands.DataSet.TIO.DP_DalinaiLaidziosDangos.Contains(layerName) || MyCommands.DataSet.TIO.DP_DalinaiLaidziosDangos.Contains(linetype))
                             {
@@ -181,7 +181,7 @@ namespace SkaiTopas
                                         }
                                         else if (MyCommands.DataSet.TIO.DP_AkmenuGrindinioDangosMedziaga.Contains(dengimoMedziaga))
                                         {
-                                            p_KietaDanga.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
+                                            p_AkmenuGrindinys.AddRange(entity.ToPaths64(Constants.DefaulDoubleToLongMultiplier, false));
                                         }
                                     }
                                 }
@@ -223,9 +223,9 @@ namespace SkaiTopas
                         {
                             area2 = danguLietuiHatch(db, acTrans, btr, p_Sklypai, p_KietaDangos, pavadinimai[1], 6, unit);
                         }
-                        if (p_KietaDanga.Count > 0)
+                        if (p_AkmenuGrindinys.Count > 0)
                         {
-                            area3 = danguLietuiHatch(db, acTrans, btr, p_Sklypai, p_KietaDanga, pavadinimai[2], 5, unit);
+                            area3 = danguLietuiHatch(db, acTrans, btr, p_Sklypai, p_AkmenuGrindinys, pavadinimai[2], 5, unit);
                         }
                         if (p_DalinaiLaidziosDangos.Count > 0)
                         {
@@ -397,8 +397,7 @@ namespace SkaiTopas
                                 // will actually change.
                                 ar.UpgradeOpen();
 
-                                Point3d position = br.Position;
-                                ar.TextString = position.Z.AsString(2);
+                                ar.TextString = br.Position.Z.AsString(2);
                                 count2++;
                             }
                         }

@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.Geometry;
 using System.Collections.Generic;
 using System.Data;
 
-using AcadWindows = Autodesk.AutoCAD.ApplicationServices;
+using AcadAppServices = Autodesk.AutoCAD.ApplicationServices;
 
 namespace SkaiTopas
 {
@@ -12,7 +12,7 @@ namespace SkaiTopas
     {
         public void KitoITLOsavybes()
         {
-            AcadWindows.Document doc = AcadWindows.Core.Application.DocumentManager.MdiActiveDocument;
+            AcadAppServices.Document doc = AcadAppServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
             Editor ed = doc.Editor;
             using (Transaction TransAction = db.TransactionManager.StartTransaction())
@@ -119,7 +119,7 @@ namespace SkaiTopas
         public void CreateEditObjectData()
         {
             // Get the current document and database
-            AcadWindows.Document acDoc = AcadWindows.Core.Application.DocumentManager.MdiActiveDocument;
+            AcadAppServices.Document acDoc = AcadAppServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
 
             // Get the current document editor
@@ -271,12 +271,12 @@ namespace SkaiTopas
                             // must not commit or dispose it, because this method commits after
                             // they return.
                             var dlg = new Dialogs.Card.Dlg_Kortele(SelObjID, orow1, acTrans, acCurDb, ref nIDpoints);
-                            AcadWindows.Core.Application.ShowModalWindow(AcadWindows.Core.Application.MainWindow.Handle, dlg, true);
+                            AcadAppServices.Core.Application.ShowModalWindow(AcadAppServices.Core.Application.MainWindow.Handle, dlg, true);
                         }
                         else
                         {
                             var dlg = new Dialogs.SpatialObject.Dlg_TIOproperties(SelObjID, orow1, res2.PickedPoint, acTrans, ref nIDpoints);
-                            AcadWindows.Core.Application.ShowModalWindow(AcadWindows.Core.Application.MainWindow.Handle, dlg, true);
+                            AcadAppServices.Core.Application.ShowModalWindow(AcadAppServices.Core.Application.MainWindow.Handle, dlg, true);
                         }
                         SelEnt.Unhighlight();
                     }
@@ -296,7 +296,7 @@ namespace SkaiTopas
         public void CreateEditObjectData(ObjectId SelObjID, Point3d PickedPoint, Transaction acTrans, SkaiTopasDataSet.TIO_Row orow)
         {
             // Get the current document and database
-            AcadWindows.Document acDoc = AcadWindows.Core.Application.DocumentManager.MdiActiveDocument;
+            AcadAppServices.Document acDoc = AcadAppServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
 
             // Get the current document editor
@@ -411,12 +411,12 @@ namespace SkaiTopas
             if (IsKortele)
             {
                 var dlg = new Dialogs.Card.Dlg_Kortele(ChangeSelObjID, orow, acTrans, acCurDb, ref nIDpoints);
-                AcadWindows.Core.Application.ShowModalWindow(AcadWindows.Core.Application.MainWindow.Handle, dlg, true);
+                AcadAppServices.Core.Application.ShowModalWindow(AcadAppServices.Core.Application.MainWindow.Handle, dlg, true);
             }
             else
             {
                 var dlg = new Dialogs.SpatialObject.Dlg_TIOproperties(ChangeSelObjID, orow, PickedPoint, acTrans, ref nIDpoints);
-                AcadWindows.Core.Application.ShowModalWindow(AcadWindows.Core.Application.MainWindow.Handle, dlg, true);
+                AcadAppServices.Core.Application.ShowModalWindow(AcadAppServices.Core.Application.MainWindow.Handle, dlg, true);
             }
         }
 
@@ -426,7 +426,7 @@ namespace SkaiTopas
             // An unknown code does nothing: no message, no transaction.
             if (TIOrow != null)
             {
-                AcadWindows.Document acDoc = AcadWindows.Core.Application.DocumentManager.MdiActiveDocument;
+                AcadAppServices.Document acDoc = AcadAppServices.Core.Application.DocumentManager.MdiActiveDocument;
                 Database acCurDb = acDoc.Database;
                 Editor acDocEd = acDoc.Editor;
 
@@ -575,7 +575,7 @@ namespace SkaiTopas
 
         public void AssignLayerAndLinetypeByCode()
         {
-            AcadWindows.Document acDoc = AcadWindows.Core.Application.DocumentManager.MdiActiveDocument;
+            AcadAppServices.Document acDoc = AcadAppServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
             PromptKeywordOptions pko1 = new PromptKeywordOptions("\nAr atstatyti sluoksnių savybes numatytomis reikšmėmis? ");
@@ -634,7 +634,7 @@ namespace SkaiTopas
 
         public void AssignLayerByGroupAndLinetypeByCode()
         {
-            AcadWindows.Document acDoc = AcadWindows.Core.Application.DocumentManager.MdiActiveDocument;
+            AcadAppServices.Document acDoc = AcadAppServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
             int Counter = 0;
@@ -674,7 +674,7 @@ namespace SkaiTopas
 
         public void LayoutFromTemplate()
         {
-            AcadWindows.Document acDoc = AcadWindows.Core.Application.DocumentManager.MdiActiveDocument;
+            AcadAppServices.Document acDoc = AcadAppServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
 
@@ -694,8 +694,8 @@ namespace SkaiTopas
         }
 
         /// <summary>
-        /// Calls TI with 0.5. TI is not shown here, so the meaning of the factor comes only from
-        /// that call.
+        /// Writes interpolated height labels every 0.5 m between a base elevation point and the
+        /// other selected points (see TI).
         /// </summary>
         public void Interpolate05()
         {
@@ -709,7 +709,7 @@ namespace SkaiTopas
 
         public void FitPolyline()
         {
-            AcadWindows.Document acDoc = AcadWindows.Core.Application.DocumentManager.MdiActiveDocument;
+            AcadAppServices.Document acDoc = AcadAppServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
             TypedValue[] values = new TypedValue[1];

@@ -35,11 +35,11 @@ namespace SkaiTopas
                     bool replaceBlocks = false;
                     string qualpassportAttrName = "Kval_nr";
                     string qualpassportAttrValue = "";
-                    PromptIntegerOptions pKeyOpts;
+                    PromptIntegerOptions pQualNrOpts;
                     // Accepts 1–9999, or ENTER for none. Only an OK result fills the licence
                     // value. Otherwise it stays empty and blanks the licence attribute and field.
-                    pKeyOpts = new PromptIntegerOptions("\nGeodezininko kvalifikacijos pažymėjimo Nr. 1GKV-(spausk ENTER tuščiai reikšmei): ") { UpperLimit = 9999, LowerLimit = 1, AllowNone = true };
-                    PromptIntegerResult pQualNr = ed.GetInteger(pKeyOpts);
+                    pQualNrOpts = new PromptIntegerOptions("\nGeodezininko kvalifikacijos pažymėjimo Nr. 1GKV-(spausk ENTER tuščiai reikšmei): ") { UpperLimit = 9999, LowerLimit = 1, AllowNone = true };
+                    PromptIntegerResult pQualNr = ed.GetInteger(pQualNrOpts);
                     if (pQualNr.Status == PromptStatus.OK)
                     {
                         qualpassportAttrValue = $"1GKV-{pQualNr.Value}";
@@ -132,34 +132,34 @@ namespace SkaiTopas
                                             continue;
                                         knownFeatAmt++;
                                     }
-                                    GM_data extensionDict = new GM_data();
+                                    GM_data gmData = new GM_data();
                                     ObjectIdCollection idsToConvert = new ObjectIdCollection();
-                                    // The second parse also reports through patikrintiOD whether
+                                    // The second parse also reports through kodasYraSkaicius whether
                                     // the code is an integer. Object data is gathered only for
                                     // integer codes that have an OD table. Block references whose
                                     // code is in the id-point list are excluded, because their
                                     // data is handled differently.
-                                    int pavadinimoIntPart = pavadinimas.ToMyInteger(out bool patikrintiOD);
-                                    bool patikrintiOD_Carded = (entityType == "INSERT");
-                                    if (patikrintiOD && MyCommands.DataSet.ODLenteles.CodeODTableNames.ContainsKey(pavadinimoIntPart) &&
-                                        !(MyCommands.DataSet.TIO.IdPointNamesList.Contains(pavadinimas) && patikrintiOD_Carded))
+                                    int pavadinimoIntPart = pavadinimas.ToMyInteger(out bool kodasYraSkaicius);
+                                    bool yraBlokas = (entityType == "INSERT");
+                                    if (kodasYraSkaicius && MyCommands.DataSet.ODLenteles.CodeODTableNames.ContainsKey(pavadinimoIntPart) &&
+                                        !(MyCommands.DataSet.TIO.IdPointNamesList.Contains(pavadinimas) && yraBlokas))
                                     {
                                         // Codes in the card list share one OD table no matter
                                         // which table their numeric code maps to.
                                         if (MyCommands.DataSet.TIO.CardNamesList.Contains(pavadinimas))
-                                            extensionDict.ODtableName = "Tinkl_ireng";
+                                            gmData.ODtableName = "Tinkl_ireng";
                                         else
-                                            extensionDict.ODtableName = MyCommands.DataSet.ODLenteles.CodeODTableNames[pavadinimoIntPart];
+                                            gmData.ODtableName = MyCommands.DataSet.ODLenteles.CodeODTableNames[pavadinimoIntPart];
                                         // Passing true and TempIdPointBlockRefs by ref lets
                                         // TIOentity gather attribute values into
                                         // XDATAValueCollection. The shared collection persists
                                         // across loop iterations.
                                         TIOentity sourceTIO = new TIOentity(entityId, trans, ref TempIdPointBlockRefs, sourceTIOdataRow, true);
-                                        extensionDict.Data = sourceTIO.XDATAValueCollection;
+                                        gmData.Data = sourceTIO.XDATAValueCollection;
                                         // Code 2810 needs an explicit KODAS field in its OD data,
                                         // since the table covers more than this single code.
                                         if (pavadinimoIntPart == 2810)
-                                            extensionDict.Data.Add("KODAS", "2810");
+                                            gmData.Data.Add("KODAS", "2810");
                                     }
                                     switch (entityType)
                                     {
@@ -169,7 +169,7 @@ namespace SkaiTopas
                                             if (blockName == "0000_2")
                                             {
                                                 blockName = "0000";
-                                                extensionDict.Gkodas = blockName;
+                                                gmData.Gkodas = blockName;
                                             }
                                             // A "_XY" block is rebuilt as a three-vertex leader
                                             // polyline plus loose texts on layer "0001". It then
@@ -179,7 +179,7 @@ namespace SkaiTopas
                                             if (blockName == "_XY")
                                             {
                                                 pointAmt++;
-                                                extensionDict.Gkodas = "0001";
+                                                gmData.Gkodas = "0001";
                                                 BlockRefParameters params1 = new BlockRefParameters(br, trans);
                                                 Point2d fp = br.Position.ToPoint2d();
                                                 // Fallback leader geometry, used when the visibility
@@ -189,13 +189,13 @@ namespace SkaiTopas
                                                 Point2d fp3 = fp2.GetPolarPoint(0, 11);
                                                 DynamicBlockReferencePropertyCollection properties = params1.BlockRefDynPropColl;
                                                 double pk1A = 0, pk1K = 0, pk1I = 0, pk2A = 0, pk2K = 0, pk2I = 0, angle = 0;
-                                                string statusCol = "";
+                                                string matomumoBusena = "";
                                                 foreach (DynamicBlockReferenceProperty property in properties)
                                                 {
                                                     switch (property.PropertyName)
                                                     {
                                                         case "Matomumas":
-                                                            statusCol = property.Value.ToString();
+                                                            matomumoBusena = property.Value.ToString();
                                                             break;
                                                         case "KIA":
                                                             pk1A = (double)property.Value;
@@ -220,7 +220,7 @@ namespace SkaiTopas
                                                             break;
                                                     }
                                                 }
-                                                switch (statusCol)
+                                                switch (matomumoBusena)
                                                 {
                                                     // The left and right states use the block's own
                                                     // dynamic distances and angles, with both angles
@@ -240,7 +240,7 @@ namespace SkaiTopas
                                                 pline.AddVertexAt(0, fp, 0, 0, 0);
                                                 pline.AddVertexAt(1, fp2, 0, 0, 0);
                                                 pline.AddVertexAt(2, fp3, 0, 0, 0);
-                                                pline.Layer = extensionDict.Gkodas;
+                                                pline.Layer = gmData.Gkodas;
                                                 pline.ColorIndex = 256;
                                                 pline.LineWeight = LineWeight.ByLayer;
                                                 pline.LinetypeScale = 1;
@@ -282,12 +282,12 @@ namespace SkaiTopas
                                             SkaiTopasDataSet.GeoMapGKTRobject blokas = MyCommands.DataSet.GmGKTRobjects.Find(blockName, SkaiTopasDataSet.GeoMapGKTRobjectType.Blokas);
                                             if (blokas == null)
                                                 break;
-                                            extensionDict.Gkodas = blokas.GCode;
+                                            gmData.Gkodas = blokas.GCode;
                                             pointAmt++;
                                             BlockRefParameters params2 = new BlockRefParameters(br, trans);
                                             ObjectId blockId = temp_bt[blockName];
                                             BlockTableRecord blockTableRecord = (BlockTableRecord)temp_trans.GetObject(blockId, OpenMode.ForRead);
-                                            HashSet<string> tagsInMyDoc = blockTableRecord.GetAttributeTags(temp_trans);
+                                            HashSet<string> templateTags = blockTableRecord.GetAttributeTags(temp_trans);
                                             BlockReference myBr = new BlockReference(br.Position, blockId)
                                             {
                                                 Rotation = br.Rotation,
@@ -301,7 +301,7 @@ namespace SkaiTopas
                                             myBr.Linetype = "ByLayer";
                                             // Attribute references are created from the template
                                             // definition, so only tags defined there exist on the
-                                            // new reference. tagsInMyDoc is used to decide which
+                                            // new reference. templateTags is used to decide which
                                             // source values can be copied directly.
                                             myBr.NewBlockRefAppendAttribFromBlockDef(temp_trans, blockTableRecord);
                                             idsToConvert.Add(myBr.ObjectId);
@@ -385,7 +385,7 @@ namespace SkaiTopas
                                                 // GeoMapBlocksToAddAttributesAsText. They are added
                                                 // as visible loose texts on the block's layer. For
                                                 // other blocks those values are lost.
-                                                if (tagsInMyDoc.Contains(tag))
+                                                if (templateTags.Contains(tag))
                                                 {
                                                     AttributeReference attRef = myBr.GetAttributeReference(temp_trans, tag, OpenMode.ForWrite);
                                                     AttribRefParameters attParameters = params2.AttribRefParams[tag];
@@ -417,7 +417,7 @@ namespace SkaiTopas
                                             {
                                                 foreach (string tag in MyCommands.DataSet.GMExportRules.AttributesZeroIifEmpty[pavadinimas])
                                                 {
-                                                    if (tagsInMyDoc.Contains(tag))
+                                                    if (templateTags.Contains(tag))
                                                     {
                                                         AttributeReference attRefObj = myBr.GetAttributeReference(temp_trans, tag, OpenMode.ForRead);
                                                         if (attRefObj.TextString.Length == 0)
@@ -431,7 +431,7 @@ namespace SkaiTopas
                                             }
                                             // Overwrites the licence attribute even when the user
                                             // pressed ENTER, leaving it as an empty string.
-                                            if (tagsInMyDoc.Contains(qualpassportAttrName))
+                                            if (templateTags.Contains(qualpassportAttrName))
                                             {
                                                 AttributeReference attRefObj = myBr.GetAttributeReference(temp_trans, qualpassportAttrName, OpenMode.ForWrite);
                                                 attRefObj.TextString = qualpassportAttrValue;
@@ -503,7 +503,7 @@ namespace SkaiTopas
                                                 line = MyCommands.DataSet.GmGKTRobjects.Find(pavadinimas, SkaiTopasDataSet.GeoMapGKTRobjectType.Linija);
                                             if (line == null)
                                                 break;
-                                            extensionDict.Gkodas = line.GCode;
+                                            gmData.Gkodas = line.GCode;
                                             lineAmt++;
                                             Polyline newPline = new Polyline();
                                             for (int i = 0; i < polyline.NumberOfVertices; i++)
@@ -535,7 +535,7 @@ namespace SkaiTopas
                                             hatchClass = MyCommands.DataSet.GmGKTRobjects.Find(pavadinimas, SkaiTopasDataSet.GeoMapGKTRobjectType.Strichas);
                                             if (hatchClass != null)
                                             {
-                                                extensionDict.Gkodas = hatchClass.GCode;
+                                                gmData.Gkodas = hatchClass.GCode;
                                                 string hatchName = hatchClass.PropertyName;
                                                 polyAmt++;
                                                 Hatch newHatch = new Hatch();
@@ -616,35 +616,35 @@ namespace SkaiTopas
                                             {
                                                 case "0000_1":
                                                     dedamasLayer = "0000";
-                                                    extensionDict.Gkodas = dedamasLayer;
+                                                    gmData.Gkodas = dedamasLayer;
                                                     break;
                                                 case "0000_3":
                                                     dedamasLayer = "0000";
-                                                    extensionDict.Gkodas = dedamasLayer;
+                                                    gmData.Gkodas = dedamasLayer;
                                                     break;
                                                 case "0000_4":
                                                     dedamasLayer = "0000";
-                                                    extensionDict.Gkodas = dedamasLayer;
+                                                    gmData.Gkodas = dedamasLayer;
                                                     break;
                                                 case "0000_5":
                                                     dedamasLayer = "0000";
-                                                    extensionDict.Gkodas = dedamasLayer;
+                                                    gmData.Gkodas = dedamasLayer;
                                                     break;
                                                 case "0000_6":
                                                     dedamasLayer = "0000";
-                                                    extensionDict.Gkodas = dedamasLayer;
+                                                    gmData.Gkodas = dedamasLayer;
                                                     break;
                                                 case "0000_7":
                                                     dedamasLayer = "0000";
-                                                    extensionDict.Gkodas = dedamasLayer;
+                                                    gmData.Gkodas = dedamasLayer;
                                                     break;
                                                 case "0000_8":
                                                     dedamasLayer = "0000";
-                                                    extensionDict.Gkodas = dedamasLayer;
+                                                    gmData.Gkodas = dedamasLayer;
                                                     break;
                                                 case "_XY":
                                                     dedamasLayer = "0001";
-                                                    extensionDict.Gkodas = dedamasLayer;
+                                                    gmData.Gkodas = dedamasLayer;
                                                     break;
                                                 default:
                                                     // Text codes not found in the catalogue are put on
@@ -654,10 +654,10 @@ namespace SkaiTopas
                                                     if (text == null)
                                                     {
                                                         dedamasLayer = "2801";
-                                                        extensionDict.Gkodas = dedamasLayer;
+                                                        gmData.Gkodas = dedamasLayer;
                                                         break;
                                                     }
-                                                    extensionDict.Gkodas = text.GCode;
+                                                    gmData.Gkodas = text.GCode;
                                                     break;
                                             }
                                             textAmt++;
@@ -695,7 +695,7 @@ namespace SkaiTopas
                                     // GM_data instance.
                                     foreach (ObjectId idd in idsToConvert)
                                     {
-                                        handlesToCodes.Add(idd.Handle, extensionDict);
+                                        handlesToCodes.Add(idd.Handle, gmData);
                                     }
                                 }
                             }
@@ -714,9 +714,9 @@ namespace SkaiTopas
                     {
                         temp_db = temp_doc.Database;
                         Autodesk.Gis.Map.Project.ProjectModel gmProj = Autodesk.Gis.Map.HostMapApplicationServices.Application.GetProjectForDB(temp_db);
-                        Autodesk.Gis.Map.ObjectData.Tables odTables0 = gmProj.ODTables;
-                        Autodesk.Gis.Map.ObjectData.Record record14 = null;
-                        Autodesk.Gis.Map.Utilities.MapValue mapValue14 = null;
+                        Autodesk.Gis.Map.ObjectData.Tables odTables = gmProj.ODTables;
+                        Autodesk.Gis.Map.ObjectData.Record record = null;
+                        Autodesk.Gis.Map.Utilities.MapValue mapValue = null;
                         using (Transaction trans = temp_db.TransactionManager.StartTransaction())
                         {
                             foreach (Handle handle in handlesToCodes.Keys)
@@ -726,65 +726,65 @@ namespace SkaiTopas
                                 // again here.
                                 ObjectId idd = temp_db.GetObjectId(false, handle, 0);
                                 GM_data data = handlesToCodes[handle];
-                                Entity das = (Entity)trans.GetObject(idd, OpenMode.ForWrite);
+                                Entity ent = (Entity)trans.GetObject(idd, OpenMode.ForWrite);
                                 // Every copy with a GCode gets a record in the "Atributai" table,
                                 // whose first field holds the code.
                                 if (data.Gkodas.Length > 0)
                                 {
-                                    Autodesk.Gis.Map.ObjectData.Table table = odTables0["Atributai"];
-                                    record14 = Autodesk.Gis.Map.ObjectData.Record.Create();
-                                    table.InitRecord(record14);
-                                    mapValue14 = record14[0];
-                                    mapValue14.Assign(data.Gkodas);
-                                    table.AddRecord(record14, das);
-                                    mapValue14.Dispose();
-                                    record14.Dispose();
+                                    Autodesk.Gis.Map.ObjectData.Table table = odTables["Atributai"];
+                                    record = Autodesk.Gis.Map.ObjectData.Record.Create();
+                                    table.InitRecord(record);
+                                    mapValue = record[0];
+                                    mapValue.Assign(data.Gkodas);
+                                    table.AddRecord(record, ent);
+                                    mapValue.Dispose();
+                                    record.Dispose();
                                     table.Dispose();
                                 }
                                 // The per-code table is filled only if the opened drawing defines
                                 // it. Fields are matched by name against the collected data and
                                 // converted to the field's data type. The licence field is filled
                                 // separately from the prompt value.
-                                if (data.ODtableName.Length > 0 && odTables0.IsTableDefined(data.ODtableName))
+                                if (data.ODtableName.Length > 0 && odTables.IsTableDefined(data.ODtableName))
                                 {
-                                    Autodesk.Gis.Map.ObjectData.Table table = odTables0[data.ODtableName];
+                                    Autodesk.Gis.Map.ObjectData.Table table = odTables[data.ODtableName];
                                     Autodesk.Gis.Map.ObjectData.FieldDefinitions fieldDefinitions = table.FieldDefinitions;
-                                    record14 = Autodesk.Gis.Map.ObjectData.Record.Create();
-                                    table.InitRecord(record14);
-                                    // For a record with no fields, mapValue14 is disposed below
+                                    record = Autodesk.Gis.Map.ObjectData.Record.Create();
+                                    table.InitRecord(record);
+                                    // For a record with no fields, mapValue is disposed below
                                     // while still holding the value from the previous record, or
                                     // the null it started with.
-                                    for (int i = 0; i < record14.Count; i++)
+                                    for (int i = 0; i < record.Count; i++)
                                     {
-                                        mapValue14 = record14[i];
+                                        mapValue = record[i];
                                         string fieldName = fieldDefinitions[i].Name;
                                         if (fieldName == qualpassportAttrName)
-                                            mapValue14.Assign(qualpassportAttrValue);
+                                            mapValue.Assign(qualpassportAttrValue);
                                         if (data.Data.ContainsKey(fieldName))
                                         {
-                                            switch (mapValue14.Type)
+                                            switch (mapValue.Type)
                                             {
                                                 case Autodesk.Gis.Map.Constants.DataType.Integer:
-                                                    mapValue14.Assign(data.Data[fieldName].ToMyInteger(out bool x1));
+                                                    mapValue.Assign(data.Data[fieldName].ToMyInteger(out bool x1));
                                                     break;
                                                 case Autodesk.Gis.Map.Constants.DataType.Character:
-                                                    mapValue14.Assign(data.Data[fieldName]);
+                                                    mapValue.Assign(data.Data[fieldName]);
                                                     break;
                                                 case Autodesk.Gis.Map.Constants.DataType.Real:
-                                                    mapValue14.Assign(data.Data[fieldName].ToMyDouble(out bool x2));
+                                                    mapValue.Assign(data.Data[fieldName].ToMyDouble(out bool x2));
                                                     break;
                                             }
                                         }
                                     }
-                                    table.AddRecord(record14, das);
-                                    mapValue14.Dispose();
-                                    record14.Dispose();
+                                    table.AddRecord(record, ent);
+                                    mapValue.Dispose();
+                                    record.Dispose();
                                     table.Dispose();
                                 }
                             }
                             trans.Commit();
                         }
-                        odTables0.Dispose();
+                        odTables.Dispose();
                         gmProj.Dispose();
                     }
                     // Activates the new document before the summary, so the zoom command runs in

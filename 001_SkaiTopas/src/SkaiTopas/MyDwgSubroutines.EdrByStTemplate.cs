@@ -87,9 +87,9 @@ namespace SkaiTopas
                     dbClone.Ltscale = ltScale;
 
                     //counters initialize
-                    int countPointsPlanned = 0;
+                    int countObjectsPlanned = 0;
                     int countMatched = 0;
-                    int countPoints = 0;
+                    int countAllObjects = 0;
                     int countLines = 0;
                     int countPolygons = 0;
                     int countTexts = 0;
@@ -121,7 +121,7 @@ namespace SkaiTopas
                                 SkaiTopasDataSet.TIO_Row tIO_Row1 = id.GetTIOrow(tr);
                                 // This counts every model space object, classified or not, and
                                 // gives the first total in the report.
-                                countPoints += 1;
+                                countAllObjects += 1;
                                 //matching modelspace object name to constraints in the list
                                 if (tIO_Row1 != null)
                                 {
@@ -155,11 +155,11 @@ namespace SkaiTopas
                                             {
                                                 continue;
                                             }
-                                            countPointsPlanned += 1;
+                                            countObjectsPlanned += 1;
                                         }
                                         else if (attrPointName_IsIdPoint && export_XY_andAppend)
                                         {
-                                            countPointsPlanned += 1;
+                                            countObjectsPlanned += 1;
                                         }
                                         else
                                         {
@@ -169,7 +169,7 @@ namespace SkaiTopas
                                     }
                                     else if (attrPointName_IsXY && export_XY_andAppend)
                                     {
-                                        countPointsPlanned += 1;
+                                        countObjectsPlanned += 1;
                                     }
                                     else
                                     {
@@ -182,7 +182,7 @@ namespace SkaiTopas
                                         case "INSERT":
                                             {
                                                 Autodesk.AutoCAD.DatabaseServices.BlockReference bkNewRef;
-                                                Autodesk.AutoCAD.DatabaseServices.BlockReference bkColorRef = (Autodesk.AutoCAD.DatabaseServices.BlockReference)tr.GetObject(id, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                                                Autodesk.AutoCAD.DatabaseServices.BlockReference bkSourceRef = (Autodesk.AutoCAD.DatabaseServices.BlockReference)tr.GetObject(id, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
                                                 string name = attrPointName;
 
                                                 //check if it is NOT external block
@@ -191,7 +191,7 @@ namespace SkaiTopas
                                                 countMatched += 1;
 
                                                 //get block paramters
-                                                BlockRefParameters bParamsNew = new BlockRefParameters(bkColorRef, tr);
+                                                BlockRefParameters bParamsSource = new BlockRefParameters(bkSourceRef, tr);
 
                                                 // create newobject with same parameters
                                                 Autodesk.AutoCAD.DatabaseServices.ObjectId blockId = bk[name];
@@ -205,9 +205,9 @@ namespace SkaiTopas
                                                 // definition, not the source one, and takes only
                                                 // position, rotation and scale from the source, so
                                                 // the template's graphics replace the drawing's.
-                                                bkNewRef = new Autodesk.AutoCAD.DatabaseServices.BlockReference(bkColorRef.Position, blockId);
-                                                bkNewRef.Rotation = bkColorRef.Rotation;
-                                                bkNewRef.ScaleFactors = bkColorRef.ScaleFactors;
+                                                bkNewRef = new Autodesk.AutoCAD.DatabaseServices.BlockReference(bkSourceRef.Position, blockId);
+                                                bkNewRef.Rotation = bkSourceRef.Rotation;
+                                                bkNewRef.ScaleFactors = bkSourceRef.ScaleFactors;
 
                                                 // The "_XY" objects are placed on layer "2801" in
                                                 // the new drawing; every other code uses its own
@@ -221,8 +221,8 @@ namespace SkaiTopas
                                                 {
                                                     bkNewRef.Layer = attrPointName;
                                                 }
-                                                bkNewRef.ColorIndex = bkColorRef.ColorIndex;
-                                                bkNewRef.LineWeight = bkColorRef.LineWeight;
+                                                bkNewRef.ColorIndex = bkSourceRef.ColorIndex;
+                                                bkNewRef.LineWeight = bkSourceRef.LineWeight;
 
                                                 //add point to clone
                                                 btrCloneModSp.AppendEntity(bkNewRef);
@@ -232,19 +232,19 @@ namespace SkaiTopas
                                                 // the source's.
                                                 trClone.AddNewlyCreatedDBObject(bkNewRef, true);
 
-                                                bkNewRef.Linetype = bkColorRef.Linetype;
+                                                bkNewRef.Linetype = bkSourceRef.Linetype;
 
                                                 //pasting attributes if exists
                                                 bkNewRef.NewBlockRefAppendAttribFromBlockDef(trClone, bkDef);
 
                                                 //if is dynamic block
-                                                if (bParamsNew.IsDynamicBlock)
+                                                if (bParamsSource.IsDynamicBlock)
                                                 {
                                                     string dynamic_layerName = "0001";
                                                     bool slopeIdPoint = (MyCommands.DataSet.TIO.SlopeIdPointNamesList.Contains(attrPointName));
 
                                                     //get anonymous block definition
-                                                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord anonymDefinition = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bkColorRef.BlockTableRecord, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                                                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord anonymDefinition = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bkSourceRef.BlockTableRecord, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
 
                                                     //loop through anonymous blockdef inside objects
 
@@ -265,7 +265,7 @@ namespace SkaiTopas
                                                                 textBClone.TextStyleId = textStyleID;
                                                                 textBClone.TextString = textBSource.TextString;
                                                                 textBClone.Layer = dynamic_layerName;
-                                                                textBClone.ColorIndex = bkColorRef.ColorIndex; ;
+                                                                textBClone.ColorIndex = bkSourceRef.ColorIndex; ;
                                                                 textBClone.WidthFactor = textBSource.WidthFactor;
                                                                 textBClone.Height = textBSource.Height;
 
@@ -273,15 +273,15 @@ namespace SkaiTopas
                                                                 // rotation and scale carry over. Position and
                                                                 // alignment point are then set again from the
                                                                 // transformed source points.
-                                                                textBClone.TransformBy(bParamsNew.BlockTransform);
-                                                                textBClone.Position = bParamsNew.BlockTransform * textBSource.Position;
+                                                                textBClone.TransformBy(bParamsSource.BlockTransform);
+                                                                textBClone.Position = bParamsSource.BlockTransform * textBSource.Position;
                                                                 textBClone.Justify = textBSource.Justify;
                                                                 // The alignment point is only used for
                                                                 // justifications other than BaseLeft, so it is
                                                                 // copied only in that case.
                                                                 if (textBSource.Justify != Autodesk.AutoCAD.DatabaseServices.AttachmentPoint.BaseLeft)
                                                                 {
-                                                                    textBClone.AlignmentPoint = bParamsNew.BlockTransform * textBSource.AlignmentPoint;
+                                                                    textBClone.AlignmentPoint = bParamsSource.BlockTransform * textBSource.AlignmentPoint;
                                                                 }
 
 
@@ -309,13 +309,13 @@ namespace SkaiTopas
 
                                                                 }
                                                                 polylineBClone.Layer = dynamic_layerName;
-                                                                polylineBClone.ColorIndex = bkColorRef.ColorIndex;
+                                                                polylineBClone.ColorIndex = bkSourceRef.ColorIndex;
                                                                 polylineBClone.LinetypeScale = 1d;
                                                                 polylineBClone.Elevation = 0d;
-                                                                polylineBClone.LineWeight = bkColorRef.LineWeight;
+                                                                polylineBClone.LineWeight = bkSourceRef.LineWeight;
 
                                                                 //transform
-                                                                polylineBClone.TransformBy(bParamsNew.BlockTransform);
+                                                                polylineBClone.TransformBy(bParamsSource.BlockTransform);
 
                                                                 //add to cloned db
                                                                 btrCloneModSp.AppendEntity(polylineBClone);
@@ -335,12 +335,12 @@ namespace SkaiTopas
                                                 if (attrPointName_IsXY)
                                                 {
                                                     // set by parameters from TIO row if changed.
-                                                    bkNewRef.SetByParameters(trClone, bParamsNew, null);
+                                                    bkNewRef.SetByParameters(trClone, bParamsSource, null);
                                                 }
                                                 else
                                                 {
                                                     // setting parameters directly from original 
-                                                    foreach (string tag in bParamsNew.AttribRefParams.Keys)
+                                                    foreach (string tag in bParamsSource.AttribRefParams.Keys)
                                                     {
                                                         //if block refference doesnt have attribute with such tag - skip and continue
                                                         if (!tags.Contains(tag))
@@ -351,7 +351,7 @@ namespace SkaiTopas
                                                         //get atribute reference from new block refference
                                                         Autodesk.AutoCAD.DatabaseServices.AttributeReference anAtrRef = bkNewRef.GetAttributeReference(trClone, tag, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                                                         //get anAtrRef attribRef parameters (new one from previous sources)
-                                                        AttribRefParameters anAtrRefParameters = bParamsNew.AttribRefParams[tag];
+                                                        AttribRefParameters anAtrRefParameters = bParamsSource.AttribRefParams[tag];
                                                         //set attributeReference based on. Old one  parameters
                                                         anAtrRefParameters.SetAttributeReferenceParameters(anAtrRef);
                                                         //set text style
@@ -575,9 +575,9 @@ namespace SkaiTopas
                     // two totals can differ.
                     System.Windows.Forms.MessageBox.Show(
                         "Iš viso modelio erdvėje rasta objektų: "
-                        + countPoints.ToString()
+                        + countAllObjects.ToString()
                         + Environment.NewLine + " Rasta GKTR 3.01:2023 atitinkančių objektų: "
-                        + countPointsPlanned.ToString()
+                        + countObjectsPlanned.ToString()
                         + Environment.NewLine + " Perkelta objektų: "
                         + (countTexts + countLines + countMatched + countPolygons).ToString()
                         + Environment.NewLine + "  iš jų taškinių - "

@@ -131,19 +131,19 @@ namespace SkaiTopas
                                 db.SetLayer(tr, row.Kodas, row.Spalva, row.Kodas, row.Storis, row.Pavadinimas, false);
 
                                 ObjectId blockDefId = bt[toolKODAS];
-                                BlockTableRecord piketu = tr.GetObject(blockDefId, OpenMode.ForRead) as BlockTableRecord;
+                                BlockTableRecord blockDef = tr.GetObject(blockDefId, OpenMode.ForRead) as BlockTableRecord;
                               
                                 // The definition is refreshed from the template and the row before
                                 // the new reference is built. The new reference then picks up the
                                 // refreshed attribute definitions.
-                                piketu = piketu.RenewByTemplate(row, tr,bt);
+                                blockDef = blockDef.RenewByTemplate(row, tr,bt);
                                 
                                 BlockReference brNew = new BlockReference(Point3d.Origin, blockDefId);
                                 // A block defined with uniform scaling cannot hold the source's
                                 // non-uniform transform. Only rotation and position are kept, and
                                 // the smaller of the X and Y scales is used, so X=2, Y=1.5 gives
                                 // 1.5 on every axis.
-                                if ((piketu.BlockScaling == BlockScaling.Uniform) && (!blockRefParams.BlockTransform.IsUniformlyScaled()))
+                                if ((blockDef.BlockScaling == BlockScaling.Uniform) && (!blockRefParams.BlockTransform.IsUniformlyScaled()))
                                 {
                                     brNew.Rotation = br.Rotation;
                                     double scale = br.ScaleFactors.X;
@@ -183,7 +183,7 @@ namespace SkaiTopas
                                 // Attributes are created from the refreshed definition before the
                                 // height is copied, because the lookup for "Altitude" needs them
                                 // to exist.
-                                brNew.NewBlockRefAppendAttribFromBlockDef(tr,piketu);
+                                brNew.NewBlockRefAppendAttribFromBlockDef(tr,blockDef);
 
                                 // Only the text and position of AUKSTIS are carried over. If the
                                 // source lacks it, the new block keeps the default value from its
@@ -192,10 +192,10 @@ namespace SkaiTopas
                                 {
                                     AttribRefParameters tmpPrms = blockRefParams.AttribRefParams["AUKSTIS"];
 
-                                    AttributeReference attrSrc = brNew.GetAttributeReference(tr, "Altitude", OpenMode.ForWrite);
+                                    AttributeReference attrAltitude = brNew.GetAttributeReference(tr, "Altitude", OpenMode.ForWrite);
 
-                                    attrSrc.TextString = tmpPrms.TextString;
-                                    attrSrc.Position = tmpPrms.Position;
+                                    attrAltitude.TextString = tmpPrms.TextString;
+                                    attrAltitude.Position = tmpPrms.Position;
 
                                 }
 
@@ -492,7 +492,7 @@ namespace SkaiTopas
             // dialog.
             if (topologies[0].IsValid)
             {
-                bool ifPolygonIsFilled = true;
+                bool checkWorkingAreaNotFilled = true;
                 Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
                 PromptKeywordOptions pko = new PromptKeywordOptions("\nTikrinti darbo ribos užpildymą?: ");
                 pko.Keywords.Add("Taip");
@@ -505,11 +505,11 @@ namespace SkaiTopas
                 // keeps it on.
                 if (pr.Status == PromptStatus.OK && pr.StringResult.Substring(0, 1) == "N")
                 {
-                    ifPolygonIsFilled = false;
+                    checkWorkingAreaNotFilled = false;
                 }
-                topologies[0].CheckTopologies(ifPolygonIsFilled);
+                topologies[0].CheckTopologies(checkWorkingAreaNotFilled);
 
-                Dialogs.CheckTopology.Dlg_CheckTopology form = new Dialogs.CheckTopology.Dlg_CheckTopology(topologies, ifPolygonIsFilled);
+                Dialogs.CheckTopology.Dlg_CheckTopology form = new Dialogs.CheckTopology.Dlg_CheckTopology(topologies, checkWorkingAreaNotFilled);
                 // The dialog is modeless, so it receives the topology groups after the check has
                 // already run and stays open while the user edits.
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModelessWindow(Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle, form, true);
@@ -523,20 +523,18 @@ namespace SkaiTopas
             Database db = doc.Database;
             Editor ed = doc.Editor;
 
-            int terrainObjectsLength = Constants.TopolgiesLayers.Count;
+            int topologyLayerCount = Constants.TopolgiesLayers.Count;
             // The filter has one slot for each topology layer plus the opening and closing OR
             // operators. With 3 layers that is 5 entries, using indexes 0 through 4.
-            TypedValue[] filterList = new TypedValue[terrainObjectsLength + 2];
+            TypedValue[] filterList = new TypedValue[topologyLayerCount + 2];
             filterList.SetValue(new TypedValue((int)DxfCode.Operator, "<OR"), 0);
-            for (int i = 1; i <= terrainObjectsLength; i++)
+            for (int i = 1; i <= topologyLayerCount; i++)
             {
                 // This assumes the TopologyRules keys are exactly the values 0 to Count-1. A gap
                 // in the enum values would make this lookup fail.
-                TopologyLayer tl = Constants.TopolgiesLayers[(TopologyRules)(byte)(i - 1)];
-                string layerName = tl.Name;
-                filterList.SetValue(new TypedValue((int)DxfCode.LayerName, layerName), i);
+                filterList.SetValue(new TypedValue((int)DxfCode.LayerName, Constants.TopolgiesLayers[(TopologyRules)(byte)(i - 1)].Name), i);
             }
-            filterList.SetValue(new TypedValue((int)DxfCode.Operator, "OR>"), terrainObjectsLength + 1);
+            filterList.SetValue(new TypedValue((int)DxfCode.Operator, "OR>"), topologyLayerCount + 1);
 
             SelectionFilter selFilter = new SelectionFilter(filterList);
             // SelectAll takes no user input. It finds every entity on the topology layers, in any

@@ -18,10 +18,10 @@ namespace SkaiTopas
 
         public void PolylineTo3Dpolyline()
         {
-            Document blokuotasDokumentas = Application.DocumentManager.MdiActiveDocument;
-            Database brezinys = blokuotasDokumentas.Database;
-            Editor redaktorius = blokuotasDokumentas.Editor;
-            const string tasku_sluoksnis = "_ST_Poli3D";
+            Document dokumentas = Application.DocumentManager.MdiActiveDocument;
+            Database brezinys = dokumentas.Database;
+            Editor redaktorius = dokumentas.Editor;
+            const string poli3D_sluoksnis = "_ST_Poli3D";
 
             //Parenkamos LWPOLYLINE objektai.
             SelectionFilter selectionFilter_LWPOLYLINE = new SelectionFilter(new[] { new TypedValue((int)DxfCode.Start, "LWPOLYLINE") });
@@ -46,7 +46,7 @@ namespace SkaiTopas
                     using (var transakcija = brezinys.TransactionManager.StartTransaction())
                     {
                         //ŠITAS SLUOKSNIS BĖR KONSTRUKCINĘ GEOMETRIJĄ!
-                        MyExtensions.SetLayer(brezinys, transakcija, tasku_sluoksnis, 7, "Continuous", -3, "", false, false);
+                        MyExtensions.SetLayer(brezinys, transakcija, poli3D_sluoksnis, 7, "Continuous", -3, "", false, false);
 
                         Point3dCollection points3DCollection = new Point3dCollection();
                         foreach (SelectedObject point in allpoints.Value)
@@ -133,7 +133,7 @@ namespace SkaiTopas
                                                         // This is the plan-view length of the whole span,
                                                         // used as the denominator for each in-between
                                                         // vertex's share.
-                                                        double tarp_u_ir_x_AtstumasKalnu_2d = MyExtensions.GetDistance2d(polilinijosPointCollection, i, x);
+                                                        double tarp_i_ir_x_Atstumas2d = MyExtensions.GetDistance2d(polilinijosPointCollection, i, x);
 
                                                         double atstumas2d = 0;
                                                         // Only the strictly inner vertices are changed; both
@@ -149,9 +149,9 @@ namespace SkaiTopas
                                                             // Example: start Z 10, end Z 12, span 20 long,
                                                             // vertex 5 along gives a fraction of 0.25, a shift
                                                             // of -0.5 and a new Z of 10.5.
-                                                            double atstumo2_pakoregavimas = atstumas2d / tarp_u_ir_x_AtstumasKalnu_2d;
-                                                            double tarp_U_ir_X__Aukscio_Pasislinkimas = aukčiųSkirtumas * atstumo2_pakoregavimas;
-                                                            double naujas_y_aukstis = aukstis_i - tarp_U_ir_X__Aukscio_Pasislinkimas;
+                                                            double atstumo2_pakoregavimas = atstumas2d / tarp_i_ir_x_Atstumas2d;
+                                                            double tarp_i_ir_x_AukscioPasislinkimas = aukčiųSkirtumas * atstumo2_pakoregavimas;
+                                                            double naujas_y_aukstis = aukstis_i - tarp_i_ir_x_AukscioPasislinkimas;
 
                                                             polilinijosPointCollection[y] = new Point3d(polilinijosPointCollection[y].X, polilinijosPointCollection[y].Y, naujas_y_aukstis);
                                                         }
@@ -177,29 +177,29 @@ namespace SkaiTopas
                                     // were actually drawn, for the summary message.
                                     inicializuotasLWPOLYLINE_Skaicius++;
 
-                                    Polyline3d dbTinklas = new Polyline3d();
+                                    Polyline3d poli3D = new Polyline3d();
                                     foreach (Point3d vertex in polilinijosPointCollection)
                                     {
                                         PolylineVertex3d dbViršune = new PolylineVertex3d(vertex);
-                                        dbTinklas.AppendVertex(dbViršune);
+                                        poli3D.AppendVertex(dbViršune);
                                         dbViršune.Dispose();
                                     }
-                                    dbTinklas.Closed = parinktaPolilinija.Closed;
+                                    poli3D.Closed = parinktaPolilinija.Closed;
 
                                     // Defaults are applied first so the ByLayer settings below
                                     // override them.
-                                    dbTinklas.SetDatabaseDefaults();
-                                    dbTinklas.Layer = tasku_sluoksnis;
-                                    dbTinklas.ColorIndex = 256;
-                                    dbTinklas.LineWeight = LineWeight.ByLayer;
-                                    dbTinklas.Linetype = "ByLayer";
-                                    dbTinklas.LinetypeScale = 1;
-                                    dbTinklas.Transparency = new Autodesk.AutoCAD.Colors.Transparency(Autodesk.AutoCAD.Colors.TransparencyMethod.ByLayer);
+                                    poli3D.SetDatabaseDefaults();
+                                    poli3D.Layer = poli3D_sluoksnis;
+                                    poli3D.ColorIndex = 256;
+                                    poli3D.LineWeight = LineWeight.ByLayer;
+                                    poli3D.Linetype = "ByLayer";
+                                    poli3D.LinetypeScale = 1;
+                                    poli3D.Transparency = new Autodesk.AutoCAD.Colors.Transparency(Autodesk.AutoCAD.Colors.TransparencyMethod.ByLayer);
 
-                                    currentSpace.AppendEntity(dbTinklas);
+                                    currentSpace.AppendEntity(poli3D);
                                     // Registering with the transaction must follow AppendEntity,
                                     // or the entity is not tracked and committed.
-                                    transakcija.AddNewlyCreatedDBObject(dbTinklas, true);
+                                    transakcija.AddNewlyCreatedDBObject(poli3D, true);
 
                                 }
                             }
@@ -222,9 +222,9 @@ namespace SkaiTopas
 
         public void PolylineStraightenOut()
         {
-            Document blokuotasDokumentas = Application.DocumentManager.MdiActiveDocument;
-            Database brezinys = blokuotasDokumentas.Database;
-            Editor redaktorius = blokuotasDokumentas.Editor;
+            Document dokumentas = Application.DocumentManager.MdiActiveDocument;
+            Database brezinys = dokumentas.Database;
+            Editor redaktorius = dokumentas.Editor;
             const string naujosLinijos_sluoksnis = "_ST_IstiesintaLauzte";
 
             //Parenkamos LWPOLYLINE objektai.
@@ -241,23 +241,22 @@ namespace SkaiTopas
                 using (var transakcija = brezinys.TransactionManager.StartTransaction())
                 {
                     Polyline parinktaPolilinija = (Polyline)transakcija.GetObject(pickedLWPOLYS.Value[0].ObjectId, OpenMode.ForRead);
-                    // This holds the segment count, not the vertex count. The check below needs at
-                    // least two segments, meaning three vertices.
-                    int verticesCount = parinktaPolilinija.NumberOfVertices - 1;
+                    // The check below needs at least two segments, meaning three vertices.
+                    int segmentCount = parinktaPolilinija.NumberOfVertices - 1;
 
-                    if (verticesCount > 1)
+                    if (segmentCount > 1)
                     {
                         double vidutinisPolitinijosKampas = 0;
                         Vector2d kampuVektoriuSuma = new Vector2d();
-                        double atstumasTarpPoTasku = parinktaPolilinija.Length;
+                        double polilinijosIlgis = parinktaPolilinija.Length;
 
                         Point2d startPoint = parinktaPolilinija.GetPoint2dAt(0);
 
-                        for (int i = 0; i < verticesCount; i++)
+                        for (int i = 0; i < segmentCount; i++)
                         {
-                            Point2d siRodyklePoint = parinktaPolilinija.GetPoint2dAt(i);
-                            Point2d ziuriRodyklePoint = parinktaPolilinija.GetPoint2dAt(i + 1);
-                            kampuVektoriuSuma = kampuVektoriuSuma.Add(new Vector2d(1, 0).RotateBy(Functions.DKXY(siRodyklePoint.X, siRodyklePoint.Y, ziuriRodyklePoint.X, ziuriRodyklePoint.Y)));
+                            Point2d atkarposPradzia = parinktaPolilinija.GetPoint2dAt(i);
+                            Point2d atkarposGalas = parinktaPolilinija.GetPoint2dAt(i + 1);
+                            kampuVektoriuSuma = kampuVektoriuSuma.Add(new Vector2d(1, 0).RotateBy(Functions.DKXY(atkarposPradzia.X, atkarposPradzia.Y, atkarposGalas.X, atkarposGalas.Y)));
                         }
 
                         // The mean direction of the per-segment values from DKXY, taken from the
@@ -265,19 +264,19 @@ namespace SkaiTopas
                         vidutinisPolitinijosKampas = kampuVektoriuSuma.Angle;
                         // The vector is as long as the whole polyline, so the trial segment
                         // reaches at least as far as the last vertex's projection.
-                        Vector2d krypties_Vektorius = new Vector2d(atstumasTarpPoTasku, 0).RotateBy(vidutinisPolitinijosKampas);
+                        Vector2d krypties_Vektorius = new Vector2d(polilinijosIlgis, 0).RotateBy(vidutinisPolitinijosKampas);
                         LineSegment2d naujaTiesioAtkarpa = new LineSegment2d(startPoint, krypties_Vektorius);
 
                         // The end point is the last vertex projected onto the trial direction, so
                         // the line's length equals that projection.
-                        Point2d endPoint = naujaTiesioAtkarpa.GetClosestPointTo(parinktaPolilinija.GetPoint2dAt(verticesCount)).Point;
+                        Point2d endPoint = naujaTiesioAtkarpa.GetClosestPointTo(parinktaPolilinija.GetPoint2dAt(segmentCount)).Point;
 
                         naujaTiesioAtkarpa = new LineSegment2d(startPoint, endPoint);
                         Vector2d nuokrypimas_nuo_tiesios___Kumuliacija = new Vector2d();
 
-                        // Inclusive loop over all vertices, verticesCount + 1 in total, which
+                        // Inclusive loop over all vertices, segmentCount + 1 in total, which
                         // matches the divisor below.
-                        for (int i = 0; i <= verticesCount; i++)
+                        for (int i = 0; i <= segmentCount; i++)
                         {
                             //Surasiu taska ties perpendikuliariu buv parinkto taško tiedoj pusėj.
                             //Paimu stumą nuo šito taško iki tiedei.
@@ -296,7 +295,7 @@ namespace SkaiTopas
 
                         // Dividing gives the mean offset. Example: offsets of +1, -1 and +3 across
                         // three vertices give +1.
-                        nuokrypimas_nuo_tiesios___Kumuliacija = nuokrypimas_nuo_tiesios___Kumuliacija.DivideBy(verticesCount + 1);
+                        nuokrypimas_nuo_tiesios___Kumuliacija = nuokrypimas_nuo_tiesios___Kumuliacija.DivideBy(segmentCount + 1);
 
                         // Both ends move by the same mean offset, so direction and length stay
                         // unchanged.

@@ -39,16 +39,16 @@ namespace SkaiTopas {
 			Document mDoc = AcApp.DocumentManager.MdiActiveDocument;
 			Editor ed = mDoc.Editor;
 			Database db = mDoc.Database;
-			HashSet<string> KadastroDuomenys = MyCommands.DataSet.TIO.CardNamesList;
+			HashSet<string> kortelesBlokuVardai = MyCommands.DataSet.TIO.CardNamesList;
 			/* Užpildome AutoCAD api reikalingą filtrą blokų atrinkimui */
-			TypedValue[] acTypValAr = new TypedValue[KadastroDuomenys.Count + 5];
+			TypedValue[] acTypValAr = new TypedValue[kortelesBlokuVardai.Count + 5];
 			acTypValAr.SetValue(new TypedValue(-4, "<AND"), 0);
 			acTypValAr.SetValue(new TypedValue(0, "INSERT"), 1);
 			acTypValAr.SetValue(new TypedValue(-4, "<OR"), 2);
 			// idx starts at the OR opener so each pre-increment writes the next block name; after
 			// the loop it points at the last name, so the closers land at idx + 1 and idx + 2.
 			int idx = 2;
-			foreach (string cardName in KadastroDuomenys) {
+			foreach (string cardName in kortelesBlokuVardai) {
 				idx++;
 				acTypValAr.SetValue(new TypedValue(2, cardName), idx);
 			}
@@ -71,7 +71,7 @@ namespace SkaiTopas {
 					foreach (SelectedObject selectedItem in res.Value) {
 						ObjectId idBlockRef = selectedItem.ObjectId;
 						BlockReference pt = (BlockReference)acTrans.GetObject(idBlockRef, OpenMode.ForRead);
-						KadastroDuomenys3x09 vamzdynoGylioDuom = new KadastroDuomenys3x09(pt, acTrans);
+						KadastroDuomenys3x09 sulinioDuomenys = new KadastroDuomenys3x09(pt, acTrans);
 						// The block definition is copied from the template only when the drawing
 						// lacks it; later iterations reuse the existing definition.
 						if (!acBlkTbl.Has(NewBlockName)) {
@@ -90,7 +90,7 @@ namespace SkaiTopas {
 						// Attribute references must be appended only after the reference is in the
 						// database and transaction, and filled only after they exist.
 						blkRef.NewBlockRefAppendAttribFromBlockDef(acTrans, blkRecDef);
-						blkRef.FillAttribRefValues2020(acTrans, vamzdynoGylioDuom.ToDataDictionary());
+						blkRef.FillAttribRefValues2020(acTrans, sulinioDuomenys.ToDataDictionary());
 					}
 					acTrans.Commit();
 				}
@@ -116,9 +116,9 @@ namespace SkaiTopas {
 					"\nParink tik bloką! "
 				);
 				opts.AddAllowedClass(typeof(BlockReference), true);
-				PromptEntityResult prPoMatVertRes = ed.GetEntity(opts);
-				if (prPoMatVertRes.Status == PromptStatus.OK) {
-					BlockReference ptVamzdPr = (BlockReference)acTrans.GetObject(prPoMatVertRes.ObjectId, OpenMode.ForRead);
+				PromptEntityResult pasirinktasTaskasRes = ed.GetEntity(opts);
+				if (pasirinktasTaskasRes.Status == PromptStatus.OK) {
+					BlockReference ptVamzdPr = (BlockReference)acTrans.GetObject(pasirinktasTaskasRes.ObjectId, OpenMode.ForRead);
 					AttributeReference atVamzdPr = ptVamzdPr.GetAttributeReference(acTrans, attributeTag, OpenMode.ForRead);
 					if (atVamzdPr != null) {
 						string aukstPradString = atVamzdPr.TextString;
@@ -127,17 +127,17 @@ namespace SkaiTopas {
 							opts.Message = "" +
 						"\nParink vamzdžio pradžios žemės paviršiaus aukščio tašką: "
 							;
-							prPoMatVertRes = ed.GetEntity(opts);
-							if (prPoMatVertRes.Status == PromptStatus.OK) {
-								AttributeReference atPrZemP = ((BlockReference)acTrans.GetObject(prPoMatVertRes.ObjectId, OpenMode.ForRead)).GetAttributeReference(acTrans, attributeTag, OpenMode.ForRead);
+							pasirinktasTaskasRes = ed.GetEntity(opts);
+							if (pasirinktasTaskasRes.Status == PromptStatus.OK) {
+								AttributeReference atPrZemP = ((BlockReference)acTrans.GetObject(pasirinktasTaskasRes.ObjectId, OpenMode.ForRead)).GetAttributeReference(acTrans, attributeTag, OpenMode.ForRead);
 								if (atPrZemP != null) {
 									string aukstPradZemP = atPrZemP.TextString;
 									if (aukstPradZemP.IsNumeric()) {
 										double aukstPradZP = aukstPradZemP.ToMyDouble(out vf);
 										opts.Message = "\nParink vamzdžio galo aukščio tašką: ";
-										prPoMatVertRes = ed.GetEntity(opts);
-										if (prPoMatVertRes.Status == PromptStatus.OK) {
-											BlockReference ptVamzdGalas = (BlockReference)acTrans.GetObject(prPoMatVertRes.ObjectId, OpenMode.ForRead);
+										pasirinktasTaskasRes = ed.GetEntity(opts);
+										if (pasirinktasTaskasRes.Status == PromptStatus.OK) {
+											BlockReference ptVamzdGalas = (BlockReference)acTrans.GetObject(pasirinktasTaskasRes.ObjectId, OpenMode.ForRead);
 											AttributeReference atVamzdGalas = ptVamzdGalas.GetAttributeReference(acTrans, attributeTag, OpenMode.ForRead);
 											if (atVamzdGalas != null) {
 												string aukstGalString = atVamzdGalas.TextString;
@@ -146,9 +146,9 @@ namespace SkaiTopas {
 													opts.Message = "" +
 												"\nParink vamzdžio galo žemės paviršiaus aukščio tašką: "
 													;
-													prPoMatVertRes = ed.GetEntity(opts);
-													if (prPoMatVertRes.Status == PromptStatus.OK) {
-														AttributeReference atGalZemP = ((BlockReference)acTrans.GetObject(prPoMatVertRes.ObjectId, OpenMode.ForRead)).GetAttributeReference(acTrans, attributeTag, OpenMode.ForRead);
+													pasirinktasTaskasRes = ed.GetEntity(opts);
+													if (pasirinktasTaskasRes.Status == PromptStatus.OK) {
+														AttributeReference atGalZemP = ((BlockReference)acTrans.GetObject(pasirinktasTaskasRes.ObjectId, OpenMode.ForRead)).GetAttributeReference(acTrans, attributeTag, OpenMode.ForRead);
 														if (atGalZemP != null) {
 															string aukstGalasZemP = atGalZemP.TextString;
 															if (aukstGalasZemP.IsNumeric()) {
@@ -157,7 +157,7 @@ namespace SkaiTopas {
 																// at each end; e.g. start 100.00 pipe and 101.80
 																// ground, end 99.50 pipe and 101.10 ground give
 																// (1.80 + 1.60) / 2 = 1.70.
-																double middleAukstis = ((aukstPradZP - aukstPrad) + (aukstGalP - aukstGal)) / 2;
+																double vidutinisGylis = ((aukstPradZP - aukstPrad) + (aukstGalP - aukstGal)) / 2;
 																BlockTable acBlkTbl = (BlockTable)acTrans.GetObject(db.BlockTableId, OpenMode.ForRead);
 																BlockTableRecord acBlkTblRec = db.GetCurrentSpace(acTrans, OpenMode.ForWrite);
 																db.SetLayer(acTrans, "_SKADA_VAMZDYNU_GYLIAI", 7, "continuous", -3, "Vamzdynų gyliai", true);
@@ -169,7 +169,7 @@ namespace SkaiTopas {
 																// Text height follows the linetype scale, like the
 																// block labels.
 																gylioText.Height = db.Ltscale;
-																gylioText.TextString = "gylis = " + middleAukstis.AsString(2);
+																gylioText.TextString = "gylis = " + vidutinisGylis.AsString(2);
 																// The label sits at the midpoint between the pipe
 																// start and pipe end blocks; the ground-level blocks
 																// do not affect its position.
@@ -204,14 +204,14 @@ namespace SkaiTopas {
 			Document mDoc = AcApp.DocumentManager.MdiActiveDocument;
 			Editor ed = mDoc.Editor;
 			Database db = mDoc.Database;
-			HashSet<string> nuotLinijosBlokai = MyCommands.DataSet.TIO.VFLtinkluLinijos;
+			HashSet<string> nuotLinijuTipai = MyCommands.DataSet.TIO.VFLtinkluLinijos;
 			/* Užpildome AutoCAD api reikalingą filtrą blokų atrinkimui */
-			TypedValue[] acTypValAr = new TypedValue[nuotLinijosBlokai.Count + 5];
+			TypedValue[] acTypValAr = new TypedValue[nuotLinijuTipai.Count + 5];
 			acTypValAr.SetValue(new TypedValue(-4, "<AND"), 0);
 			acTypValAr.SetValue(new TypedValue(0, "LWPOLYLINE"), 1);
 			acTypValAr.SetValue(new TypedValue(-4, "<OR"), 2);
 			int idx = 2;
-			foreach (string linija in nuotLinijosBlokai) {
+			foreach (string linija in nuotLinijuTipai) {
 				idx++;
 				acTypValAr.SetValue(new TypedValue(6, linija), idx);
 			}
@@ -248,17 +248,17 @@ namespace SkaiTopas {
 					string NewBlockName = "NuotSalinTinkl_NuotLinAtkarpa";
 					List<string> aptiktosSavybes = new List<string> { "Medziaga", "Diam_isor", "Diam_vid" };
 					foreach (SelectedObject selectedItem in res.Value) {
-						ObjectId idBlockRef = selectedItem.ObjectId;
-						Polyline pline = (Polyline)acTrans.GetObject(idBlockRef, OpenMode.ForRead);
-						string gDinam = "";
+						ObjectId plineId = selectedItem.ObjectId;
+						Polyline pline = (Polyline)acTrans.GetObject(plineId, OpenMode.ForRead);
+						string prefiksas = "";
 						// The prefix is taken from the first two characters of the linetype name;
 						// other linetypes get no prefix, only the bare number.
 						if (pline.Linetype.StartsWith("36")) {
-							gDinam = "F-";
+							prefiksas = "F-";
 						} else if (pline.Linetype.StartsWith("37")) {
-							gDinam = "L-";
+							prefiksas = "L-";
 						} else if (pline.Linetype.StartsWith("35")) {
-							gDinam = "V-";
+							prefiksas = "V-";
 						}
 						Dictionary<string, string> xDataValues = pline.GetXDataValuesGKTR2020(aptiktosSavybes);
 						if (!acBlkTbl.Has(NewBlockName)) {
@@ -286,7 +286,7 @@ namespace SkaiTopas {
 						} else if (xDataValues.ContainsKey("Diam_vid") && xDataValues["Diam_vid"].Length > 0) {
 							atributuSpinta.Add("Skersmuo", xDataValues["Diam_vid"]);
 						}
-						atributuSpinta.Add("Zymejimas", gDinam + zymejimoPpradzia.ToString());
+						atributuSpinta.Add("Zymejimas", prefiksas + zymejimoPpradzia.ToString());
 						// Each polyline consumes one number, e.g. start 5 with three lines gives
 						// 5, 6, 7 and the next prompt defaults to 8.
 						zymejimoPpradzia++;

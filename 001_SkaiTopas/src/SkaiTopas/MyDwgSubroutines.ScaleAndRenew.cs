@@ -210,8 +210,7 @@ namespace SkaiTopas
                                     if (dbText.GetTIOrow(transaction) == null) { continue; };
 
                                     dbText.UpgradeOpen();
-                                    double x = dbText.Height;
-                                    dbText.Height = x * factor;
+                                    dbText.Height *= factor;
                                     break;
                                 case "HATCH":
                                     Hatch hatch = (Hatch)transaction.GetObject(entId, OpenMode.ForRead);
@@ -220,10 +219,7 @@ namespace SkaiTopas
                                         hatch.UpgradeOpen();
                                         HatchPatternType hatchPatternType = hatch.PatternType;
                                         string pattern = hatch.PatternName;
-                                        double patternScale;
-
-                                        patternScale = hatch.PatternScale;
-                                        hatch.PatternScale = patternScale * factor;
+                                        hatch.PatternScale *= factor;
 
                                         // The pattern is set again after changing the scale so the
                                         // new scale is applied to the pattern lines, and then the
@@ -370,8 +366,8 @@ namespace SkaiTopas
                     ObjectIdCollection depIdsX = blockTableRecord.GetAnonymousBlockIds();
                     foreach (ObjectId id in depIdsX)
                     {
-                        BlockTableRecord beAnonimoBTR = (BlockTableRecord)id.GetObject(OpenMode.ForRead);
-                        ObjectIdCollection blockRefIds = beAnonimoBTR.GetBlockReferenceIds(true, false);
+                        BlockTableRecord anonimoBTR = (BlockTableRecord)id.GetObject(OpenMode.ForRead);
+                        ObjectIdCollection blockRefIds = anonimoBTR.GetBlockReferenceIds(true, false);
                         foreach (ObjectId objId in blockRefIds)
                         {
                             Entity ent = acTrans.GetObject(objId, OpenMode.ForWrite) as BlockReference;

@@ -187,8 +187,8 @@ namespace SkaiTopas
                     // lines and labels that sat on top of the original.
                     if (hatchObjectIdColl.Count > 0)
                     {
-                        var footprintTablOrder = (DrawOrderTable)tr.GetObject(currentSpace.DrawOrderTableId, OpenMode.ForWrite);
-                        footprintTablOrder.MoveToBottom(hatchObjectIdColl);
+                        var drawOrder = (DrawOrderTable)tr.GetObject(currentSpace.DrawOrderTableId, OpenMode.ForWrite);
+                        drawOrder.MoveToBottom(hatchObjectIdColl);
                         ed.WriteMessage($"\nBrūkšniavimas suskaidytas į {hatchObjectIdColl.Count} vnt.");
                     }
 
@@ -344,9 +344,9 @@ namespace SkaiTopas
                                     {
                                         //Tiesines linijas riša statinius pagal "NR." atributus, iš mažesnio į didesnį.
 
-                                        var prblockrefobjids = new SortedDictionary<long, Point2d>();
-                                        prblockrefobjids.Add(atrefNumberFirstL, blockRef.Position.ToPoint2d());
-                                        prblockrefobjids.Add(atrefNumberSecondL, blockRefSecond.Position.ToPoint2d());
+                                        var positionsByNumber = new SortedDictionary<long, Point2d>();
+                                        positionsByNumber.Add(atrefNumberFirstL, blockRef.Position.ToPoint2d());
+                                        positionsByNumber.Add(atrefNumberSecondL, blockRefSecond.Position.ToPoint2d());
 
                                         var blockTableRecord = MyExtensions.GetCurrentSpace(acDb, acTrans, OpenMode.ForRead);
 
@@ -383,9 +383,9 @@ namespace SkaiTopas
                                                             {
                                                                 // When two blocks share a number, the first one met
                                                                 // in the space is kept and later ones are ignored.
-                                                                if (!prblockrefobjids.ContainsKey(referenceL))
+                                                                if (!positionsByNumber.ContainsKey(referenceL))
                                                                 {
-                                                                    prblockrefobjids.Add(referenceL, btrf.Position.ToPoint2d());
+                                                                    positionsByNumber.Add(referenceL, btrf.Position.ToPoint2d());
                                                                 }
                                                             }
                                                         }
@@ -402,7 +402,7 @@ namespace SkaiTopas
                                         int polc = -1;
 
                                         //Use Linq to sort the dictionary
-                                        foreach (var item in prblockrefobjids.OrderBy(key => key.Key))
+                                        foreach (var item in positionsByNumber.OrderBy(key => key.Key))
                                         {
                                             polc += 1;
                                             pline.AddVertexAt(polc, item.Value, 0, 0, 0);

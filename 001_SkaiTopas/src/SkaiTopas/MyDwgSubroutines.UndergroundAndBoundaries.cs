@@ -46,14 +46,14 @@ namespace SkaiTopas
             pKeyOpts.Keywords.Add("Išjungti sluoksnius");
             pKeyOpts.Keywords.Default = "Parinkti";
 
-            PromptResult _keyWordStatus = ed.GetKeywords(pKeyOpts);
+            PromptResult keywordResult = ed.GetKeywords(pKeyOpts);
 
-            if (_keyWordStatus.Status != PromptStatus.OK)
+            if (keywordResult.Status != PromptStatus.OK)
             {
                 return;
             }
 
-            else if (_keyWordStatus.StringResult.StartsWith("Į"))
+            else if (keywordResult.StringResult.StartsWith("Į"))
             {
                 // Both layer passes run in one transaction, so the visibility changes are
                 // committed together. A layer code missing from the drawing is skipped by the Has
@@ -85,7 +85,7 @@ namespace SkaiTopas
                 ed.WriteMessage("\nInžinerinių tinklų požeminių erdvinių objektų sluoksniai įjungti.");
             }
 
-            else if (_keyWordStatus.StringResult.StartsWith("I"))
+            else if (keywordResult.StringResult.StartsWith("I"))
             {
                 using (Transaction tr = db.TransactionManager.StartTransaction())
                 {
@@ -115,7 +115,7 @@ namespace SkaiTopas
                         "\nDĖMESIO, kai kurie šiuose sluoksniuose esantys objektai gali būti antžemyje!");
             }
 
-            else if (_keyWordStatus.StringResult.StartsWith("P"))
+            else if (keywordResult.StringResult.StartsWith("P"))
             {
                 // The array is sized to exactly Count + 2. Slot 0 holds "<OR", slots 1..Count hold
                 // one layer code each, and the last slot holds "OR>".

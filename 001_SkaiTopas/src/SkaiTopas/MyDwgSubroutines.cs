@@ -77,14 +77,13 @@ namespace SkaiTopas
         {
             Autodesk.AutoCAD.DatabaseServices.BlockTable acBlkTbl;
             Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTblRec;
-            string strTextString;
+            string precisionDigits;
             acBlkTbl = (Autodesk.AutoCAD.DatabaseServices.BlockTable)acTrans.GetObject(acCurDb.BlockTableId,
                                                             Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
             acBlkTblRec = acCurDb.GetCurrentSpace(acTrans,
                             Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
             // LUPREC is the number of decimal places used for the coordinate labels.
-            var dec = acCurDb.Luprec; // current drawing Linear units format and precision for xy blocks drawings
-            strTextString = dec.ToString();
+            precisionDigits = acCurDb.Luprec.ToString(); // current drawing Linear units format and precision for xy blocks drawings
 
             if (acBlkTbl.Has(BlockName))
             {
@@ -128,11 +127,11 @@ namespace SkaiTopas
                             // value, so the labels follow the X-north convention used in survey
                             // drawings. The "F" format uses LUPREC digits; with a precision of 3,
                             // 6012345.6789 is written as "6012345.679", always with a dot.
-                            attr.TextString = InsPoint.Y.ToString("F" + strTextString, CultureInfo.InvariantCulture);
+                            attr.TextString = InsPoint.Y.ToString("F" + precisionDigits, CultureInfo.InvariantCulture);
                         }
                         else if (attr.Tag == "Y")
                         {
-                            attr.TextString = InsPoint.X.ToString("F" + strTextString, CultureInfo.InvariantCulture);
+                            attr.TextString = InsPoint.X.ToString("F" + precisionDigits, CultureInfo.InvariantCulture);
                         }
 
                         blkref.AttributeCollection.AppendAttribute(attr);
@@ -248,7 +247,7 @@ namespace SkaiTopas
             else
             {
                 // Select a polyline
-                PromptSelectionResult pPtRes;
+                PromptSelectionResult pSelRes;
                 var selVertList = new Point3dCollection();
                 Autodesk.AutoCAD.DatabaseServices.TypedValue[] tvs = new Autodesk.AutoCAD.DatabaseServices.TypedValue[1] {
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(
@@ -260,13 +259,13 @@ namespace SkaiTopas
                 opts.MessageForAdding = "\nPrink laužtes: ";
                 opts.MessageForRemoval = "\nPašalink laužtes: ";
                 opts.AllowDuplicates = false;
-                pPtRes = pEd.GetSelection(opts, filter);
-                if (pPtRes.Status == PromptStatus.OK)
+                pSelRes = pEd.GetSelection(opts, filter);
+                if (pSelRes.Status == PromptStatus.OK)
                 {
                     // Start a transaction
                     using (Autodesk.AutoCAD.DatabaseServices.Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
                     {
-                        foreach (SelectedObject Obj in pPtRes.Value)
+                        foreach (SelectedObject Obj in pSelRes.Value)
                         {
                             var pline = (Autodesk.AutoCAD.DatabaseServices.Polyline)acTrans.GetObject(Obj.ObjectId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
                             for (var i = 0; i <= pline.NumberOfVertices - 1; i++)
@@ -529,11 +528,11 @@ namespace SkaiTopas
                 {
                     ppo.Message = "\nPasukimo kampas (ENTER = 0): ";
                     PromptPointResult angPtRes = pEd.GetPoint(ppo);
-                    var basePoint = pPtRes.Value;
+                    var directionPoint = pPtRes.Value;
                     // The second point only gives the direction. If Enter is pressed at this
-                    // prompt, basePoint stays equal to the insertion point, the vector length is
+                    // prompt, directionPoint stays equal to the insertion point, the vector length is
                     // zero, and the rotation stays 0.
-                    if (angPtRes.Status == PromptStatus.OK) basePoint = angPtRes.Value;
+                    if (angPtRes.Status == PromptStatus.OK) directionPoint = angPtRes.Value;
 
                     // The suggested number is one more than the last number used. Typing 7 makes
                     // the next default 8.
@@ -576,7 +575,7 @@ namespace SkaiTopas
                                 blkref.SetDatabaseDefaults();
 
                                 // Block rotation
-                                var vect = p.GetVectorTo(basePoint);
+                                var vect = p.GetVectorTo(directionPoint);
                                 // The angle is measured in the WCS XY plane from the insertion
                                 // point toward the direction point.
                                 if (vect.Length > 0) blkref.Rotation = vect.AngleOnPlane(new Plane());

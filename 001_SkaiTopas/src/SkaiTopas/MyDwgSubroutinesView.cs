@@ -94,8 +94,7 @@ namespace SkaiTopas
                                             }
                                             else
                                             {
-                                                List<string> newfiles = Directory.GetFiles(d).ToList();
-                                                foundfiles.AddRange(newfiles);
+                                                foundfiles.AddRange(Directory.GetFiles(d));
                                             }
                                         }
                                     }
@@ -135,7 +134,7 @@ namespace SkaiTopas
                         // These feature codes carry a default name of their own. When a record's
                         // Pavad equals that name, it is treated as redundant and dropped, the same
                         // way as a Pavad that equals the TIO name.
-                        Dictionary<string, string> specialdigits = new Dictionary<string, string>()
+                        Dictionary<string, string> numatytiejiPavadinimai = new Dictionary<string, string>()
                         {
                             { "2637", "Nesudėtingo pastato kontūras" },
                             { "2651", "Nesudėtingas priestatas, prieangis, stoginė" },
@@ -159,7 +158,7 @@ namespace SkaiTopas
                                     // This value is declared outside the record loop. It keeps the
                                     // last code that was read, but it is only used when entryok is
                                     // true, and in that case it was set by the current record.
-                                    string tiiis_nr = "";
+                                    string kodas = "";
                                     for (i = 0; i < shape.RecordCount; i++)
                                     {
                                         bool entryok = false;
@@ -183,8 +182,8 @@ namespace SkaiTopas
                                         // taken from KODAS.
                                         if (values.ContainsKey("KODAS") && values.ContainsKey("TIIIS_NR"))
                                         {
-                                            tiiis_nr = values["KODAS"];
-                                            tio = MyCommands.DataSet.TIO.FindByKodas(tiiis_nr);
+                                            kodas = values["KODAS"];
+                                            tio = MyCommands.DataSet.TIO.FindByKodas(kodas);
                                             if (tio != null)
                                             {
                                                 entryok = true;
@@ -201,7 +200,7 @@ namespace SkaiTopas
                                             // filled from a non-empty Stac_nr before the filtering
                                             // below runs. This means the copied value is also
                                             // subject to the zero and name checks.
-                                            if (MyCommands.DataSet.TIO.CardNamesList.Contains(tiiis_nr) && values.ContainsKey("Kort_nr") && values["Kort_nr"].Length == 0 && values.ContainsKey("Stac_nr") && values["Stac_nr"].Length > 0)
+                                            if (MyCommands.DataSet.TIO.CardNamesList.Contains(kodas) && values.ContainsKey("Kort_nr") && values["Kort_nr"].Length == 0 && values.ContainsKey("Stac_nr") && values["Stac_nr"].Length > 0)
                                             {
                                                 values["Kort_nr"] = values["Stac_nr"];
                                             }
@@ -228,7 +227,7 @@ namespace SkaiTopas
                                                     {
                                                         toremove.Add(key);
                                                     }
-                                                    else if (specialdigits.ContainsKey(tiiis_nr) && values[key] == specialdigits[tiiis_nr])
+                                                    else if (numatytiejiPavadinimai.ContainsKey(kodas) && values[key] == numatytiejiPavadinimai[kodas])
                                                     {
                                                         toremove.Add(key);
                                                     }
@@ -286,7 +285,7 @@ namespace SkaiTopas
                                                     // extents stored on the shape object. For example, x
                                                     // from 100 to 140 gives an origin x of 120.
                                                     polygon.Origin = new Point2d(shape.xMax - (shape.xMax - shape.xMin) / 2.0, shape.yMax - (shape.yMax - shape.yMin) / 2.0);
-                                                    polygon.SetHatchPattern(HatchPatternType.CustomDefined, tiiis_nr);
+                                                    polygon.SetHatchPattern(HatchPatternType.CustomDefined, kodas);
                                                     // The pattern and the block scale both follow
                                                     // LTSCALE, so symbols match the drawing scale.
                                                     polygon.PatternScale = db.Ltscale;
@@ -297,7 +296,7 @@ namespace SkaiTopas
                                                     // Plain areas are drawn as a solid fill with 30%
                                                     // transparency, which is 0.3 × 255 = 76.5, converted
                                                     // to 76.
-                                                    polygon.Transparency = new Transparency(Convert.ToByte(Convert.ToByte(0.3 * 255)));
+                                                    polygon.Transparency = new Transparency(Convert.ToByte(0.3 * 255));
                                                 }
                                                 polygon.Associative = false;
                                                 // The hatch is added to the database before any
@@ -343,11 +342,11 @@ namespace SkaiTopas
                                                     // A block definition that is missing is copied from
                                                     // the template before it is referenced. Once copied,
                                                     // later records with the same code reuse it.
-                                                    if (!blkTbl.Has(tiiis_nr))
+                                                    if (!blkTbl.Has(kodas))
                                                     {
-                                                        db.CopyReplaceBlockFromTemplateDatabase(tr, tiiis_nr);
+                                                        db.CopyReplaceBlockFromTemplateDatabase(tr, kodas);
                                                     }
-                                                    ObjectId blokId = blkTbl[tiiis_nr];
+                                                    ObjectId blokId = blkTbl[kodas];
                                                     BlockTableRecord blk = (BlockTableRecord)tr.GetObject(blokId, OpenMode.ForRead);
                                                     BlockReference newblk = new BlockReference((Point3d)midpoint, blokId);
                                                     // ScaleFactors is set before SetDatabaseDefaults.
@@ -374,11 +373,11 @@ namespace SkaiTopas
                                             case ArcShapeFile.eShapeType.shpPoint:
                                                 if (entryok)
                                                 {
-                                                    if (!blkTbl.Has(tiiis_nr))
+                                                    if (!blkTbl.Has(kodas))
                                                     {
-                                                        db.CopyReplaceBlockFromTemplateDatabase(tr, tiiis_nr);
+                                                        db.CopyReplaceBlockFromTemplateDatabase(tr, kodas);
                                                     }
-                                                    ObjectId blokId = blkTbl[tiiis_nr];
+                                                    ObjectId blokId = blkTbl[kodas];
                                                     BlockTableRecord blk = (BlockTableRecord)tr.GetObject(blokId, OpenMode.ForRead);
                                                     // Only the first vertex is used for a point record.
                                                     BlockReference newblk = new BlockReference(new Point3d(shape.Vertices[0].X_Cord, shape.Vertices[0].Y_Cord, 0), blokId);
@@ -429,11 +428,11 @@ namespace SkaiTopas
                                                         // length. For example, a 50-unit line gets its block
                                                         // 25 units along it.
                                                         Point3d linemidpoint = polyline.GetPointAtParameter(polyline.GetParameterAtDistance(polyline.Length / 2));
-                                                        if (!blkTbl.Has(tiiis_nr))
+                                                        if (!blkTbl.Has(kodas))
                                                         {
-                                                            db.CopyReplaceBlockFromTemplateDatabase(tr, tiiis_nr);
+                                                            db.CopyReplaceBlockFromTemplateDatabase(tr, kodas);
                                                         }
-                                                        ObjectId blokId = blkTbl[tiiis_nr];
+                                                        ObjectId blokId = blkTbl[kodas];
                                                         BlockTableRecord blk = (BlockTableRecord)tr.GetObject(blokId, OpenMode.ForRead);
                                                         BlockReference newblk = new BlockReference(linemidpoint, blokId);
                                                         newblk.ScaleFactors = new Scale3d(db.Ltscale);
@@ -446,8 +445,8 @@ namespace SkaiTopas
                                                         blkTblRec.AppendEntity(newblk);
                                                         tr.AddNewlyCreatedDBObject(newblk, true);
                                                         newblk.NewBlockRefAppendAttribFromBlockDef(tr, blk);
-                                                        var attdefs58 = blk.GetBlockAttribDefsVisibility(tr);
-                                                        if (values.ContainsKey("Busena") && attdefs58.ContainsKey("Busena"))
+                                                        var attdefsVisibility = blk.GetBlockAttribDefsVisibility(tr);
+                                                        if (values.ContainsKey("Busena") && attdefsVisibility.ContainsKey("Busena"))
                                                         {
                                                             // For an in-service state ("v", "nt", or any case of
                                                             // "veikiantis"), the Busena attribute is switched
@@ -455,13 +454,13 @@ namespace SkaiTopas
                                                             // filled.
                                                             if (values["Busena"] == "v" || values["Busena"] == "nt" || values["Busena"].ToLower() == "veikiantis")
                                                             {
-                                                                if (attdefs58["Busena"])
+                                                                if (attdefsVisibility["Busena"])
                                                                 {
-                                                                    attdefs58["Busena"] = false;
+                                                                    attdefsVisibility["Busena"] = false;
                                                                 }
                                                             }
                                                         }
-                                                        newblk.FillAttribRefValues2020(tr, values, attdefs58);
+                                                        newblk.FillAttribRefValues2020(tr, values, attdefsVisibility);
                                                         string linkguid = Guid.NewGuid().ToString("N");
                                                         polyline.SaveLinkGuidGKTR2020(tr, linkguid);
                                                         newblk.SaveLinkGuidGKTR2020(tr, linkguid);
