@@ -244,12 +244,12 @@ namespace Clipper2Lib
 
         /// <summary>
         /// Checks the loops of one hatch. isIncorrect: a loop with fewer than three distinct
-        /// vertices or no area. Otherwise corrected gets the defect points: vertices that coincide
+        /// vertices or no area. Otherwise defects gets the defect points: vertices that coincide
         /// (within tol), vertices on another segment, and crossings of the loop edges.
         /// </summary>
-        public static bool IsGeometricalyCorrect(this Paths64 paths, double tol, out List<Point64> corrected, out bool isIncorrect)
+        public static bool IsGeometricalyCorrect(this Paths64 paths, double tol, out List<Point64> defects, out bool isIncorrect)
         {
-            corrected = new List<Point64>();
+            defects = new List<Point64>();
             isIncorrect = false;
             double tolSqr = tol * tol;
             List<Path64> rings = new List<Path64>();
@@ -275,15 +275,15 @@ namespace Clipper2Lib
                 {
                     var ea = edges[a];
                     var eb = edges[b];
-                    if (Clipper.DistanceSqr(A(ea), A(eb)) <= tolSqr) AddUnique(corrected, A(ea), tolSqr);
+                    if (Clipper.DistanceSqr(A(ea), A(eb)) <= tolSqr) AddUnique(defects, A(ea), tolSqr);
                     bool adjacent = ea.r == eb.r && (eb.i == ea.i + 1 || (ea.i == 0 && eb.i == rings[ea.r].Count - 1));
                     if (adjacent) continue;
                     List<Point64> contacts = new List<Point64>();
                     Contacts(A(ea), B(ea), A(eb), B(eb), tolSqr, contacts);
-                    foreach (Point64 c in contacts) AddUnique(corrected, c, tolSqr);
+                    foreach (Point64 c in contacts) AddUnique(defects, c, tolSqr);
                 }
             }
-            return corrected.Count == 0;
+            return defects.Count == 0;
         }
 
         /// <summary>

@@ -379,28 +379,27 @@ namespace SkaiTopas
             double dBCMinutesSekundem = kampas - dTrLaipsniais;
             string St = dBCMinutesSekundem.AsString(6);
             double dPMinutesSekundem;
-            double iSekundziu;
+            double dMinutes;
             // The substring lengths assume the fraction is written as "0." plus six digits. A
             // negative fraction has a leading "-", so each cut is one character longer. The
             // 8-character cut keeps all six digits, so fractions of a second are kept too.
             if (dBCMinutesSekundem < 0)
             {
                 dPMinutesSekundem = St.Substring(0, 9).ToMyDouble(out _);
-                iSekundziu = St.Substring(0, 5).ToMyDouble(out _);
+                dMinutes = St.Substring(0, 5).ToMyDouble(out _);
             }
             else
             {
                 dPMinutesSekundem = St.Substring(0, 8).ToMyDouble(out _);
-                iSekundziu = St.Substring(0, 4).ToMyDouble(out _);
+                dMinutes = St.Substring(0, 4).ToMyDouble(out _);
             }
             // The angle is in D.MMSS form. The first two fraction digits are minutes: dividing
             // them by 0.6 turns hundredths of a degree into minutes/60. The rest are seconds:
             // dividing them by 0.36 gives seconds/3600. For 10.3030: 0.30/0.6 = 0.5 and 0.003/0.36
             // = 0.008333, so the result is 10.508333.
-            double dMinuciu = (dPMinutesSekundem - iSekundziu) / 0.36;
-            double Sekundziu = iSekundziu / 0.6;
-            double d = dTrLaipsniais + Sekundziu + dMinuciu;
-            return d;
+            double sekundziuLaipsniais = (dPMinutesSekundem - dMinutes) / 0.36;
+            double minuciuLaipsniais = dMinutes / 0.6;
+            return dTrLaipsniais + minuciuLaipsniais + sekundziuLaipsniais;
         }
 
         public static string KodasIsPilnoKodo(string PilnasKodas, string KodoGaluneBeH, Dictionary<string, Kodas> KoduSarasas)

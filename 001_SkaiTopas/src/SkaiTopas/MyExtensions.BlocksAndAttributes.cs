@@ -181,12 +181,12 @@ namespace SkaiTopas
 					{
 						if (i != j)
 						{
-							Polyline possibleInner = (Polyline)acTrans.GetObject(ClosedPolylines[j], OpenMode.ForRead);
+							Polyline possibleOuter = (Polyline)acTrans.GetObject(ClosedPolylines[j], OpenMode.ForRead);
 
 							// Both outlines are scaled by 1000000 before the test, so 0.000001
 							// drawing units become one integer step of the Path64; coordinates
 							// beyond about 9.2e12 would overflow the 64-bit range.
-							isIn = Clipper2Lib.DravirioExtension.IsInPolygon(PL.ToPath64(Constants.DefaulDoubleToLongMultiplier), possibleInner.ToPath64(Constants.DefaulDoubleToLongMultiplier));
+							isIn = Clipper2Lib.DravirioExtension.IsInPolygon(PL.ToPath64(Constants.DefaulDoubleToLongMultiplier), possibleOuter.ToPath64(Constants.DefaulDoubleToLongMultiplier));
 
 							// Both arrays are overwritten on every candidate j, so after the loop
 							// they hold only the last comparison or the first container found; an

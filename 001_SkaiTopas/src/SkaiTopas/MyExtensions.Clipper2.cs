@@ -43,9 +43,9 @@ namespace SkaiTopas
                 foreach (PolyPath64 Child64 in polyPath64)
                 {
                     int childExternal;
-                    HashSet<HatchLoop> ChildNumLoops = ToHatchLoops(Child64, out childExternal, DblToLngMultiplier);
-                    foreach (HatchLoop NumLoop in ChildNumLoops)
-                        HatchLoops64.Add(NumLoop);
+                    HashSet<HatchLoop> ChildLoops = ToHatchLoops(Child64, out childExternal, DblToLngMultiplier);
+                    foreach (HatchLoop childLoop in ChildLoops)
+                        HatchLoops64.Add(childLoop);
 
                     ExternalLoopCount += childExternal;
                 }

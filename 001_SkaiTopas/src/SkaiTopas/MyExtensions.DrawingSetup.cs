@@ -519,22 +519,22 @@ namespace SkaiTopas
         {
             Point3d WCSPoint = Point3d.Origin;
 
-            Matrix3d matWCS2DCS;
-            matWCS2DCS = new Matrix3d();
-            matWCS2DCS = Matrix3d.Rotation(-acView.ViewTwist,
+            Matrix3d matDCS2WCS;
+            matDCS2WCS = new Matrix3d();
+            matDCS2WCS = Matrix3d.Rotation(-acView.ViewTwist,
                                                      acView.ViewDirection,
                                                      acView.Target);
             // Combined matrix for view to world: undo the twist, shift by the target, then map the
             // view plane to WCS.
-            matWCS2DCS = Matrix3d.Displacement(acView.Target - Point3d.Origin) * matWCS2DCS;
-            matWCS2DCS = Matrix3d.PlaneToWorld(acView.ViewDirection) * matWCS2DCS;
+            matDCS2WCS = Matrix3d.Displacement(acView.Target - Point3d.Origin) * matDCS2WCS;
+            matDCS2WCS = Matrix3d.PlaneToWorld(acView.ViewDirection) * matDCS2WCS;
 
             // CenterPoint is in view coordinates, so Z is 0 on the view plane before the
             // transform.
             WCSPoint = new Point3d(acView.CenterPoint.X,
                                     acView.CenterPoint.Y,
                                     0);
-            WCSPoint = WCSPoint.TransformBy(matWCS2DCS);
+            WCSPoint = WCSPoint.TransformBy(matDCS2WCS);
 
             return WCSPoint;
 

@@ -24,7 +24,7 @@ namespace SkaiTopas
                                 Transaction acTrans,
                                 bool EnableMultiPolygon)
         {
-            bool noOverlap = false;
+            bool changed = false;
             bool multiPolygon = false;
             // Coordinates are scaled to integers for Clipper. With 100000000, a drawing unit of 1
             // becomes 100000000 integer steps, so the 0.0005 inflation below is 50000 steps and
@@ -32,17 +32,17 @@ namespace SkaiTopas
             int DoubleToLongMultiplier = 100000000;
             double inflation = 0.0005 * DoubleToLongMultiplier;
             double sequenceCloseness = 0.0001 * DoubleToLongMultiplier;
-            int endTypeMultiplier = 10;
+            int miterLimit = 10;
 
             // Growing by the inflation closes gaps up to about twice 0.0005 drawing units between
             // neighbours. The miter limit of 10 keeps sharp corners from being clipped during the
             // offset.
-            Paths64 InputPaths = Clipper.InflatePaths(H.ToPaths64(DoubleToLongMultiplier), inflation, JoinType.Miter, EndType.Polygon, endTypeMultiplier);
+            Paths64 InputPaths = Clipper.InflatePaths(H.ToPaths64(DoubleToLongMultiplier), inflation, JoinType.Miter, EndType.Polygon, miterLimit);
             InputPaths = Clipper.SimplifyPaths(InputPaths, sequenceCloseness);
             Paths64 HatchAreasCollection = new Paths64();
             foreach (ObjectId objID in HatchIdColl)
             {
-                Paths64 HatchPaths = Clipper.InflatePaths(((Hatch)acTrans.GetObject(objID, OpenMode.ForRead)).ToPaths64(DoubleToLongMultiplier), inflation, JoinType.Miter, EndType.Polygon, endTypeMultiplier);
+                Paths64 HatchPaths = Clipper.InflatePaths(((Hatch)acTrans.GetObject(objID, OpenMode.ForRead)).ToPaths64(DoubleToLongMultiplier), inflation, JoinType.Miter, EndType.Polygon, miterLimit);
                 HatchAreasCollection.AddRange(HatchPaths);
             }
             HatchAreasCollection = Clipper.SimplifyPaths(HatchAreasCollection, sequenceCloseness);
@@ -53,7 +53,7 @@ namespace SkaiTopas
             {
                 // Shrinking by the same amount restores the original size. Gaps that were bridged
                 // during the union stay filled.
-                Paths64 DeInflatedResult = Clipper.InflatePaths(UnionResult, -inflation, JoinType.Miter, EndType.Polygon, endTypeMultiplier);
+                Paths64 DeInflatedResult = Clipper.InflatePaths(UnionResult, -inflation, JoinType.Miter, EndType.Polygon, miterLimit);
                 DeInflatedResult = Clipper.SimplifyPaths(DeInflatedResult, sequenceCloseness);
                 PolyTree64 ClipperPolyTree = new PolyTree64();
                 // A second union into a PolyTree gives the outer and hole nesting that
@@ -83,11 +83,11 @@ namespace SkaiTopas
                         }
                         // Re-evaluates the hatch so the new loops take effect.
                         H.EvaluateHatch(true);
-                        noOverlap = true;
+                        changed = true;
                     }
                 }
             }
-            return noOverlap;
+            return changed;
         }
 
         /// <summary>
@@ -193,13 +193,13 @@ namespace SkaiTopas
             List<Hatch> hatchList = new List<Hatch>();
             bool closed = poly.Closed;
             int DoubleToLongMultiplier = 100000000;
-            double erosion = 0.0001 * DoubleToLongMultiplier;
+            double simplifyEpsilon = 0.0001 * DoubleToLongMultiplier;
             double inflation = 0.0005 * DoubleToLongMultiplier;
-            int endTypeMultiplier = 10;
+            int miterLimit = 10;
             // The hatch is shrunk first, so pieces that only touch after cutting come out
             // separate. Each piece is grown back by the same amount before it is turned into
             // loops.
-            Paths64 InputPaths = Clipper.InflatePaths(H.ToPaths64(DoubleToLongMultiplier), -inflation, JoinType.Miter, EndType.Polygon, endTypeMultiplier);
+            Paths64 InputPaths = Clipper.InflatePaths(H.ToPaths64(DoubleToLongMultiplier), -inflation, JoinType.Miter, EndType.Polygon, miterLimit);
             Polyline TempPoly = new Polyline();
             for (int i = 0; i < poly.NumberOfVertices; i++)
             {
@@ -213,7 +213,7 @@ namespace SkaiTopas
             PolylinePaths.Add(TempPoly.ToPath64(DoubleToLongMultiplier));
             // A Square end type makes even an open cutter a strip with width. The strip is twice
             // the inflation, about 0.001 drawing units, and the Difference removes it.
-            Paths64 CutterPaths = Clipper.InflatePaths(PolylinePaths, inflation, JoinType.Miter, EndType.Square, endTypeMultiplier);
+            Paths64 CutterPaths = Clipper.InflatePaths(PolylinePaths, inflation, JoinType.Miter, EndType.Square, miterLimit);
             PolyTree64 ClippedTree = new PolyTree64();
             Clipper.BooleanOp(ClipType.Difference, InputPaths, CutterPaths, ClippedTree, FillRule.NonZero);
 
@@ -222,8 +222,8 @@ namespace SkaiTopas
             {
                 foreach (PolyPath64 polyPath in ClippedTree)
                 {
-                    polyPath.Inflate(inflation, JoinType.Miter, EndType.Polygon, endTypeMultiplier);
-                    polyPath.Simplify(erosion);
+                    polyPath.Inflate(inflation, JoinType.Miter, EndType.Polygon, miterLimit);
+                    polyPath.Simplify(simplifyEpsilon);
                     HashSet<HatchLoop> singleArea = polyPath.ToHatchLoops(out int polygonCount, DoubleToLongMultiplier);
                     Hatch clippedHatch = new Hatch();
                     foreach (HatchLoop loop in singleArea)
@@ -241,8 +241,8 @@ namespace SkaiTopas
                 if (ClippedTree.ContainsHoleWithNestedPolygon())
                 {
                     PolyPath64 singlePolyPath = (PolyPath64)ClippedTree[0];
-                    singlePolyPath.Inflate(inflation, JoinType.Miter, EndType.Polygon, endTypeMultiplier);
-                    singlePolyPath.Simplify(erosion);
+                    singlePolyPath.Inflate(inflation, JoinType.Miter, EndType.Polygon, miterLimit);
+                    singlePolyPath.Simplify(simplifyEpsilon);
                     List<Paths64> SeparatedPaths = singlePolyPath.ToSinglePaths64List();
                     foreach (Paths64 singlePaths in SeparatedPaths)
                     {
@@ -373,8 +373,7 @@ namespace SkaiTopas
         {
             txt = txt.Replace(',', '.');
             double returnValue;
-            bool isWhatisNotdouble = double.TryParse(txt, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out returnValue);
-            succeded = isWhatisNotdouble;
+            succeded = double.TryParse(txt, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out returnValue);
             return returnValue;
         }
 
@@ -383,8 +382,7 @@ namespace SkaiTopas
             int returnValue;
             // NumberStyles.None rejects signs, spaces and separators, so only plain digits
             // succeed.
-            bool isWhatisNotInteger = int.TryParse(txt, NumberStyles.None, CultureInfo.InvariantCulture, out returnValue);
-            succeded = isWhatisNotInteger;
+            succeded = int.TryParse(txt, NumberStyles.None, CultureInfo.InvariantCulture, out returnValue);
             return returnValue;
         }
 
@@ -422,14 +420,12 @@ namespace SkaiTopas
 
         public static double ConvertDegreesToRadians(this double degrees)
         {
-            double radians = (Math.PI / 180) * degrees;
-            return (radians);
+            return (Math.PI / 180) * degrees;
         }
 
         public static double ConvertRadiansToDegrees(this double radians)
         {
-            double degrees = (180 / Math.PI) * radians;
-            return (degrees);
+            return (180 / Math.PI) * radians;
         }
 
         /// <summary>
@@ -633,7 +629,7 @@ namespace SkaiTopas
             }
             else
             {
-                Clipper2Lib.Path64 BoundaryInnerContour64 = new Clipper2Lib.Path64();
+                Clipper2Lib.Path64 OuterBoundary64 = new Clipper2Lib.Path64();
                 bool clipperIsPositive;
                 bool nonSolidLoopKey = true;
                 bool defBoundLoopKey = true;
@@ -655,7 +651,7 @@ namespace SkaiTopas
                             {
                                 ListPoints64.Reverse();
                             }
-                            BoundaryInnerContour64 = ListPoints64; // pēc loga, definē kontūras yā iekšpusi 
+                            OuterBoundary64 = ListPoints64; // pēc loga, definē kontūras yā iekšpusi 
                             defBoundLoopKey = false;
                             loopOriented = true;
                             break;
@@ -664,7 +660,7 @@ namespace SkaiTopas
                         {
                             // An External loop inside the current boundary is a hole, so it is
                             // made negative.
-                            if (ListPoints64.IsInPolygon(BoundaryInnerContour64))
+                            if (ListPoints64.IsInPolygon(OuterBoundary64))
                             {
                                 if (clipperIsPositive)
                                 {

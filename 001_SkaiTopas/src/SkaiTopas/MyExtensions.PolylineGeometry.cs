@@ -172,7 +172,7 @@ namespace SkaiTopas
             Point3d lastVertice = ml.VertexAt(verticesCount - 1);
             // If the first vertex equals the last, the closing segment is already covered by the
             // loop. The extra start-to-end test is then skipped.
-            bool FligthThrowtLastVertice = startVertice.Equals(lastVertice);
+            bool firstEqualsLast = startVertice.Equals(lastVertice);
             for (int i = 0; i <= verticesCount - 1; i++)
             {
                 int j = i + 1;
@@ -184,7 +184,7 @@ namespace SkaiTopas
                     if (OnMultiLine) { break; }
                 }
             }
-            if (ml.IsClosed && !OnMultiLine && !FligthThrowtLastVertice)
+            if (ml.IsClosed && !OnMultiLine && !firstEqualsLast)
             {
                 var line = new LineSegment3d(startVertice, lastVertice);
                 OnMultiLine = line.IsOn(pt, t);
@@ -462,10 +462,10 @@ namespace SkaiTopas
             int numMlineVertices = mline.NumberOfVertices;
             for (int i = 0; i <= numMlineVertices - 1; i++)
             {
-                Point3d intVertex = mline.VertexAt(i);
-                Point2d doubleVertex = new Point2d(intVertex.X, intVertex.Y);
+                Point3d vertex3d = mline.VertexAt(i);
+                Point2d vertex2d = new Point2d(vertex3d.X, vertex3d.Y);
                 // Width and bulge are zero: a multiline's vertices carry no arcs.
-                pline.AddVertexAt(i, doubleVertex, 0, 0, 0);
+                pline.AddVertexAt(i, vertex2d, 0, 0, 0);
             }
             pline.Closed = mline.IsClosed;
             pline.ColorIndex = mline.ColorIndex;
@@ -482,9 +482,9 @@ namespace SkaiTopas
             int numMlineVertices = mline.NumberOfVertices;
             for (int i = 0; i <= numMlineVertices - 1; i++)
             {
-                Point3d intVertex = mline.VertexAt(i);
-                Point2d doubleVertex = new Point2d(intVertex.X, intVertex.Y);
-                pline.AddVertexAt(i, doubleVertex, 0, 0, 0);
+                Point3d vertex3d = mline.VertexAt(i);
+                Point2d vertex2d = new Point2d(vertex3d.X, vertex3d.Y);
+                pline.AddVertexAt(i, vertex2d, 0, 0, 0);
             }
             pline.Closed = mline.IsClosed;
             // Appending to CurSpace inside acTrans makes the caller's transaction own the new
@@ -505,8 +505,8 @@ namespace SkaiTopas
             int numMlineVertices = mline.NumberOfVertices;
             for (int i = 0; i <= numMlineVertices - 1; i++)
             {
-                Point3d intVertex = mline.VertexAt(i);
-                nMline.AppendSegment(intVertex);
+                Point3d vertex = mline.VertexAt(i);
+                nMline.AppendSegment(vertex);
             }
             nMline.IsClosed = mline.IsClosed;
             CurSpace.AppendEntity(nMline);
@@ -518,20 +518,18 @@ namespace SkaiTopas
         {
             Mline mline = new Mline();
             // pline must already be database-resident, since its Database comes from the ObjectId.
-            ObjectId plObject = pline.Id;
-            Database dwg = plObject.Database;
+            Database dwg = pline.Id.Database;
             mline.Style = GetMlineStyle(dwg, acTrans, MultiLineStyle);
             mline.Normal = pline.Normal;
             // The multiline scale follows the drawing's effective linetype scale, which is the
             // entity scale times the global LTSCALE.
-            double newMlineScale = pline.LinetypeScale * dwg.Ltscale;
-            mline.Scale = newMlineScale;
+            mline.Scale = pline.LinetypeScale * dwg.Ltscale;
             mline.LinetypeScale = pline.LinetypeScale;
             int numPlineVertices = pline.NumberOfVertices;
             for (int i = 0; i <= numPlineVertices - 1; i++)
             {
-                Point3d intVertex = pline.GetPoint3dAt(i);
-                mline.AppendSegment(intVertex);
+                Point3d vertex = pline.GetPoint3dAt(i);
+                mline.AppendSegment(vertex);
             }
             mline.IsClosed = pline.Closed;
             CurSpace.AppendEntity(mline);
@@ -596,23 +594,23 @@ namespace SkaiTopas
                 // indices. The last vertex is compared with the first: if they match, the
                 // duplicate is dropped and the polyline is marked Closed.
                 int numOfPlVertexes = pline.NumberOfVertices - 1;
-                int removedCount = 0;
+                int nextIndex = 0;
                 // Reading vertex 0 throws on a polyline with no vertices.
-                Point2d firstVertexPoly3d = pline.GetPoint2dAt(0);
+                Point2d firstVertex = pline.GetPoint2dAt(0);
                 for (int i = 0; i <= numOfPlVertexes; i++)
                 {
-                    removedCount++;
-                    Point2d vertexPoly3d = pline.GetPoint2dAt(i);
+                    nextIndex++;
+                    Point2d vertex = pline.GetPoint2dAt(i);
                     if (i < numOfPlVertexes)
                     {
-                        if (pline.GetPoint2dAt(removedCount).Equals(vertexPoly3d))
+                        if (pline.GetPoint2dAt(nextIndex).Equals(vertex))
                         {
-                            pline.RemoveVertexAt(removedCount);
+                            pline.RemoveVertexAt(nextIndex);
                             removed = true;
                             break;
                         }
                     }
-                    else if (vertexPoly3d.Equals(firstVertexPoly3d))
+                    else if (vertex.Equals(firstVertex))
                     {
                         pline.RemoveVertexAt(i);
                         pline.Closed = true;

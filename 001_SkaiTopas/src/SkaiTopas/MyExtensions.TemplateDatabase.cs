@@ -44,11 +44,10 @@ namespace SkaiTopas
             //bloko I4APDR_1717 neturi galiojančios savybės I4APDRVER. Reikia iš šablono pasitraukti I4APDR_***** bloką su visommis jo savybėmis
             if (neturisavybes || TIO_savybes.Count > 0)
             {
-                string tioKazkas = TIOrow.Kodas;
                 // Throws if the drawing has no block named by the row's code. The caller has to
                 // make sure the definition exists, for example by copying it from the template
                 // first.
-                ObjectId wkbid = BT[tioKazkas];
+                ObjectId wkbid = BT[TIOrow.Kodas];
                 BlockTableRecord wkbtr = (BlockTableRecord)acTrans.GetObject(wkbid, OpenMode.ForRead);
                 // The definition is refreshed before any reference is built from it, so that new
                 // attribute definitions are present when the attributes are appended below.
@@ -191,7 +190,7 @@ namespace SkaiTopas
                         ResultBufferEnumerator wkbufs = wkXr.Data.GetEnumerator();
                         while (wkbufs.MoveNext())
                         {
-                            TypedValue tval = (TypedValue)wkbufs.Current;
+                            TypedValue tval = wkbufs.Current;
                             avs.Add(tval.Value.ToString());
                         }
                     }
@@ -249,10 +248,10 @@ namespace SkaiTopas
                     }
                     break;
                 case "HATCH":
-                    Hatch cho = (Hatch)ent;
-                    if (!bsp.IsOnHatch(cho, Constants.IDpointTolerance)) //setinam į tinkamą padėtį
+                    Hatch hatch = (Hatch)ent;
+                    if (!bsp.IsOnHatch(hatch, Constants.IDpointTolerance)) //setinam į tinkamą padėtį
                     {
-                        Point3d hatchCenter = cho.GetIdBlockRefPosition();
+                        Point3d hatchCenter = hatch.GetIdBlockRefPosition();
                         IdPoint2020.UpgradeOpen();
                         IdPoint2020.TransformBy(Matrix3d.Displacement(bsp.GetVectorTo(hatchCenter)));
                     }
@@ -448,10 +447,10 @@ namespace SkaiTopas
                 // collection - can't just be a single id
                 if (LT1.Has(LinetypeName))
                 {
-                    ObjectIdCollection blockToClone = new ObjectIdCollection();
-                    blockToClone.Add(LT1[LinetypeName]);
+                    ObjectIdCollection linetypeToClone = new ObjectIdCollection();
+                    linetypeToClone.Add(LT1[LinetypeName]);
                     IdMapping acIdMap = new IdMapping();
-                    TemplateDatabase.WblockCloneObjects(blockToClone, LT.ObjectId, acIdMap, DuplicateRecordCloning.Replace, false);
+                    TemplateDatabase.WblockCloneObjects(linetypeToClone, LT.ObjectId, acIdMap, DuplicateRecordCloning.Replace, false);
                 }
                 myT.Commit();
             }

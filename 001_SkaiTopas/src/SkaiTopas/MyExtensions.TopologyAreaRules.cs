@@ -130,10 +130,10 @@ namespace SkaiTopas
                 foreach (ObjectId oid in M_HatchObjects)
                 {
                     Hatch hatch = (Hatch)acTrans.GetObject(oid, OpenMode.ForRead);
-                    List<int> listVnitrni = new List<int>();
+                    List<int> atskiruDaliuKilpos = new List<int>();
                     // Becomes true once a non-external loop has been met; any later external loop
                     // is then reported without the containment test.
-                    bool jeVnejsi = false; //bude se kontrolovat jestli smyčky nejsou uvnitř ale napřed venku
+                    bool rastaNeisorineKilpa = false; //bude se kontrolovat jestli smyčky nejsou uvnitř ale napřed venku
 
                     // A fill with one loop passes without any test.
                     if (hatch.NumberOfLoops > 1)
@@ -153,26 +153,26 @@ namespace SkaiTopas
                                 }
                                 else
                                 {
-                                    if (!jeVnejsi) //kontrolovat pouze pokud jsou smyčky venejsi
+                                    if (!rastaNeisorineKilpa) //kontrolovat pouze pokud jsou smyčky venejsi
                                     {
                                         // A later external loop lying inside the first one is
                                         // accepted; one outside it marks the fill as having
                                         // several parts.
                                         if (!DravirioExtension.IsInPolygon(ToPath64(hsl, Constants.DefaulDoubleToLongMultiplier, false), firstLoop))
-                                            listVnitrni.Add(i);
+                                            atskiruDaliuKilpos.Add(i);
                                     }
                                     else
-                                        listVnitrni.Add(i);
+                                        atskiruDaliuKilpos.Add(i);
                                 }
                             }
                             else
-                               if (!jeVnejsi) jeVnejsi = true;
+                               if (!rastaNeisorineKilpa) rastaNeisorineKilpa = true;
                         }
                     }
 
-                    if (listVnitrni.Count > 0)
+                    if (atskiruDaliuKilpos.Count > 0)
                     {
-                        foreach (int i in listVnitrni)
+                        foreach (int i in atskiruDaliuKilpos)
                         {
                             // The marker is drawn from the hatch loop itself, not from its
                             // converted path.
@@ -249,11 +249,11 @@ namespace SkaiTopas
                 foreach (ObjectId oid in M_HatchObjects) Hatches.Add(new TopologyHatch2d(oid, acTrans, true));
                 foreach (TopologyHatch2d TopHatch in Hatches)
                 {
-                    List<Point64> Corrected;
+                    List<Point64> Defects;
                     bool IsIncorrect;
                     // When the whole fill is flagged incorrect, all its paths are marked;
-                    // otherwise only the points returned in Corrected are marked.
-                    DravirioExtension.IsGeometricalyCorrect(TopHatch.Paths64, Tol, out Corrected, out IsIncorrect);
+                    // otherwise only the points returned in Defects are marked.
+                    DravirioExtension.IsGeometricalyCorrect(TopHatch.Paths64, Tol, out Defects, out IsIncorrect);
                     if (IsIncorrect)
                     {
                         ObjectIdCollection EMarkers = DrawTopologyErrorMarker(TopHatch.Paths64, TopologyRules.HathesMustBeGeometricallyCorrect, acTrans, CurSpace);
@@ -265,9 +265,9 @@ namespace SkaiTopas
                     }
                     else
                     {
-                        if (Corrected.Count > 0)
+                        if (Defects.Count > 0)
                         {
-                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(Corrected, TopologyRules.HathesMustBeGeometricallyCorrect, acTrans, CurSpace);
+                            ObjectIdCollection EMarkers = DrawTopologyErrorMarker(Defects, TopologyRules.HathesMustBeGeometricallyCorrect, acTrans, CurSpace);
                             TopologyRuleError tRuleError = new TopologyRuleError();
                             foreach (ObjectId oid in EMarkers) tRuleError.ErrorMarker.Add(oid);
                             tRuleError.BadObjects.Add(TopHatch.ObjectId);

@@ -526,7 +526,7 @@ namespace SkaiTopas
 
                 foreach (TopologyPolyline2d curPL in PolylinesHashSet)
                 { 
-                    // we check only parts of curPl which falls outside #1. Inside parts we do not care!
+                    // Only the stretches of curPL that are not covered by the G polylines within Tolerance are reported.
                     Paths64 curList = curPL.Path64.GetMustOverlap(GPolylinesHashSet, GInflateV);
 
                     if (curList.Count > 0)
@@ -728,17 +728,17 @@ namespace SkaiTopas
                 }
 
 
-                Paths64 GigenHashSet = new Paths64();
+                Paths64 GHatchPaths = new Paths64();
                 foreach (ObjectId curHatchId in G_HatchObjects)
                 {
-                    GigenHashSet.AddRange(new TopologyHatch2d(curHatchId, acTrans,true).Paths64); 
+                    GHatchPaths.AddRange(new TopologyHatch2d(curHatchId, acTrans,true).Paths64); 
                 }
 
 
                 foreach (TopologyPolyline2d curPL in PolylinesHashSet)
                 {
-                    // we check only parts of curPl which falls outside #1. Inside parts we do not care!
-                    Paths64 curList = curPL.Path64.GetMustOverlap(GigenHashSet, GInflateV);
+                    // Only the stretches of curPL that are not covered by the G hatch edges within Tolerance are reported.
+                    Paths64 curList = curPL.Path64.GetMustOverlap(GHatchPaths, GInflateV);
 
                     if (curList.Count > 0)
                     {
@@ -760,7 +760,7 @@ namespace SkaiTopas
 
         /// <summary>
         /// The hatch paths and layer names are kept in two parallel lists. Index k of
-        /// GigenLayerNames belongs to index k of GigenHashSet, so both must always be appended
+        /// GHatchLayerNames belongs to index k of GHatchPaths, so both must always be appended
         /// together.
         /// </summary>
         public static HashSet<TopologyRuleError> Topology_PolylineMustSplitSameLayerHatch(this ObjectIdCollection M_PolylineObjects,ObjectIdCollection G_HatchObjects,
@@ -783,13 +783,13 @@ namespace SkaiTopas
                
                 // Each hatch's paths stay grouped as a separate Paths64 rather than flattened, so
                 // they can still be matched to the hatch's layer.
-                List<Paths64> GigenHashSet = new List<Paths64>();
-                List<string> GigenLayerNames = new List<string>();
+                List<Paths64> GHatchPaths = new List<Paths64>();
+                List<string> GHatchLayerNames = new List<string>();
                 foreach (ObjectId curHatchId in G_HatchObjects)
                 {
                     var curHatchTemp = new TopologyHatch2d(curHatchId, acTrans,true);
-                    GigenHashSet.Add(curHatchTemp.Paths64);
-                    GigenLayerNames.Add(curHatchTemp.Layer);
+                    GHatchPaths.Add(curHatchTemp.Paths64);
+                    GHatchLayerNames.Add(curHatchTemp.Layer);
                 }
 
 
@@ -797,7 +797,7 @@ namespace SkaiTopas
                 {
                     // Any non-empty result is drawn as one marker set, and the polyline is
                     // reported once, however many stretches are returned.
-                    Paths64 curList = curPL.Path64.GetMustSplitSameLayerPolygons(GigenHashSet, GigenLayerNames, GInflateV);
+                    Paths64 curList = curPL.Path64.GetMustSplitSameLayerPolygons(GHatchPaths, GHatchLayerNames, GInflateV);
 
                     if (curList.Count > 0)
                     {

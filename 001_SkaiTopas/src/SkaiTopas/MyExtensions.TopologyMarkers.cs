@@ -187,11 +187,11 @@ namespace SkaiTopas
             hatch.Associative = false;
             hatch.HatchStyle = HatchStyle.Normal;
             // Loops are appended only after the hatch is in the database.
-            for (int PolyTree_cnt = 0; PolyTree_cnt <= ClosedPaths64.Count - 1; PolyTree_cnt++)
+            for (int pathsIndex = 0; pathsIndex <= ClosedPaths64.Count - 1; pathsIndex++)
             {
-                for (int Paths_cnt = 0; Paths_cnt <= ClosedPaths64[PolyTree_cnt].Count - 1; Paths_cnt++)
+                for (int Paths_cnt = 0; Paths_cnt <= ClosedPaths64[pathsIndex].Count - 1; Paths_cnt++)
                 {
-                    HatchLoop hatchLoop = ClosedPaths64[PolyTree_cnt][Paths_cnt].ToHatchLoop(HatchLoopTypes.Polyline, Constants.DefaulDoubleToLongMultiplier);
+                    HatchLoop hatchLoop = ClosedPaths64[pathsIndex][Paths_cnt].ToHatchLoop(HatchLoopTypes.Polyline, Constants.DefaulDoubleToLongMultiplier);
                     hatch.AppendLoop(hatchLoop);
                 }
             }
@@ -371,8 +371,8 @@ namespace SkaiTopas
                     {
                         ObjectIdCollection objIds = pnt.Position.DrawTopologyErrorMarker(TopologyRules.PointMustBeOnPoint, acTrans, CurSpace);
                         TopologyRuleError topologyRuleError = new TopologyRuleError();
-                        foreach (ObjectId MissingPointObjID in objIds)
-                            topologyRuleError.ErrorMarker.Add(MissingPointObjID);
+                        foreach (ObjectId markerId in objIds)
+                            topologyRuleError.ErrorMarker.Add(markerId);
 
                         topologyRuleError.BadObjects.Add(pnt.ObjectId);
                         BadObjects.Add(topologyRuleError);
@@ -406,16 +406,16 @@ namespace SkaiTopas
                     TopologyPoint2d pnt = MTopologyPoints[i];
                     for (int j = i + 1; j <= MTopologyPoints.Count - 1; j++)
                     {
-                        TopologyPoint2d Gpnt = MTopologyPoints[j];
+                        TopologyPoint2d otherPnt = MTopologyPoints[j];
                         // Only the earlier point of a close pair is flagged, and the inner loop
                         // keeps going, so a point near several later ones gets one marker per
                         // match.
-                        if (pnt.isEqual64(Gpnt, ToleranceSquared))
+                        if (pnt.isEqual64(otherPnt, ToleranceSquared))
                         {
                             ObjectIdCollection objIds = pnt.Position.DrawTopologyErrorMarker(TopologyRules.PointMustBeSingle, acTrans, CurSpace);
                             TopologyRuleError topologyRuleError = new TopologyRuleError();
-                            foreach (ObjectId MissingPointObjID in objIds)
-                                topologyRuleError.ErrorMarker.Add(MissingPointObjID);
+                            foreach (ObjectId markerId in objIds)
+                                topologyRuleError.ErrorMarker.Add(markerId);
 
                             topologyRuleError.BadObjects.Add(pnt.ObjectId);
                             BadPoints.Add(topologyRuleError);
@@ -493,8 +493,8 @@ namespace SkaiTopas
                     {
                         ObjectIdCollection objIds = pnt.Position.DrawTopologyErrorMarker(TopologyRules.PointMustBeOnLine, acTrans, CurSpace);
                         TopologyRuleError topologyRuleError = new TopologyRuleError();
-                        foreach (ObjectId MissingPointObjID in objIds)
-                            topologyRuleError.ErrorMarker.Add(MissingPointObjID);
+                        foreach (ObjectId markerId in objIds)
+                            topologyRuleError.ErrorMarker.Add(markerId);
 
                         topologyRuleError.BadObjects.Add(pnt.ObjectId);
                         BadPoints.Add(topologyRuleError);

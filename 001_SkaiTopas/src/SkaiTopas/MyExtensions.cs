@@ -574,7 +574,7 @@ namespace SkaiTopas
                                 polylineLoop.AddVertexAt(j, vertex, 0, 0, 0);
                             }
 
-                            Point3d borderPoint = ((Curve)polylineLoop).GetClosestPointTo(pnt3D, false);
+                            Point3d borderPoint = polylineLoop.GetClosestPointTo(pnt3D, false);
 
                             Vector3d vector = borderPoint.GetVectorTo(pnt3D);
 

@@ -112,11 +112,11 @@ namespace SkaiTopas
             double area = 0.0;
             for (int i = 1; i < points.Count - 1; i++)
             {
-                Point x = points.GetPoint(i);
-                Point y = points.GetPoint(i + 1);
+                Point current = points.GetPoint(i);
+                Point next = points.GetPoint(i + 1);
                 area += Cross(
-                    x.X - first.X, x.Y - first.Y,
-                    y.X - first.X, y.Y - first.Y);
+                    current.X - first.X, current.Y - first.Y,
+                    next.X - first.X, next.Y - first.Y);
             }
             return area / 2.0;
         }
