@@ -362,13 +362,13 @@ namespace SkaiTopas
                         // Builds the view-to-world transform: plane, then shift to the target,
                         // then the twist about the target. Its inverse brings world extents into
                         // the view coordinates used by CenterPoint, Width and Height.
-                        Matrix3d worldToView = Matrix3d.PlaneToWorld(view.ViewDirection);
-                        worldToView = Matrix3d.Displacement(view.Target - Point3d.Origin) * worldToView;
-                        worldToView = Matrix3d.Rotation(-view.ViewTwist, view.ViewDirection, view.Target) * worldToView;
+                        Matrix3d viewToWorld = Matrix3d.PlaneToWorld(view.ViewDirection);
+                        viewToWorld = Matrix3d.Displacement(view.Target - Point3d.Origin) * viewToWorld;
+                        viewToWorld = Matrix3d.Rotation(-view.ViewTwist, view.ViewDirection, view.Target) * viewToWorld;
 
                         Extents3d bounds = entity.GeometricExtents;
 
-                        bounds.TransformBy(worldToView.Inverse());
+                        bounds.TransformBy(viewToWorld.Inverse());
                         ObjectZoomRectangle rect = GetObjectZoomRectangle(bounds, view.Width, view.Height);
                         view.CenterPoint = new Point2d(rect.CenterX, rect.CenterY);
                         view.Width = rect.Width;

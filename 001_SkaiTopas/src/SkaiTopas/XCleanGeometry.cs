@@ -674,16 +674,16 @@ namespace SkaiTopas
                         if (!grid.TryGetValue(new XGeometry.GridKey(x, y), out bucket)) continue;
                         foreach (int otherId in bucket)
                         {
-                            double distance2 = Distance(p, groups[otherId].Position);
-                            if (distance2 <= settings.ComparisonLimit)
+                            double distance = Distance(p, groups[otherId].Position);
+                            if (distance <= settings.ComparisonLimit)
                                 candidates.Add(new Candidate
                                 {
                                     A = otherId,
                                     B = groupId,
-                                    Coincident = distance2 <= Eps,
+                                    Coincident = distance <= Eps,
                                     FirstPriority = Math.Min(groups[groupId].Priority, groups[otherId].Priority),
                                     SecondPriority = Math.Max(groups[groupId].Priority, groups[otherId].Priority),
-                                    Distance = distance2
+                                    Distance = distance
                                 });
                         }
                     }
@@ -783,21 +783,21 @@ namespace SkaiTopas
             // coordinates. For example, x values 1000000.0004 and 1000000.0006 give offsets 0 and
             // 0.0002, so the mean is 1000000.0005.
             int level = Math.Min(ga.Priority, gb.Priority);
-            int count1 = 0;
-            Point first2 = default(Point);
+            int levelSampleCount = 0;
+            Point offsetOrigin = default(Point);
             double sumX = 0.0, sumY = 0.0;
             foreach (int id in ga.Samples.Concat(gb.Samples))
             {
                 Sample sample = samples[id];
-                int owner = polylines[sample.Owner].Input.Level;
-                int ownerLevel = owner == 0 ? 4 : owner;
+                int inputLevel = polylines[sample.Owner].Input.Level;
+                int ownerLevel = inputLevel == 0 ? 4 : inputLevel;
                 if (ownerLevel != level) continue;
-                if (count1 == 0) first2 = sample.Original;
-                sumX += sample.Original.X - first2.X;
-                sumY += sample.Original.Y - first2.Y;
-                count1++;
+                if (levelSampleCount == 0) offsetOrigin = sample.Original;
+                sumX += sample.Original.X - offsetOrigin.X;
+                sumY += sample.Original.Y - offsetOrigin.Y;
+                levelSampleCount++;
             }
-            position = new Point(first2.X + (sumX / count1), first2.Y + (sumY / count1));
+            position = new Point(offsetOrigin.X + (sumX / levelSampleCount), offsetOrigin.Y + (sumY / levelSampleCount));
             // A group anchored to a stronger line keeps its position. When both are anchored, a
             // wins if its anchor level is not weaker.
             if (ga.AnchorLevel < 4 && ga.AnchorLevel <= gb.AnchorLevel) position = ga.Position;
@@ -1292,14 +1292,14 @@ namespace SkaiTopas
                 if (centerDistance <= Eps || targetLength <= Eps ||
                     Math.Abs(denominator) <= ParallelTolerance * centerDistance * targetLength) return false;
                 double cX = a.X - start.X, cY = a.Y - start.Y;
-                double neighbor = (cX * bY - cY * bX) / denominator;
-                double segment = (cX * ay - cY * ax) / denominator;
+                double endParameter = (cX * bY - cY * bX) / denominator;
+                double segmentParameter = (cX * ay - cY * ax) / denominator;
                 double margin = MatchTolerance / targetLength;
                 // The hit must lie ahead of the neighbour, not behind it, and within a-b up to
                 // MatchTolerance. A hit slightly outside is clamped onto a-b.
-                if (neighbor <= MatchTolerance / centerDistance ||
-                    segment < -margin || segment > 1.0 + margin) return false;
-                position = PointOnSegment(a, b, Math.Max(0.0, Math.Min(1.0, segment)));
+                if (endParameter <= MatchTolerance / centerDistance ||
+                    segmentParameter < -margin || segmentParameter > 1.0 + margin) return false;
+                position = PointOnSegment(a, b, Math.Max(0.0, Math.Min(1.0, segmentParameter)));
                 return true;
             }
             return false;

@@ -133,10 +133,10 @@ namespace SkaiTopas
                 // Taken before the preview so the same points are used for the markers inside the
                 // prompt and in the finally block.
                 System.Collections.Generic.List<Point2d> riskPoints = XHatchGeometry.GetBoundaryRiskVertices(boundaryResult);
-                bool preview;
+                bool confirmed;
                 try
                 {
-                    preview = XHatchCadGeometry.ShowPreviewAndConfirm(
+                    confirmed = XHatchCadGeometry.ShowPreviewAndConfirm(
                         db,
                         ed,
                         boundaryResult.Outer,
@@ -156,7 +156,7 @@ namespace SkaiTopas
                     XHatchCadGeometry.DrawRiskMarkers(ed, riskPoints);
                 }
 
-                if (preview) ed.WriteMessage("\nBrūkšniavimas sukurtas. ");
+                if (confirmed) ed.WriteMessage("\nBrūkšniavimas sukurtas. ");
                 else ed.WriteMessage("\nAtšaukta. ");
             }
             catch (Exception ex)

@@ -43,15 +43,15 @@ namespace SkaiTopas
 
             // Stays 0.0 if reading or parsing ACADVER throws. The finally block then still calls
             // DisableUndoRecording(false) because 0.0 < 24.3.
-            double progressiveSmallVersion = 0.0;
+            double acadVersion = 0.0;
             try
             {
                 // Parses the first four characters of ACADVER with the invariant culture, so the
                 // decimal point does not depend on the user's locale.
-                progressiveSmallVersion = Convert.ToDouble(((string)CadApplication.GetSystemVariable("ACADVER")).Substring(0, 4), CultureInfo.InvariantCulture);
+                acadVersion = Convert.ToDouble(((string)CadApplication.GetSystemVariable("ACADVER")).Substring(0, 4), CultureInfo.InvariantCulture);
                 // From here until the finally block, including the output layer clear, undo
                 // recording is off on these versions.
-                if (progressiveSmallVersion < 24.3) db.DisableUndoRecording(true);
+                if (acadVersion < 24.3) db.DisableUndoRecording(true);
 
                 XHatchGCadGeometry.ClearOutputLayer(db);
                 List<XCleanCadGeometry.IncorrectObjectInfo> modelSpaceIssues;
@@ -98,7 +98,7 @@ namespace SkaiTopas
 
                 ed.WriteMessage("\nAptikta uždarų sričių: {0}.\n", boundaries.Boundaries.Count);
                 riskPoints = XHatchGeometry.GetBoundaryRiskVertices(boundaries.Boundaries);
-                bool preview = XHatchGCadGeometry.ShowPreviewAndConfirm(
+                bool confirmed = XHatchGCadGeometry.ShowPreviewAndConfirm(
                     db,
                     ed,
                     boundaries.Boundaries,
@@ -109,7 +109,7 @@ namespace SkaiTopas
                         return ConfirmPreview(ed, riskPoints.Count > 0);
                     });
 
-                ed.WriteMessage(preview ? "\nSukurta brūkšniavimų: " + boundaries.Boundaries.Count.ToString() + "." : "\nAtšaukta.");
+                ed.WriteMessage(confirmed ? "\nSukurta brūkšniavimų: " + boundaries.Boundaries.Count.ToString() + "." : "\nAtšaukta.");
             }
             catch (Exception ex)
             {
@@ -121,7 +121,7 @@ namespace SkaiTopas
             }
             finally
             {
-                if (progressiveSmallVersion < 24.3) db.DisableUndoRecording(false);
+                if (acadVersion < 24.3) db.DisableUndoRecording(false);
                 // Guarded so a window failure inside finally does not escape and skip the marker
                 // call below.
                 try

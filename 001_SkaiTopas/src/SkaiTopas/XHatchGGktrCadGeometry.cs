@@ -67,7 +67,7 @@ namespace SkaiTopas
                 BlockTableRecord model = (BlockTableRecord)transaction.GetObject(blocks[BlockTableRecord.ModelSpace], OpenMode.ForRead);
                 var ids = new List<IdPoint>();
                 var hatches = new List<Hatch>();
-                var names2 = new Dictionary<ObjectId, string>();
+                var recordNames = new Dictionary<ObjectId, string>();
                 foreach (ObjectId objectId in model)
                 {
                     Entity entity = transaction.GetObject(objectId, OpenMode.ForRead, false) as Entity;
@@ -81,11 +81,11 @@ namespace SkaiTopas
                     ObjectId recordId = reference.IsDynamicBlock ? reference.DynamicBlockTableRecord : reference.BlockTableRecord;
                     // Names are cached per record so each definition is opened once; external
                     // reference records get an empty name.
-                    if (!names2.TryGetValue(recordId, out string name))
+                    if (!recordNames.TryGetValue(recordId, out string name))
                     {
                         BlockTableRecord record = (BlockTableRecord)transaction.GetObject(recordId, OpenMode.ForRead);
                         name = record.IsFromExternalReference ? string.Empty : record.Name;
-                        names2.Add(recordId, name);
+                        recordNames.Add(recordId, name);
                     }
                     if (names.Contains(name)) ids.Add(new IdPoint { Id = objectId, Name = name, Position = new Point2d(reference.Position.X, reference.Position.Y) });
                 }

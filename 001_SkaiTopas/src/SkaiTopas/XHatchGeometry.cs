@@ -711,7 +711,7 @@ namespace SkaiTopas
         /// ends that healing needs to join. Neighbours are re-sorted after healing because healing
         /// appends unsorted ones.
         /// </summary>
-        private static HatchTopologyResult BuildHatchTopology(List<RawSegment> rawSegments, bool globalSearch = false)
+        private static HatchTopologyResult BuildHatchTopology(List<RawSegment> rawSegments, bool collectUnfillableRegions = false)
         {
             List<AtomicSegment> atomicSegments = SplitAtRealIntersections(rawSegments);
             if (atomicSegments.Count == 0)
@@ -764,7 +764,7 @@ namespace SkaiTopas
                 return result;
             }
 
-            List<FaceInfo> faces = ExtractBoundedFaces(graph, globalSearch);
+            List<FaceInfo> faces = ExtractBoundedFaces(graph, collectUnfillableRegions);
             if (faces.Count == 0)
             {
                 result.Failure = BoundaryFailure.NoFaces;
