@@ -526,12 +526,11 @@ namespace SkaiTopas
                     // compared with H_vv and H_va, and each non-empty value that differs produces
                     // its own warning.
                     PropertyInfo AltitudeProperty = m_KortType.GetProperty("H_vv" + number);
-                    // This variable holds the value currently on the card, not a value to write.
-                    string valueToWrite = AltitudeProperty.GetValue(this).ToString();
-                    if (valueToWrite.Length > 0 && valueToWrite != Altitude)
+                    string currentCardValue = AltitudeProperty.GetValue(this).ToString();
+                    if (currentCardValue.Length > 0 && currentCardValue != Altitude)
                     {
                         System.Windows.MessageBox.Show("Savybės „" + AltitudeProperty.Name + "“ reikšmės nesutampa:" +
-                                                       "\n  Kortelėje – " + valueToWrite +
+                                                       "\n  Kortelėje – " + currentCardValue +
                                                        "\n  Brėžinyje – " + Altitude +
                                                        "\nReikšmė į kortelę nebus neįkelta!" +
                                                        "\nJeigu kortelės dialoge spausite „Gerai“, brėžinyje esanti reikšmė bus prilyginta kortelėje esančiai reikšmei",
@@ -539,11 +538,11 @@ namespace SkaiTopas
                     }
 
                     AltitudeProperty = m_KortType.GetProperty("H_va" + number);
-                    valueToWrite = AltitudeProperty.GetValue(this).ToString();
-                    if (valueToWrite.Length > 0 && valueToWrite != Altitude)
+                    currentCardValue = AltitudeProperty.GetValue(this).ToString();
+                    if (currentCardValue.Length > 0 && currentCardValue != Altitude)
                     {
                         System.Windows.MessageBox.Show("Savybės „" + AltitudeProperty.Name + "“ reikšmės nesutampa:" +
-                                                       "\n  Kortelėje – " + valueToWrite +
+                                                       "\n  Kortelėje – " + currentCardValue +
                                                        "\n  Brėžinyje – " + Altitude +
                                                        "\nReikšmė į kortelę nebus neįkelta!" +
                                                        "\nJeigu kortelės dialoge spausite „Gerai“, brėžinyje esanti reikšmė bus prilyginta kortelėje esančiai reikšmei",
@@ -558,10 +557,10 @@ namespace SkaiTopas
                 // next ReCalculate.
                 if (success)
                 {
-                    PropertyInfo AltitudeProperty = m_KortType.GetProperty("S_vv" + number);
-                    AltitudeProperty.SetValue(this, "", null);
-                    AltitudeProperty = m_KortType.GetProperty("S_va" + number);
-                    AltitudeProperty.SetValue(this, "", null);
+                    PropertyInfo DistanceProperty = m_KortType.GetProperty("S_vv" + number);
+                    DistanceProperty.SetValue(this, "", null);
+                    DistanceProperty = m_KortType.GetProperty("S_va" + number);
+                    DistanceProperty.SetValue(this, "", null);
                 }
 
             }
@@ -578,28 +577,27 @@ namespace SkaiTopas
             // here must be in Data.
             string Number = PipeNumber.ToString();
 
-            string DiamVLygis = "Diam_i" + Number;
-            string DiamVLygis_show = "Diam_v" + Number;
+            string DiamIKey = "Diam_i" + Number;
+            string DiamVKey = "Diam_v" + Number;
 
-            string HVVLygis_show = "H_vv" + Number;
-            string HVVSugis_show = "S_vv" + Number;
+            string HVVKey = "H_vv" + Number;
+            string SVVKey = "S_vv" + Number;
 
-            string HVALygis = "H_va" + Number;
+            string HVAKey = "H_va" + Number;
 
-            // diamV holds Diam_i, diamVLev holds Diam_v and HVAlev holds H_vv.
-            string diamV = Data[DiamVLygis];
-            string diamVLev = Data[DiamVLygis_show];
-            string HVAlev = Data[HVVLygis_show];
+            string diamI = Data[DiamIKey];
+            string diamV = Data[DiamVKey];
+            string HVVlev = Data[HVVKey];
 
+            bool diamIOk = MyExtensions.IsNumeric(diamI);
             bool diamVOk = MyExtensions.IsNumeric(diamV);
-            bool diamVLevOk = MyExtensions.IsNumeric(diamVLev);
-            bool HVAlevOk = MyExtensions.IsNumeric(HVAlev);
+            bool HVVlevOk = MyExtensions.IsNumeric(HVVlev);
 
             // Either diameter is enough to go on. With plain bool operands, | gives the same
             // result as ||.
-            if (diamVOk | diamVLevOk)
+            if (diamIOk | diamVOk)
             {
-                if (HVAlevOk)
+                if (HVVlevOk)
                 {
                     bool success;
                     double diameterValue = 0;
@@ -607,14 +605,14 @@ namespace SkaiTopas
                     int j = 0;
                     // When only one diameter is numeric, diameterValue is that one; the block
                     // below runs only when both are.
-                    if (diamVOk)
+                    if (diamIOk)
                     {
-                        i = diamV.ToMyInteger(out success);
+                        i = diamI.ToMyInteger(out success);
                         diameterValue = i;
                     }
-                    if (diamVLevOk)
+                    if (diamVOk)
                     {
-                        j = diamVLev.ToMyInteger(out success);
+                        j = diamV.ToMyInteger(out success);
                         diameterValue = j;
                     }
 
@@ -622,7 +620,7 @@ namespace SkaiTopas
                     // which is their midpoint. The halving is integer division done before the
                     // result is widened to double, so an odd difference loses its half. Example:
                     // Diam_i 110 and Diam_v 97 give 13 / 2 = 6 and a diameter of 104, not 103.5.
-                    if (diamVOk && diamVLevOk)
+                    if (diamIOk && diamVOk)
                     {
                         double tmp = (i - j) / 2;
                         diameterValue = i - tmp;
@@ -632,15 +630,15 @@ namespace SkaiTopas
                     // The diameter is divided by 1000 before it is subtracted. Example: H_vv 12.35
                     // and a diameter of 104 give 12.35 - 0.104 = 12.246, which is then formatted
                     // with the 2 decimals of H_vv.
-                    double altitudeValue = HVAlev.ToMyDouble(out success) - (diameterValue / 1000);
+                    double altitudeValue = HVVlev.ToMyDouble(out success) - (diameterValue / 1000);
                     // The decimal count here comes from H_vv alone, not from Altitude.
-                    int altitudeDigits = Functions.DigitsAfterDecimal(HVAlev);
+                    int altitudeDigits = Functions.DigitsAfterDecimal(HVVlev);
                     string value = altitudeValue.AsString(altitudeDigits);
                     // H_vv and S_vv are emptied so that the pipe keeps only the new H_va, and
                     // ReCalculate has no H_vv or S_vv to rebuild.
-                    m_KortType.GetProperty(HVVLygis_show).SetValue(this, "", null);
-                    m_KortType.GetProperty(HVVSugis_show).SetValue(this, "", null);
-                    m_KortType.GetProperty(HVALygis).SetValue(this, value, null);
+                    m_KortType.GetProperty(HVVKey).SetValue(this, "", null);
+                    m_KortType.GetProperty(SVVKey).SetValue(this, "", null);
+                    m_KortType.GetProperty(HVAKey).SetValue(this, value, null);
                     // Called with its default of false, so pipe distances are measured from
                     // Altitude even if the card was last recalculated from H_virsus.
                     ReCalculate();
@@ -662,24 +660,23 @@ namespace SkaiTopas
             // same, and the diameter is chosen the same way.
             string Number = PipeNumber.ToString();
 
-            string DiamVLygis = "Diam_i" + Number;
-            string DiamVLygis_show = "Diam_v" + Number;
+            string DiamIKey = "Diam_i" + Number;
+            string DiamVKey = "Diam_v" + Number;
 
-            string HVVLygis = "H_vv" + Number;
+            string HVVKey = "H_vv" + Number;
 
-            string HVALygis_show = "H_va" + Number;
-            string HVASugis = "S_va" + Number;
+            string HVAKey = "H_va" + Number;
+            string SVAKey = "S_va" + Number;
 
-            string diamV = Data[DiamVLygis];
-            string diamVLev = Data[DiamVLygis_show];
-            // Here HVAlev holds H_va, not H_vv.
-            string HVAlev = Data[HVALygis_show];
+            string diamI = Data[DiamIKey];
+            string diamV = Data[DiamVKey];
+            string HVAlev = Data[HVAKey];
 
+            bool diamIOk = MyExtensions.IsNumeric(diamI);
             bool diamVOk = MyExtensions.IsNumeric(diamV);
-            bool diamVLevOk = MyExtensions.IsNumeric(diamVLev);
             bool HVAlevOk = MyExtensions.IsNumeric(HVAlev);
 
-            if (diamVOk | diamVLevOk)
+            if (diamIOk | diamVOk)
             {
                 if (HVAlevOk)
                 {
@@ -687,18 +684,18 @@ namespace SkaiTopas
                     double diameterValue = 0;
                     int i = 0;
                     int j = 0;
-                    if (diamVOk)
+                    if (diamIOk)
                     {
-                        i = diamV.ToMyInteger(out success);
+                        i = diamI.ToMyInteger(out success);
                         diameterValue = i;
                     }
-                    if (diamVLevOk)
+                    if (diamVOk)
                     {
-                        j = diamVLev.ToMyInteger(out success);
+                        j = diamV.ToMyInteger(out success);
                         diameterValue = j;
                     }
 
-                    if (diamVOk && diamVLevOk)
+                    if (diamIOk && diamVOk)
                     {
                         // Same midpoint rule with integer halving as in ReCalculateCardRowToVA:
                         // Diam_i 110 and Diam_v 97 again give 104.
@@ -714,9 +711,9 @@ namespace SkaiTopas
                     string value = altitudeValue.AsString(altitudeDigits);
                     // Emptying H_va and S_va leaves only the new H_vv, from which ReCalculate
                     // derives S_vv.
-                    m_KortType.GetProperty(HVALygis_show).SetValue(this, "", null);
-                    m_KortType.GetProperty(HVASugis).SetValue(this, "", null);
-                    m_KortType.GetProperty(HVVLygis).SetValue(this, value, null);
+                    m_KortType.GetProperty(HVAKey).SetValue(this, "", null);
+                    m_KortType.GetProperty(SVAKey).SetValue(this, "", null);
+                    m_KortType.GetProperty(HVVKey).SetValue(this, value, null);
                     // Same default of false as in ReCalculateCardRowToVA: distances are measured
                     // from Altitude.
                     ReCalculate();

@@ -69,7 +69,7 @@ namespace SkaiTopas.Dialogs.BlockAttribRefEditor
             Dictionary<string, ObjectIdCollection> attribs = new Dictionary<string, ObjectIdCollection>();
             string blockName = "";
             int i = 0;
-            bool different1 = false;
+            bool namesDiffer = false;
 
             #region Gather all attribituterefs of blocks
             foreach (SelectedObject BlockSelObj in BlockRefs)
@@ -84,9 +84,9 @@ namespace SkaiTopas.Dialogs.BlockAttribRefEditor
                 else
                 {
                     string name = blockRef.OriginName();
-                    if (!different1)
+                    if (!namesDiffer)
                     {
-                        if (blockName != name) { blockName = m_DifferentValueString; different1 = true; }
+                        if (blockName != name) { blockName = m_DifferentValueString; namesDiffer = true; }
                     }
                     // Once the intersection is empty nothing can be added back, so later blocks
                     // are read only for the name check.
@@ -111,7 +111,7 @@ namespace SkaiTopas.Dialogs.BlockAttribRefEditor
                     }
                     // Stop early only when neither the tag list nor the block name can change any
                     // further.
-                    if ((attribs.Count == 0) && different1)
+                    if ((attribs.Count == 0) && namesDiffer)
                     {
                         break;
                     }
@@ -130,8 +130,8 @@ namespace SkaiTopas.Dialogs.BlockAttribRefEditor
 
                 // Reuses i as the first-reference marker for this tag.
                 i = 0;
-                bool different2 = false;
-                bool different3 = false;
+                bool valuesDiffer = false;
+                bool visibilityDiffers = false;
                 foreach (ObjectId id in attribs[tag])
                 {
                     i++;
@@ -145,18 +145,18 @@ namespace SkaiTopas.Dialogs.BlockAttribRefEditor
                     {
                         string val = attrib.TextString;
                         bool vis = !attrib.Invisible;
-                        if (!different2)
+                        if (!valuesDiffer)
                         {
-                            if (value != val) { value = m_DifferentValueString; different2 = true; }
+                            if (value != val) { value = m_DifferentValueString; valuesDiffer = true; }
                         }
-                        if (!different3)
+                        if (!visibilityDiffers)
                         {
-                            if (visible != vis) { visible = null; different3 = true; }
+                            if (visible != vis) { visible = null; visibilityDiffers = true; }
                         }
                     }
                     // Once both value and visibility are known to differ, further references add
                     // nothing.
-                    if (different2 && different3) break;
+                    if (valuesDiffer && visibilityDiffers) break;
                 }
                 row.Visible = visible;
                 row.Value = value;

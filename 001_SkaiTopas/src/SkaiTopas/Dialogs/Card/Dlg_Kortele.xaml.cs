@@ -417,7 +417,7 @@ namespace SkaiTopas.Dialogs.Card
                                 Viewport acViewport = (Viewport)m_acTrans.GetObject(objId, OpenMode.ForRead);
 
                                 // Jei vaizdo rėmelio mastelis nelygus 1, centruojame vaizdo rėmelį į rastą TIO įrenginį
-                                if ((double)acViewport.CustomScale != 1.0)
+                                if (acViewport.CustomScale != 1.0)
                                 {
                                     // Atveriame vaizdo rėmelį
                                     acViewport.UpgradeOpen();
@@ -666,14 +666,14 @@ namespace SkaiTopas.Dialogs.Card
                     string sklendesAlt = "";
                     string sklendesAtskaita = "";
                     string sklendesMedL = "";
-                    string sklendesDiamLaisValy = "";
-                    string sklendesDiamVidValy = "";
+                    string vamzdzioDiamIsor = "";
+                    string vamzdzioDiamVid = "";
                     string sklendesKiekis = "";
 
                     if (acPointSklendAttribValues.ContainsKey("Imones_nr") && acPointSklendAttribValues.ContainsKey("Altitude") && acPointSklendAttribValues.ContainsKey("Atskaita"))
                     {
-                        bool nera;
-                        sklendesNr = MyExtensions.ToMyInteger(acPointSklendAttribValues["Imones_nr"], out nera);
+                        bool pavyko;
+                        sklendesNr = MyExtensions.ToMyInteger(acPointSklendAttribValues["Imones_nr"], out pavyko);
                         sklendesAlt = acPointSklendAttribValues["Altitude"];
                         sklendesAtskaita = acPointSklendAttribValues["Atskaita"];
                     }
@@ -700,8 +700,8 @@ namespace SkaiTopas.Dialogs.Card
                             if (_obj.XDATAValueCollection.ContainsKey("Medziaga") && _obj.XDATAValueCollection.ContainsKey("Diam_isor") && _obj.XDATAValueCollection.ContainsKey("Diam_vid") && _obj.XDATAValueCollection.ContainsKey("Kiekis"))
                             {
                                 sklendesMedL = _obj.XDATAValueCollection["Medziaga"];
-                                sklendesDiamLaisValy = _obj.XDATAValueCollection["Diam_isor"];
-                                sklendesDiamVidValy = _obj.XDATAValueCollection["Diam_vid"];
+                                vamzdzioDiamIsor = _obj.XDATAValueCollection["Diam_isor"];
+                                vamzdzioDiamVid = _obj.XDATAValueCollection["Diam_vid"];
                                 sklendesKiekis = _obj.XDATAValueCollection["Kiekis"];
                             }
 
@@ -718,15 +718,13 @@ namespace SkaiTopas.Dialogs.Card
                             MyExtensions.SaveDirPointPipeLinkGuidGKTR2020(acPointBlkRef, m_acTrans, obj_LinkGUID);
                             MyExtensions.SaveLinkGuidGKTR2020(acPointBlkRef, m_acTrans, m_CardGUID);
 
-                            m_kortData.SetPipeData(sklendesNr, sklendesAlt, sklendesAtskaita, sklendesMedL, sklendesDiamLaisValy, sklendesDiamVidValy, sklendesKiekis);
+                            m_kortData.SetPipeData(sklendesNr, sklendesAlt, sklendesAtskaita, sklendesMedL, vamzdzioDiamIsor, vamzdzioDiamVid, sklendesKiekis);
                         }
                     }
 
-                    string newMsgPrompt;                    
                     // Index 25 is just before the closing "]" of the prompt text, so each linked
                     // number is appended into the brackets; an unlinked pick appends 0.
-                    newMsgPrompt = msgPrompt.Insert(25, sklendesNr.ToString() + " ");
-                    msgPrompt = newMsgPrompt;
+                    msgPrompt = msgPrompt.Insert(25, sklendesNr.ToString() + " ");
                 }
             }
 
@@ -736,19 +734,19 @@ namespace SkaiTopas.Dialogs.Card
         {
             // The first two characters of the code pick the allowed cover blocks; a code shorter
             // than two characters throws here.
-            string rivile = m_code.Substring(0, 2);
+            string kodoPradzia = m_code.Substring(0, 2);
 
             SelectionFilter dangtisFilter = null;
 
             // For any other prefix the filter stays null and any selection is accepted.
-            switch (rivile)
+            switch (kodoPradzia)
             {
                 case "31":
                 case "38":
                     TypedValue[] _dangtisFilterList1 = new TypedValue[] {
                                             new TypedValue((int)DxfCode.Operator, @"<AND"),
                                             new TypedValue((int)DxfCode.Start, @"INSERT"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "51"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "51"),
                                             new TypedValue((int)DxfCode.Operator, @"AND>")
                                         };
                     dangtisFilter = new SelectionFilter(_dangtisFilterList1);
@@ -761,8 +759,8 @@ namespace SkaiTopas.Dialogs.Card
                                             new TypedValue((int)DxfCode.Operator, @"<AND"),
                                             new TypedValue((int)DxfCode.Start, @"INSERT"),
                                             new TypedValue((int)DxfCode.Operator, @"<OR"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "21"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "51"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "21"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "51"),
                                             new TypedValue((int)DxfCode.Operator, @"OR>"),
                                             new TypedValue((int)DxfCode.Operator, @"AND>")
                                         };
@@ -773,10 +771,10 @@ namespace SkaiTopas.Dialogs.Card
                                             new TypedValue((int)DxfCode.Operator, @"<AND"),
                                             new TypedValue((int)DxfCode.Start, @"INSERT"),
                                             new TypedValue((int)DxfCode.Operator, @"<OR"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "21"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "32"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "33"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "51"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "21"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "32"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "33"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "51"),
                                             new TypedValue((int)DxfCode.Operator, @"OR>"),
                                             new TypedValue((int)DxfCode.Operator, @"AND>")
                                         };
@@ -787,9 +785,9 @@ namespace SkaiTopas.Dialogs.Card
                                             new TypedValue((int)DxfCode.Operator, @"<AND"),
                                             new TypedValue((int)DxfCode.Start, @"INSERT"),
                                             new TypedValue((int)DxfCode.Operator, @"<OR"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "21"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "30"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "51"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "21"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "30"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "51"),
                                             new TypedValue((int)DxfCode.Operator, @"OR>"),
                                             new TypedValue((int)DxfCode.Operator, @"AND>")
                                         };
@@ -801,11 +799,11 @@ namespace SkaiTopas.Dialogs.Card
                                             new TypedValue((int)DxfCode.Operator, @"<AND"),
                                             new TypedValue((int)DxfCode.Start, @"INSERT"),
                                             new TypedValue((int)DxfCode.Operator, @"<OR"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "21"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "30"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "51"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "70"),
-                                            new TypedValue((int)DxfCode.BlockName, rivile + "71"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "21"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "30"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "51"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "70"),
+                                            new TypedValue((int)DxfCode.BlockName, kodoPradzia + "71"),
                                             new TypedValue((int)DxfCode.Operator, @"OR>"),
                                             new TypedValue((int)DxfCode.Operator, @"AND>")
                                         };
@@ -1243,8 +1241,8 @@ namespace SkaiTopas.Dialogs.Card
                 double sukimoKampas = 0;
 
                 // Krypties linijos ilgis ir krypties teksto atstumas nuo pradžios taško
-                double xxx1 = 6.0;
-                double xxx2 = 7.5;
+                double kryptiesLinijosIlgis = 6.0;
+                double kryptiesTekstoAtstumas = 7.5;
                 var vamzdzioInfoDictionary = new Dictionary<int, VamzdzioInfo>();
                 yra_dangtis = m_TIOentity.HasWellCover;
 
@@ -1252,11 +1250,11 @@ namespace SkaiTopas.Dialogs.Card
                 #region Pagrinidine sklende
 
                 double radMatmenys;
-                bool nera;
+                bool pavyko;
                 // Card sizes are scaled by 0.02 for the drawing, so a bottom size of 1000 becomes
                 // a 20 unit diameter circle; the success flag is ignored, so unparsable text
                 // yields whatever ToMyDouble returns.
-                radMatmenys = MyExtensions.ToMyDouble(m_kortData.Matm_dug, out nera) * 0.02;
+                radMatmenys = MyExtensions.ToMyDouble(m_kortData.Matm_dug, out pavyko) * 0.02;
 
                 // Dangčio diametras. Matmenys brėžinyje atvaizduojami masteliu
                 double vamzdzioDanBSkersmuo = MyExtensions.ToMyDouble(m_kortData.Matm_dan, out dangcioMatmuoYra) * 0.02;
@@ -1372,8 +1370,8 @@ namespace SkaiTopas.Dialogs.Card
                     Point3d dcentras = pt0_3d.Add(xyKryptis.MultiplyBy((radMatmenys / 2 - 1.5) / xyKryptis.Length));
 
                     // Kampinis vektorius
-                    Vector3d xyKampinisVektorius = xyKryptis.MultiplyBy(xxx1 / xyKryptis.Length);
-                    Vector3d xyKampinisVektorius7_5 = xyKryptis.MultiplyBy(xxx2 / xyKryptis.Length);
+                    Vector3d xyKampinisVektorius = xyKryptis.MultiplyBy(kryptiesLinijosIlgis / xyKryptis.Length);
+                    Vector3d xyKampinisVektorius7_5 = xyKryptis.MultiplyBy(kryptiesTekstoAtstumas / xyKryptis.Length);
 
 
                     // Krypties linijos galas ir teksto vieta
@@ -1388,24 +1386,24 @@ namespace SkaiTopas.Dialogs.Card
                     plKryptis.AddVertexAt(1, MyExtensions.ToPoint2d(skl_kampas0_2d), 0, 0, 0);
 
                     string pipeDiam = "";
-                    string pipeLubDiam = "";
-                    string pipeVirsausDiam = "";
-                    string pipeAlsoDiam = "";
+                    string pipeVidDiam = "";
+                    string pipeVirsausAukstis = "";
+                    string pipeApaciosAukstis = "";
 
                     // Slot eile - 1 holds pipe eile, so eile picks the card's fields of that pipe.
                     switch (eile)
                     {
                         case 1:
                             pipeDiam = m_kortData.Diam_i1;
-                            pipeLubDiam = m_kortData.Diam_v1;
-                            pipeVirsausDiam = m_kortData.H_vv1;
-                            pipeAlsoDiam = m_kortData.H_va1;
+                            pipeVidDiam = m_kortData.Diam_v1;
+                            pipeVirsausAukstis = m_kortData.H_vv1;
+                            pipeApaciosAukstis = m_kortData.H_va1;
                             break;
                         case 2:
                             pipeDiam = m_kortData.Diam_i2;
-                            pipeLubDiam = m_kortData.Diam_v2;
-                            pipeVirsausDiam = m_kortData.H_vv2;
-                            pipeAlsoDiam = m_kortData.H_va2;
+                            pipeVidDiam = m_kortData.Diam_v2;
+                            pipeVirsausAukstis = m_kortData.H_vv2;
+                            pipeApaciosAukstis = m_kortData.H_va2;
 
                             // Randame kryptį, kuria susuksime visą sekciją
                             var v1 = MyExtensions.ToPoint2d(dcentras).GetVectorTo(MyExtensions.ToPoint2d(skl_kampas0_2d));
@@ -1413,63 +1411,63 @@ namespace SkaiTopas.Dialogs.Card
                             break;
                         case 3:
                             pipeDiam = m_kortData.Diam_i3;
-                            pipeLubDiam = m_kortData.Diam_v3;
-                            pipeVirsausDiam = m_kortData.H_vv3;
-                            pipeAlsoDiam = m_kortData.H_va3;
+                            pipeVidDiam = m_kortData.Diam_v3;
+                            pipeVirsausAukstis = m_kortData.H_vv3;
+                            pipeApaciosAukstis = m_kortData.H_va3;
                             break;
                         case 4:
                             pipeDiam = m_kortData.Diam_i4;
-                            pipeLubDiam = m_kortData.Diam_v4;
-                            pipeVirsausDiam = m_kortData.H_vv4;
-                            pipeAlsoDiam = m_kortData.H_va4;
+                            pipeVidDiam = m_kortData.Diam_v4;
+                            pipeVirsausAukstis = m_kortData.H_vv4;
+                            pipeApaciosAukstis = m_kortData.H_va4;
                             break;
                         case 5:
                             pipeDiam = m_kortData.Diam_i5;
-                            pipeLubDiam = m_kortData.Diam_v5;
-                            pipeVirsausDiam = m_kortData.H_vv5;
-                            pipeAlsoDiam = m_kortData.H_va5;
+                            pipeVidDiam = m_kortData.Diam_v5;
+                            pipeVirsausAukstis = m_kortData.H_vv5;
+                            pipeApaciosAukstis = m_kortData.H_va5;
                             break;
                         case 6:
                             pipeDiam = m_kortData.Diam_i6;
-                            pipeLubDiam = m_kortData.Diam_v6;
-                            pipeVirsausDiam = m_kortData.H_vv6;
-                            pipeAlsoDiam = m_kortData.H_va6;
+                            pipeVidDiam = m_kortData.Diam_v6;
+                            pipeVirsausAukstis = m_kortData.H_vv6;
+                            pipeApaciosAukstis = m_kortData.H_va6;
                             break;
                         case 7:
                             pipeDiam = m_kortData.Diam_i7;
-                            pipeLubDiam = m_kortData.Diam_v7;
-                            pipeVirsausDiam = m_kortData.H_vv7;
-                            pipeAlsoDiam = m_kortData.H_va7;
+                            pipeVidDiam = m_kortData.Diam_v7;
+                            pipeVirsausAukstis = m_kortData.H_vv7;
+                            pipeApaciosAukstis = m_kortData.H_va7;
                             break;
                         case 8:
                             pipeDiam = m_kortData.Diam_i8;
-                            pipeLubDiam = m_kortData.Diam_v8;
-                            pipeVirsausDiam = m_kortData.H_vv8;
-                            pipeAlsoDiam = m_kortData.H_va8;
+                            pipeVidDiam = m_kortData.Diam_v8;
+                            pipeVirsausAukstis = m_kortData.H_vv8;
+                            pipeApaciosAukstis = m_kortData.H_va8;
                             break;
                         case 9:
                             pipeDiam = m_kortData.Diam_i9;
-                            pipeLubDiam = m_kortData.Diam_v9;
-                            pipeVirsausDiam = m_kortData.H_vv9;
-                            pipeAlsoDiam = m_kortData.H_va9;
+                            pipeVidDiam = m_kortData.Diam_v9;
+                            pipeVirsausAukstis = m_kortData.H_vv9;
+                            pipeApaciosAukstis = m_kortData.H_va9;
                             break;
                         case 10:
                             pipeDiam = m_kortData.Diam_i10;
-                            pipeLubDiam = m_kortData.Diam_v10;
-                            pipeVirsausDiam = m_kortData.H_vv10;
-                            pipeAlsoDiam = m_kortData.H_va10;
+                            pipeVidDiam = m_kortData.Diam_v10;
+                            pipeVirsausAukstis = m_kortData.H_vv10;
+                            pipeApaciosAukstis = m_kortData.H_va10;
                             break;
                         case 11:
                             pipeDiam = m_kortData.Diam_i11;
-                            pipeLubDiam = m_kortData.Diam_v11;
-                            pipeVirsausDiam = m_kortData.H_vv11;
-                            pipeAlsoDiam = m_kortData.H_va11;
+                            pipeVidDiam = m_kortData.Diam_v11;
+                            pipeVirsausAukstis = m_kortData.H_vv11;
+                            pipeApaciosAukstis = m_kortData.H_va11;
                             break;
                         case 12:
                             pipeDiam = m_kortData.Diam_i12;
-                            pipeLubDiam = m_kortData.Diam_v12;
-                            pipeVirsausDiam = m_kortData.H_vv12;
-                            pipeAlsoDiam = m_kortData.H_va12;
+                            pipeVidDiam = m_kortData.Diam_v12;
+                            pipeVirsausAukstis = m_kortData.H_vv12;
+                            pipeApaciosAukstis = m_kortData.H_va12;
                             break;
                         default:
                             break;
@@ -1479,10 +1477,10 @@ namespace SkaiTopas.Dialogs.Card
 
                     string pipeVamzdioIsor;
                     string pipeVamzdioVid;
-                    string pipeDiamVamzvalyKiekis;
+                    string pipeKiekis;
                     // Skersmens kintamieji
-                    Functions.PipeDiameterQuantity(pipeDiam, out pipeVamzdioIsor, out pipeDiamVamzvalyKiekis);
-                    Functions.PipeDiameterQuantity(pipeLubDiam, out pipeVamzdioVid, out pipeDiamVamzvalyKiekis);
+                    Functions.PipeDiameterQuantity(pipeDiam, out pipeVamzdioIsor, out pipeKiekis);
+                    Functions.PipeDiameterQuantity(pipeVidDiam, out pipeVamzdioVid, out pipeKiekis);
 
 
                     // Konvertuojame į brėžinio matmenis
@@ -1491,11 +1489,11 @@ namespace SkaiTopas.Dialogs.Card
                         // Diameters are scaled by 0.01, half the 0.02 used for sizes, so the value
                         // acts as a radius on the 1:50 layout; the outer diameter wins, the inner
                         // one is the fallback.
-                        vamzdioRadiusas = MyExtensions.ToMyDouble(pipeVamzdioIsor, out nera) * 0.01;
+                        vamzdioRadiusas = MyExtensions.ToMyDouble(pipeVamzdioIsor, out pavyko) * 0.01;
                     }
                     else if (MyExtensions.IsNumeric(pipeVamzdioVid))
                     {
-                        vamzdioRadiusas = MyExtensions.ToMyDouble(pipeVamzdioVid, out nera) * 0.01;
+                        vamzdioRadiusas = MyExtensions.ToMyDouble(pipeVamzdioVid, out pavyko) * 0.01;
                     }
 
                     // Add throws on a duplicate key, which cannot happen because eile rises by one
@@ -1576,18 +1574,18 @@ namespace SkaiTopas.Dialogs.Card
                         double gylis = 0;
                         Point2d linijosPradzia = pt0_2d.Add(new Vector2d(-56, 0));
 
-                        if (MyExtensions.IsNumeric(pipeAlsoDiam))
+                        if (MyExtensions.IsNumeric(pipeApaciosAukstis))
                         {
                             // Depth below altitude is scaled by 20; e.g. altitude 100.00 and
                             // bottom 98.50 give 30 units. The bottom of the pipe wins over the top
                             // when both are numeric.
-                            gylis = (altitude - MyExtensions.ToMyDouble(pipeAlsoDiam, out nera)) * 20;
+                            gylis = (altitude - MyExtensions.ToMyDouble(pipeApaciosAukstis, out pavyko)) * 20;
                             aukscioZyme = "va";
                             vamzdzioInfoDictionary[eile].yraVV = false;
                         }
-                        else if (MyExtensions.IsNumeric(pipeVirsausDiam))
+                        else if (MyExtensions.IsNumeric(pipeVirsausAukstis))
                         {
-                            gylis = (altitude - MyExtensions.ToMyDouble(pipeVirsausDiam, out nera)) * 20;
+                            gylis = (altitude - MyExtensions.ToMyDouble(pipeVirsausAukstis, out pavyko)) * 20;
                             aukscioZyme = "vv";
                             vamzdzioInfoDictionary[eile].yraVV = true;
                         }
@@ -1678,8 +1676,8 @@ namespace SkaiTopas.Dialogs.Card
 
                 if (MyExtensions.IsNumeric(m_kortData.H_apacia) & altitudeYra && MyExtensions.IsNumeric(m_kortData.H_virsus))
                 {
-                    double apkHapatine = MyExtensions.ToMyDouble(m_kortData.H_apacia, out nera);
-                    double apkHviršutinė = MyExtensions.ToMyDouble(m_kortData.H_virsus, out nera);
+                    double apkHapatine = MyExtensions.ToMyDouble(m_kortData.H_apacia, out pavyko);
+                    double apkHviršutinė = MyExtensions.ToMyDouble(m_kortData.H_virsus, out pavyko);
 
                     // Atstumas nuo altitudės iki viršaus brėžinio masteliu
                     double apkHviršutinėSum = (altitude - apkHviršutinė) * 20;
@@ -1697,12 +1695,12 @@ namespace SkaiTopas.Dialogs.Card
                         plotis = 0.8;
 
                         var dangtisP1 = new Polyline();
-                        double v1Pl1Pl2Div2 = vamzdzioDanBSkersmuo / 2;
+                        double dangcioPusskersmuo = vamzdzioDanBSkersmuo / 2;
 
                         // Ketaus dangtis
                         if (m_kortData.Medz_dan == "ket")
                         {
-                            double q = v1Pl1Pl2Div2 + 2;
+                            double q = dangcioPusskersmuo + 2;
                             dangtisP1.AddVertexAt(0, skl_kampas0_2d.Add(new Vector2d(-q, 0)), 0, 0, 0);
                             dangtisP1.AddVertexAt(1, skl_kampas0_2d.Add(new Vector2d(q, 0)), 0, 0, 0);
                             dangtisP1.AddVertexAt(2, skl_kampas0_2d.Add(new Vector2d(q, -plotis)), 0, 0, 0);
@@ -1711,14 +1709,14 @@ namespace SkaiTopas.Dialogs.Card
                             double resyma = 0.8;
 
                             var dangtisP4 = new Polyline();
-                            dangtisP4.AddVertexAt(0, skl_kampas0_2d.Add(new Vector2d(-v1Pl1Pl2Div2, 0)), 0, 0, 0);
-                            dangtisP4.AddVertexAt(1, skl_kampas0_2d.Add(new Vector2d(v1Pl1Pl2Div2, 0)), 0, 0, 0);
-                            dangtisP4.AddVertexAt(2, skl_kampas0_2d.Add(new Vector2d(v1Pl1Pl2Div2, -plotis / 2)), 0, 0, 0);
-                            dangtisP4.AddVertexAt(3, skl_kampas0_2d.Add(new Vector2d(v1Pl1Pl2Div2 - resyma, -plotis / 2)), 0, 0, 0);
-                            dangtisP4.AddVertexAt(4, skl_kampas0_2d.Add(new Vector2d(v1Pl1Pl2Div2 - resyma, -plotis)), 0, 0, 0);
-                            dangtisP4.AddVertexAt(5, skl_kampas0_2d.Add(new Vector2d(-(v1Pl1Pl2Div2 - resyma), -plotis)), 0, 0, 0);
-                            dangtisP4.AddVertexAt(6, skl_kampas0_2d.Add(new Vector2d(-(v1Pl1Pl2Div2 - resyma), -plotis / 2)), 0, 0, 0);
-                            dangtisP4.AddVertexAt(7, skl_kampas0_2d.Add(new Vector2d(-v1Pl1Pl2Div2, -plotis / 2)), 0, 0, 0);
+                            dangtisP4.AddVertexAt(0, skl_kampas0_2d.Add(new Vector2d(-dangcioPusskersmuo, 0)), 0, 0, 0);
+                            dangtisP4.AddVertexAt(1, skl_kampas0_2d.Add(new Vector2d(dangcioPusskersmuo, 0)), 0, 0, 0);
+                            dangtisP4.AddVertexAt(2, skl_kampas0_2d.Add(new Vector2d(dangcioPusskersmuo, -plotis / 2)), 0, 0, 0);
+                            dangtisP4.AddVertexAt(3, skl_kampas0_2d.Add(new Vector2d(dangcioPusskersmuo - resyma, -plotis / 2)), 0, 0, 0);
+                            dangtisP4.AddVertexAt(4, skl_kampas0_2d.Add(new Vector2d(dangcioPusskersmuo - resyma, -plotis)), 0, 0, 0);
+                            dangtisP4.AddVertexAt(5, skl_kampas0_2d.Add(new Vector2d(-(dangcioPusskersmuo - resyma), -plotis)), 0, 0, 0);
+                            dangtisP4.AddVertexAt(6, skl_kampas0_2d.Add(new Vector2d(-(dangcioPusskersmuo - resyma), -plotis / 2)), 0, 0, 0);
+                            dangtisP4.AddVertexAt(7, skl_kampas0_2d.Add(new Vector2d(-dangcioPusskersmuo, -plotis / 2)), 0, 0, 0);
                             dangtisP4.Closed = true;
                             acBlkTblRec.AppendEntity(dangtisP4);
                             m_acTrans.AddNewlyCreatedDBObject(dangtisP4, true);
@@ -1728,10 +1726,10 @@ namespace SkaiTopas.Dialogs.Card
                         }
                         else
                         {
-                            dangtisP1.AddVertexAt(0, skl_kampas0_2d.Add(new Vector2d(-v1Pl1Pl2Div2, 0)), 0, 0, 0);
-                            dangtisP1.AddVertexAt(1, skl_kampas0_2d.Add(new Vector2d(v1Pl1Pl2Div2, 0)), 0, 0, 0);
-                            dangtisP1.AddVertexAt(2, skl_kampas0_2d.Add(new Vector2d(v1Pl1Pl2Div2, -plotis)), 0, 0, 0);
-                            dangtisP1.AddVertexAt(3, skl_kampas0_2d.Add(new Vector2d(-v1Pl1Pl2Div2, -plotis)), 0, 0, 0);
+                            dangtisP1.AddVertexAt(0, skl_kampas0_2d.Add(new Vector2d(-dangcioPusskersmuo, 0)), 0, 0, 0);
+                            dangtisP1.AddVertexAt(1, skl_kampas0_2d.Add(new Vector2d(dangcioPusskersmuo, 0)), 0, 0, 0);
+                            dangtisP1.AddVertexAt(2, skl_kampas0_2d.Add(new Vector2d(dangcioPusskersmuo, -plotis)), 0, 0, 0);
+                            dangtisP1.AddVertexAt(3, skl_kampas0_2d.Add(new Vector2d(-dangcioPusskersmuo, -plotis)), 0, 0, 0);
                         }
 
                         // Uždarome polilinijas
@@ -1763,7 +1761,7 @@ namespace SkaiTopas.Dialogs.Card
 
                     if (apkH > 0)
                     {
-                        double resyma1 = radMatmenys / 2;
+                        double sulinioPusplotis = radMatmenys / 2;
 
                         // Šulinio viršus
                         double konstrNust;
@@ -1797,8 +1795,8 @@ namespace SkaiTopas.Dialogs.Card
                             double dugnoGylis = (altitude - apkHapatine) * 20;
 
                             Polyline dugnoLinija = new Polyline();
-                            dugnoLinija.AddVertexAt(0, pt0_2d.Add(new Vector2d(-resyma1, -dugnoGylis)), 0, 0, 0);
-                            dugnoLinija.AddVertexAt(1, pt0_2d.Add(new Vector2d(resyma1, -dugnoGylis)), 0, 0, 0);
+                            dugnoLinija.AddVertexAt(0, pt0_2d.Add(new Vector2d(-sulinioPusplotis, -dugnoGylis)), 0, 0, 0);
+                            dugnoLinija.AddVertexAt(1, pt0_2d.Add(new Vector2d(sulinioPusplotis, -dugnoGylis)), 0, 0, 0);
                             acBlkTblRec.AppendEntity(dugnoLinija);
                             m_acTrans.AddNewlyCreatedDBObject(dugnoLinija, true);
 
@@ -1813,10 +1811,10 @@ namespace SkaiTopas.Dialogs.Card
                         double apacia = -(apkHviršutinėSum + apkH);
 
                         Polyline apkB = new Polyline();
-                        apkB.AddVertexAt(0, pt0_2d.Add(new Vector2d(-resyma1, konstrNust)), 0, 0, 0);
-                        apkB.AddVertexAt(1, pt0_2d.Add(new Vector2d(resyma1, konstrNust)), 0, 0, 0);
-                        apkB.AddVertexAt(2, pt0_2d.Add(new Vector2d(resyma1, apacia)), 0, 0, 0);
-                        apkB.AddVertexAt(3, pt0_2d.Add(new Vector2d(-resyma1, apacia)), 0, 0, 0);
+                        apkB.AddVertexAt(0, pt0_2d.Add(new Vector2d(-sulinioPusplotis, konstrNust)), 0, 0, 0);
+                        apkB.AddVertexAt(1, pt0_2d.Add(new Vector2d(sulinioPusplotis, konstrNust)), 0, 0, 0);
+                        apkB.AddVertexAt(2, pt0_2d.Add(new Vector2d(sulinioPusplotis, apacia)), 0, 0, 0);
+                        apkB.AddVertexAt(3, pt0_2d.Add(new Vector2d(-sulinioPusplotis, apacia)), 0, 0, 0);
                         apkB.Closed = true;
                         acBlkTblRec.AppendEntity(apkB);
                         m_acTrans.AddNewlyCreatedDBObject(apkB, true);
@@ -1835,7 +1833,7 @@ namespace SkaiTopas.Dialogs.Card
                     double x_skirtumo_grupe = 0;
                     double vamzdioY = vamzdzioInfoDictionary[vamzdzio].vamzdioY;
                     double vamzdzioRadiusas = vamzdzioInfoDictionary[vamzdzio].vamzdioRadiusas;
-                    double vamzdzioBService = 0;
+                    double vamzdzioPusplotis = 0;
                     bool yra = vamzdzioInfoDictionary[vamzdzio].yraVV;
 
                     // Ar vamzdis brėžtas dviem linijomis
@@ -1864,7 +1862,7 @@ namespace SkaiTopas.Dialogs.Card
 
                         yraL = true;
 
-                        vamzdzioBService = Math.Abs(l1.X - l2.X) / 2;
+                        vamzdzioPusplotis = Math.Abs(l1.X - l2.X) / 2;
                     }
 
                     if (yraL)
@@ -1897,11 +1895,11 @@ namespace SkaiTopas.Dialogs.Card
                         Vector3d normale = Vector3d.ZAxis;
                         Vector3d didzioji = vamzdzioRadiusas * Vector3d.YAxis;
                         double santykis = 1;
-                        if (vamzdzioBService > 0)
+                        if (vamzdzioPusplotis > 0)
                         {
                             // The ratio is the half-width over the radius; it can exceed 1, which
                             // Ellipse rejects.
-                            santykis = vamzdzioBService / vamzdzioRadiusas;
+                            santykis = vamzdzioPusplotis / vamzdzioRadiusas;
                         }
 
                         Ellipse vamzdzioPjuvis = new Ellipse(f_radTas, normale, didzioji, santykis, 0, 0);
@@ -1921,13 +1919,13 @@ namespace SkaiTopas.Dialogs.Card
 
                         if (pt0_2d.X > x_skirtumo_grupe)
                         {
-                            staciakamp_stulp_pl_poz_x2 = -xxx1;
-                            staciakamp_stulp_pl_poz_x3 = -xxx2;
+                            staciakamp_stulp_pl_poz_x2 = -kryptiesLinijosIlgis;
+                            staciakamp_stulp_pl_poz_x3 = -kryptiesTekstoAtstumas;
                         }
                         else
                         {
-                            staciakamp_stulp_pl_poz_x2 = xxx1;
-                            staciakamp_stulp_pl_poz_x3 = xxx2;
+                            staciakamp_stulp_pl_poz_x2 = kryptiesLinijosIlgis;
+                            staciakamp_stulp_pl_poz_x3 = kryptiesTekstoAtstumas;
                         }
 
                         if (yraL)
@@ -2010,12 +2008,12 @@ namespace SkaiTopas.Dialogs.Card
         private void Btn_IkelkObjektoDuomenisIsVeiklosAtaskaitosDuomenu_Click(object sender, RoutedEventArgs e)
         {
             // Tikriname ar šiame brėžinyje yra išsaugoti buvę laukų duomenys.
-            List<string> kortelesEditor = m_acCurDb.ReadDataFromNOD(m_acTrans, "SKAITOP2_ATASKAITA");
+            List<string> ataskaitosDuomenys = m_acCurDb.ReadDataFromNOD(m_acTrans, "SKAITOP2_ATASKAITA");
 
             bool yraNOD = false;
             // The report must hold at least 25 entries because indexes 10, 11 and 24 are read
             // below.
-            if (kortelesEditor.Count >= 25)
+            if (ataskaitosDuomenys.Count >= 25)
             {
                 yraNOD = true;
             }
@@ -2035,7 +2033,7 @@ namespace SkaiTopas.Dialogs.Card
                         m_kortData.VP1 = spec.VardasPavarde;
                         if (yraNOD)
                         {
-                            m_kortData.Data1 = kortelesEditor[24];
+                            m_kortData.Data1 = ataskaitosDuomenys[24];
                         }
                         break;
                     case 2:
@@ -2043,7 +2041,7 @@ namespace SkaiTopas.Dialogs.Card
                         m_kortData.VP2 = spec.VardasPavarde;
                         if (yraNOD)
                         {
-                            m_kortData.Data2 = kortelesEditor[24];
+                            m_kortData.Data2 = ataskaitosDuomenys[24];
                         }
                         break;
                     case 3:
@@ -2051,7 +2049,7 @@ namespace SkaiTopas.Dialogs.Card
                         m_kortData.VP3 = spec.VardasPavarde;
                         if (yraNOD)
                         {
-                            m_kortData.Data3 = kortelesEditor[24];
+                            m_kortData.Data3 = ataskaitosDuomenys[24];
                         }
                         break;
                     default:
@@ -2061,9 +2059,9 @@ namespace SkaiTopas.Dialogs.Card
 
             if (yraNOD)
             {
-                m_kortData.Adresas = kortelesEditor[11];
+                m_kortData.Adresas = ataskaitosDuomenys[11];
                 // Objektą skaidome į 3 dalis
-                List<string> objektasReiksmes = MyExtensions.SplitByChunkSize(kortelesEditor[10], 30).ToList();
+                List<string> objektasReiksmes = MyExtensions.SplitByChunkSize(ataskaitosDuomenys[10], 30).ToList();
                 specialistasCounter = -1;
 
                 foreach (string objkt in objektasReiksmes)

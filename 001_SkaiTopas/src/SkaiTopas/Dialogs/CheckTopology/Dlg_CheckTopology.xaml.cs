@@ -44,8 +44,7 @@ namespace SkaiTopas.Dialogs.CheckTopology
             m_checkWorkingAreaNotFilled = checkWorkingAreaNotFilled;
             // The view model is built from the same groups the dialog keeps; the XAML bindings
             // read from this DataContext.
-            TopologiesMainViewModel w = new TopologiesMainViewModel(m_topologiesGroups);
-            this.DataContext = w;
+            this.DataContext = new TopologiesMainViewModel(m_topologiesGroups);
             //--------------------------------------------------------
         }
         //---------------------------------------------------------

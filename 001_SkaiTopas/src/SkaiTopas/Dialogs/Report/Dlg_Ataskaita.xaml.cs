@@ -314,8 +314,7 @@ namespace SkaiTopas.Dialogs.Report
                 {
                     // FindById on Ataskaitos is dereferenced without a null check, so every
                     // PlanoTipai row needs an Ataskaitos_ID that exists in that table.
-                    string planoPavadinimas = MyCommands.DataSet.Ataskaitos.FindById(rowPlanoTipai.Ataskaitos_ID).Pavadinimas;
-                    tbAtaskaitaPavadinimas.Text = planoPavadinimas;
+                    tbAtaskaitaPavadinimas.Text = MyCommands.DataSet.Ataskaitos.FindById(rowPlanoTipai.Ataskaitos_ID).Pavadinimas;
                     m_Ataskaita.GeneruokGalimusPlanoPavadinimus(selectedIndex);
                 }
             }
@@ -608,8 +607,8 @@ namespace SkaiTopas.Dialogs.Report
                 vvKPKl = "horizontalios tvirtų kontūrų – " + m_Ataskaita.UzsakymasHVKP95 + " cm; vertikalios kietų paviršių – " + m_Ataskaita.UzsakymasVVKP95KietuPavirsiu + " cm; vertikalios kitų paviršių – " + m_Ataskaita.UzsakymasVVKP95KituPavirsiu + " cm.";
             }
 
-            string singVardasPav = "–";
-            string singKvaliPaz = "–";
+            string signVardasPav = "–";
+            string signKvalPaz = "–";
             string duomSpecial = "–";
             int iIndex = 0;
             // Only the first specialist supplies the name and qualification number used in the
@@ -621,8 +620,8 @@ namespace SkaiTopas.Dialogs.Report
                 if (iIndex == 1)
                 {
                     duomSpecial = mySpecialist.Pareigos + " " + mySpecialist.VardasPavarde + " – " + mySpecialist.AtliktiDarbai;
-                    singVardasPav = mySpecialist.VardasPavarde;
-                    singKvaliPaz = mySpecialist.KvalPazNr;
+                    signVardasPav = mySpecialist.VardasPavarde;
+                    signKvalPaz = mySpecialist.KvalPazNr;
                 }
                 else
                 {
@@ -765,8 +764,8 @@ namespace SkaiTopas.Dialogs.Report
                                 tb.UpgradeOpen();
                                 tb.Cells[0, 0].TextString = textObjektas;
                                 tb.Cells[1, 4].TextString = textObjTIIIS;
-                                tb.Cells[2, 0].TextString = singKvaliPaz;
-                                tb.Cells[2, 1].TextString = singVardasPav;
+                                tb.Cells[2, 0].TextString = signKvalPaz;
+                                tb.Cells[2, 1].TextString = signVardasPav;
                                 tb.Cells[2, 3].TextString = m_Ataskaita.AtaskaitaData.ToShortDateString();
                             }
                         }
@@ -804,9 +803,9 @@ namespace SkaiTopas.Dialogs.Report
 
                             tb.Cells[4, 6].TextString = "vertikalios padėties: " + m_Ataskaita.AtaskaitaPasiektasVVKP95;
 
-                            tb.Cells[6, 0].TextString = singKvaliPaz;
+                            tb.Cells[6, 0].TextString = signKvalPaz;
 
-                            tb.Cells[6, 1].TextString = singVardasPav;
+                            tb.Cells[6, 1].TextString = signVardasPav;
 
                             tb.Cells[6, 3].TextString = m_Ataskaita.AtaskaitaData.ToShortDateString();
 
@@ -878,13 +877,13 @@ namespace SkaiTopas.Dialogs.Report
                                 // X is given the drawing Y and Y the drawing X. The surveying axis
                                 // convention here is the swap of the CAD one, so keep this order
                                 // in both constructors.
-                                GeodezinioPagrindoTaskas_IntNumber number = new GeodezinioPagrindoTaskas_IntNumber(numberStr.ToMyInteger(out isNumber), br.Position.Y.AsString(2), br.Position.X.AsString(2), alt);
-                                koordinatesInt.Add(number);
+                                GeodezinioPagrindoTaskas_IntNumber taskas = new GeodezinioPagrindoTaskas_IntNumber(numberStr.ToMyInteger(out isNumber), br.Position.Y.AsString(2), br.Position.X.AsString(2), alt);
+                                koordinatesInt.Add(taskas);
                             }
                             else
                             {
-                                GeodezinioPagrindoTaskas_StringNumber number = new GeodezinioPagrindoTaskas_StringNumber(numberStr, br.Position.Y.AsString(2), br.Position.X.AsString(2), alt);
-                                koordinates.Add(number);
+                                GeodezinioPagrindoTaskas_StringNumber taskas = new GeodezinioPagrindoTaskas_StringNumber(numberStr, br.Position.Y.AsString(2), br.Position.X.AsString(2), alt);
+                                koordinates.Add(taskas);
                             }
                         }
                     }
@@ -943,19 +942,19 @@ namespace SkaiTopas.Dialogs.Report
                 TypedValue[] filterlist = new TypedValue[1];
                 filterlist.SetValue(new TypedValue(0, "INSERT"), 0);
                 SelectionFilter selectFilter = new SelectionFilter(filterlist);
-                PromptSelectionOptions promptSelectionOptionsForKeywords = new PromptSelectionOptions();
-                promptSelectionOptionsForKeywords.MessageForAdding = "\nParink matavimo taško bloką jo pavadinimo identifikavimui: ";
+                PromptSelectionOptions pickBlockOptions = new PromptSelectionOptions();
+                pickBlockOptions.MessageForAdding = "\nParink matavimo taško bloką jo pavadinimo identifikavimui: ";
                 // SingleOnly ends the prompt after one pick. An empty Enter returns a status other
                 // than OK, so Value[0] is read only when something was picked.
-                promptSelectionOptionsForKeywords.SingleOnly = true; // Cia nesvarbu, nes yra Enter - pasirinktu obj skaicius yra 0
-                PromptSelectionResult resForKeywords = ed.GetSelection(promptSelectionOptionsForKeywords, selectFilter);
+                pickBlockOptions.SingleOnly = true; // Cia nesvarbu, nes yra Enter - pasirinktu obj skaicius yra 0
+                PromptSelectionResult pickBlockResult = ed.GetSelection(pickBlockOptions, selectFilter);
 
-                if (resForKeywords.Status == PromptStatus.OK)
+                if (pickBlockResult.Status == PromptStatus.OK)
                 {
                     // The first prompt only identifies a block name. The second prompt is then
                     // filtered to references with that name, so only one kind of point block
                     // contributes dates.
-                    string name = ((BlockReference)m_acTrans.GetObject(resForKeywords.Value[0].ObjectId, OpenMode.ForRead)).OriginName();
+                    string name = ((BlockReference)m_acTrans.GetObject(pickBlockResult.Value[0].ObjectId, OpenMode.ForRead)).OriginName();
 
                     // Set filters for INSERT with name = name (good trick)
                     TypedValue[] filterlist_Data = new TypedValue[4];
@@ -969,20 +968,19 @@ namespace SkaiTopas.Dialogs.Report
 
                     // Submit the selection filter
                     SelectionFilter selectFilter_Data = new SelectionFilter(filterlist_Data);
-                    PromptSelectionOptions promptSelectionOptionsForKeywords_2 = new PromptSelectionOptions();
-                    promptSelectionOptionsForKeywords_2.MessageForAdding = "\nParink matavimų taškų blokus datos ir laiko ataskaitai (įvesk \"ALL\" visiems): ";
-                    PromptSelectionResult resForKeywords_2 = ed.GetSelection(promptSelectionOptionsForKeywords_2, selectFilter_Data);
+                    PromptSelectionOptions pointBlocksOptions = new PromptSelectionOptions();
+                    pointBlocksOptions.MessageForAdding = "\nParink matavimų taškų blokus datos ir laiko ataskaitai (įvesk \"ALL\" visiems): ";
+                    PromptSelectionResult pointBlocksResult = ed.GetSelection(pointBlocksOptions, selectFilter_Data);
 
-                    if (resForKeywords_2.Status == PromptStatus.OK)
+                    if (pointBlocksResult.Status == PromptStatus.OK)
                     {
                         List<DateTime> alldates = new List<DateTime>();
                         List<string> labelsDate = new List<string> { "DATA", "DATE" };
                         List<string> labelsTime = new List<string> { "LAIKAS", "TIME" };
 
-                        foreach (SelectedObject slobj in resForKeywords_2.Value)
+                        foreach (SelectedObject slobj in pointBlocksResult.Value)
                         {
-                            ObjectId oid = slobj.ObjectId;
-                            Dictionary<string, string> attribs = (((BlockReference)m_acTrans.GetObject(oid, OpenMode.ForRead)).GetAllAttribRefValues(m_acTrans));
+                            Dictionary<string, string> attribs = (((BlockReference)m_acTrans.GetObject(slobj.ObjectId, OpenMode.ForRead)).GetAllAttribRefValues(m_acTrans));
 
                             // Both attribute pairs are tried: DATA/LAIKAS first, then DATE/TIME. A
                             // block carrying both pairs adds two entries, which can only widen

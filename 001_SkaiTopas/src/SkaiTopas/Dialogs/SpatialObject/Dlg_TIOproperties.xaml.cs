@@ -96,15 +96,15 @@ namespace SkaiTopas.Dialogs.SpatialObject
 
                 // For codes that carry ID points, an object that has none yet takes the default
                 // visibility from the rules instead of its stored visibility collection.
-                bool d = true;
+                bool useStoredVisibility = true;
                 if (MyCommands.DataSet.TIO.IdPointNamesList.Contains(m_TIOrow.Kodas)) //yra id
                     {
                     if (m_TIOattrib.IdPoints2020.Count == 0) //netureja id
                             {
-                        d = false;
+                        useStoredVisibility = false;
                     }
                 }
-                if (d)
+                if (useStoredVisibility)
                     dgd.Matomas = m_TIOattrib.AttributesVisibilityCollection[dgd.Pavadinimas];
                 else
                     dgd.Matomas = savybesRow.Matoma;
@@ -178,17 +178,17 @@ namespace SkaiTopas.Dialogs.SpatialObject
             // pass.
             bool isConsistent = true;
 
-            foreach (var singleClass in m_data)
+            foreach (var row in m_data)
             {
 
-                var rowInfo = m_TIOrow.FindTIOSrowByPavadinimas(singleClass.Pavadinimas);
+                var rowInfo = m_TIOrow.FindTIOSrowByPavadinimas(row.Pavadinimas);
                 string status;
-                if (!rowInfo.ReiksmeYraTeisinga(singleClass.Reiksme, out status))
+                if (!rowInfo.ReiksmeYraTeisinga(row.Reiksme, out status))
                 {
                     // The error colour replaces any earlier background, including the read-only
                     // green.
-                    singleClass.ReiksmesFonas = (System.Windows.Media.Color)ColorConverter.ConvertFromString("#EBA28F");
-                    singleClass.KlaidosInfo = status;
+                    row.ReiksmesFonas = (System.Windows.Media.Color)ColorConverter.ConvertFromString("#EBA28F");
+                    row.KlaidosInfo = status;
                     isConsistent = false;
                 }
 
@@ -236,13 +236,13 @@ namespace SkaiTopas.Dialogs.SpatialObject
 
             // Both diameters feed the pipe bottom height; a row missing from the grid leaves its
             // value empty.
-            string internalDiam = "", internalDiam2 = "";
+            string outsideDiam = "", insideDiam = "";
             foreach (var _row in m_data)
             {
                 if (_row.Pavadinimas == "Diam_isor")
-                    internalDiam = _row.Reiksme;
+                    outsideDiam = _row.Reiksme;
                 else if (_row.Pavadinimas == "Diam_vid")
-                    internalDiam2 = _row.Reiksme;
+                    insideDiam = _row.Reiksme;
             }
 
             var ed = Application.DocumentManager.MdiActiveDocument.Editor;
@@ -262,7 +262,7 @@ namespace SkaiTopas.Dialogs.SpatialObject
                     {
                         string Z = attrib["Altitude"];
                         string AR = attrib["Atskaita"];
-                        double height = Functions.PipeBottomAltitude(Z, AR, internalDiam, internalDiam2, out bool isValid);
+                        double height = Functions.PipeBottomAltitude(Z, AR, outsideDiam, insideDiam, out bool isValid);
                         if (isValid)
                         {
                             //antras taskas
@@ -275,7 +275,7 @@ namespace SkaiTopas.Dialogs.SpatialObject
                                 {
                                     string Z2 = attrib2["Altitude"];
                                     string AR2 = attrib2["Atskaita"];
-                                    double height2 = Functions.PipeBottomAltitude(Z2, AR2, internalDiam, internalDiam2, out bool isValid2);
+                                    double height2 = Functions.PipeBottomAltitude(Z2, AR2, outsideDiam, insideDiam, out bool isValid2);
                                     if (isValid2)
                                     {
                                         // Positive when the start point is higher than the end
