@@ -76,11 +76,11 @@ namespace SkaiTopas
                             // Windows locale.
                             if (ar.Tag == "X")
                             {
-                                ar.TextString = mPosition.Y.ToString("F" + nDecimal, System.Globalization.CultureInfo.InvariantCulture).ToString();
+                                ar.TextString = mPosition.Y.ToString("F" + nDecimal, System.Globalization.CultureInfo.InvariantCulture);
                             }
                             if(ar.Tag == "Y")
                             {
-                                ar.TextString = mPosition.X.ToString("F" + nDecimal, System.Globalization.CultureInfo.InvariantCulture).ToString();
+                                ar.TextString = mPosition.X.ToString("F" + nDecimal, System.Globalization.CultureInfo.InvariantCulture);
                             }
                             // Mapping the definition position through the block transform keeps
                             // each attribute at its offset from the moving insertion point.
@@ -111,9 +111,9 @@ namespace SkaiTopas
 
             if (mCurJigFactorNumber == 1)
             {
-                JigPromptPointOptions jigOptssss = new JigPromptPointOptions("\nĮterpimo taškas: ");
+                JigPromptPointOptions jigOpts = new JigPromptPointOptions("\nĮterpimo taškas: ");
 
-                PromptPointResult pr = prompts.AcquirePoint(jigOptssss);                
+                PromptPointResult pr = prompts.AcquirePoint(jigOpts);                
                 if (pr.Status == PromptStatus.Cancel)
                     return SamplerStatus.Cancel;
 
@@ -143,20 +143,20 @@ namespace SkaiTopas
             try
             {
                 Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
-                PromptResult xx;
+                PromptResult dragResult;
                 // The counter starts at 1, so the loop drags exactly once, and the increment to 2
                 // ends it.
                 do
                 {
-                    xx = ed.Drag(this);
-                    if (xx.Status == PromptStatus.Cancel ||
-                        xx.Status == PromptStatus.Error ||
-                        xx.Status == PromptStatus.Keyword) break;
+                    dragResult = ed.Drag(this);
+                    if (dragResult.Status == PromptStatus.Cancel ||
+                        dragResult.Status == PromptStatus.Error ||
+                        dragResult.Status == PromptStatus.Keyword) break;
                 }
                 while (++mCurJigFactorNumber <= 1);
 
                 // Cancel, error, keyword and any thrown exception all come back as false.
-                if (xx.Status != PromptStatus.OK)
+                if (dragResult.Status != PromptStatus.OK)
                 {
                     return false;
                 }

@@ -50,13 +50,13 @@ namespace SkaiTopas {
 			// Diameters are added only when both keys exist; with both filled the text is
 			// inner/outer, e.g. "PE 110/125".
 			if (TIOent.XDATAValueCollection.ContainsKey("Diam_isor") && TIOent.XDATAValueCollection.ContainsKey("Diam_vid")) {
-				bool pilnas_diametriniu_vamzdziu_valdymo_elementas = false;
+				bool yraVidinisDiametras = false;
 				if (TIOent.XDATAValueCollection["Diam_vid"].Length > 0) {
 					savybe += TIOent.XDATAValueCollection["Diam_vid"];
-					pilnas_diametriniu_vamzdziu_valdymo_elementas = true;
+					yraVidinisDiametras = true;
 				}
 				if (TIOent.XDATAValueCollection["Diam_isor"].Length > 0) {
-					if (pilnas_diametriniu_vamzdziu_valdymo_elementas) {
+					if (yraVidinisDiametras) {
 						savybe = savybe + "/" + TIOent.XDATAValueCollection["Diam_isor"];
 					} else {
 						savybe += TIOent.XDATAValueCollection["Diam_isor"];
@@ -88,16 +88,16 @@ namespace SkaiTopas {
 				}
 			}
 			ObjectId idEnt = Ent.ObjectId;
-			Polyline? ent = null;
+			Polyline? pline = null;
 			// Only lightweight polylines and multilines yield a measured length; other entities
 			// contribute 0.
 			if (idEnt.ObjectClass.DxfName == "LWPOLYLINE") {
-				ent = (Polyline)acTrans.GetObject(idEnt, OpenMode.ForRead);
+				pline = (Polyline)acTrans.GetObject(idEnt, OpenMode.ForRead);
 			} else if (idEnt.ObjectClass.DxfName == "MLINE") {
-				ent = ((Mline)acTrans.GetObject(idEnt, OpenMode.ForRead)).ToPolyline();
+				pline = ((Mline)acTrans.GetObject(idEnt, OpenMode.ForRead)).ToPolyline();
 			}
-			if (ent is not null) {
-				ilgisLinijoje = Math.Round(ent.Length, tiklsumas);
+			if (pline is not null) {
+				ilgisLinijoje = Math.Round(pline.Length, tiklsumas);
 			}
 			Ataskaita[kodasInt].Prideti(savybe, ilgisLinijoje, ilgisAtribute);
 			BendrasIlgisLinijose += ilgisLinijoje;

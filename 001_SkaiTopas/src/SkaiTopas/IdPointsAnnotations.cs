@@ -29,14 +29,14 @@ namespace SkaiTopas
                 if (obj == null)
                     return false;
 
-                IdPoint2020 objAsPart = obj as IdPoint2020;
+                IdPoint2020 other = obj as IdPoint2020;
 
                 // The == operator compares by reference before it calls Equals, so this null test
                 // does not recurse.
-                if (objAsPart == default(IdPoint2020))
+                if (other == default(IdPoint2020))
                     return false;
 
-                return Equals(objAsPart);
+                return Equals(other);
             }
             public override int GetHashCode()
             {
@@ -92,12 +92,12 @@ namespace SkaiTopas
                 if (obj == null)
                     return false;
 
-                Annotation2014 objAsPart = obj as Annotation2014;
+                Annotation2014 other = obj as Annotation2014;
 
-                if (objAsPart == default(Annotation2014))
+                if (other == default(Annotation2014))
                     return false;
 
-                return Equals(objAsPart);
+                return Equals(other);
             }
             public override int GetHashCode()
             {
@@ -160,12 +160,12 @@ namespace SkaiTopas
                 if (obj == null)
                     return false;
 
-                DirPoint2020 objAsPart = obj as DirPoint2020;
+                DirPoint2020 other = obj as DirPoint2020;
 
-                if (objAsPart == default(DirPoint2020))
+                if (other == default(DirPoint2020))
                     return false;
 
-                return Equals(objAsPart);
+                return Equals(other);
             }
             public override int GetHashCode()
             {
@@ -444,9 +444,8 @@ namespace SkaiTopas
         public List<Annotation2014> GetAnnotations2014(string code, Entity ent, Transaction acTrans)
         {
             List<Annotation2014> annlst = new List<Annotation2014>();
-            if (GKTR2014Annotations.TryGetValue(code, out List<Annotation2014> value))
+            if (GKTR2014Annotations.TryGetValue(code, out List<Annotation2014> annlstInt))
             {
-                List<Annotation2014> annlstInt = value;
                 List<Annotation2014> remList = new List<Annotation2014>();
                 string linkguid = ent.GetLinkGuidGKTR2014(acTrans);
                 if (linkguid.Length > 0)
@@ -487,9 +486,8 @@ namespace SkaiTopas
                 SameLinkGUIDs.Remove(linkguid);
                 linkguid = "";
             }
-            if (GKTR2020IdPoints.TryGetValue(code, out List<IdPoint2020> value))
+            if (GKTR2020IdPoints.TryGetValue(code, out List<IdPoint2020> pointlstInt))
             {
-                List<IdPoint2020> pointlstInt = value;
                 List<IdPoint2020> remList = new List<IdPoint2020>();
                 if (linkguid.Length > 0)
                 {
@@ -507,8 +505,7 @@ namespace SkaiTopas
                 {
                     // Without a usable link id, a new id in 32-hex-digit "N" format is saved on
                     // the entity. Points matched by position below then receive this id.
-                    System.Guid linkGUID = Guid.NewGuid();
-                    linkguid = linkGUID.ToString("N");
+                    linkguid = Guid.NewGuid().ToString("N");
                     ent.SaveLinkGuidGKTR2020(acTrans, linkguid);
                 }
 
@@ -573,9 +570,8 @@ namespace SkaiTopas
             // a network line, are still removed from the index but leave their slot null. A later
             // point with the same number overwrites the earlier one.
             DirPoint2020[] dirpointlst = new DirPoint2020[12];
-            if (GKTR2020DirPoints.TryGetValue(code, out List<DirPoint2020> value))
+            if (GKTR2020DirPoints.TryGetValue(code, out List<DirPoint2020> dirpointlstInt))
             {
-                List<DirPoint2020> dirpointlstInt = value;
                 List<DirPoint2020> remList = new List<DirPoint2020>();
                 string linkguid = ent.GetLinkGuidGKTR2020(acTrans);
                 if (linkguid.Length > 0)
@@ -614,9 +610,8 @@ namespace SkaiTopas
             for (int i = 1; i <= 9; i++)
             {
                 code = "3" + i.ToString() + "55";
-                if (GKTR2020DirPoints.TryGetValue(code, out List<DirPoint2020> value))
+                if (GKTR2020DirPoints.TryGetValue(code, out List<DirPoint2020> dirpointlstInt))
                 {
-                    List<DirPoint2020> dirpointlstInt = value;
                     List<DirPoint2020> remList = new List<DirPoint2020>();
                     string linkguid = ent.GetLinkGuidGKTR2020(acTrans);
                     if (linkguid.Length > 0)

@@ -121,29 +121,29 @@ namespace SkaiTopas
             {
                 double gylis = 0;
 
-                var G = attribValues["Altitude"].ToMyDouble(out bool isSucces);
-                var nami_apacioje = attribValues["H_apacia"].ToMyDouble(out isSucces);
+                var altitude = attribValues["Altitude"].ToMyDouble(out bool isSucces);
+                var zemiausiasAukstis = attribValues["H_apacia"].ToMyDouble(out isSucces);
                 // Depth is measured to the lowest numeric elevation among H_apacia and up to 12
                 // pairs of H_va/H_vv attributes. Missing or non-numeric entries are skipped. For
                 // example, Altitude 100.50 with a lowest value of 98.20 gives a depth of 2.30.
                 for (int i = 1; i <= 12; i++)
                 {
-                    var nami_patalpoje = "H_va" + i;
-                    var nami_patalpoje2 = "H_vv" + i;
-                    if (attribValues.ContainsKey(nami_patalpoje) && attribValues[nami_patalpoje].IsNumeric())
+                    var vaRaktas = "H_va" + i;
+                    var vvRaktas = "H_vv" + i;
+                    if (attribValues.ContainsKey(vaRaktas) && attribValues[vaRaktas].IsNumeric())
                     {
-                        var koPatalpa = attribValues[nami_patalpoje].ToMyDouble(out isSucces);
-                        if (koPatalpa < nami_apacioje)
-                            nami_apacioje = koPatalpa;
+                        var aukstis = attribValues[vaRaktas].ToMyDouble(out isSucces);
+                        if (aukstis < zemiausiasAukstis)
+                            zemiausiasAukstis = aukstis;
                     }
-                    if (attribValues.ContainsKey(nami_patalpoje2) && attribValues[nami_patalpoje2].IsNumeric())
+                    if (attribValues.ContainsKey(vvRaktas) && attribValues[vvRaktas].IsNumeric())
                     {
-                        var koPatalpa = attribValues[nami_patalpoje2].ToMyDouble(out isSucces);
-                        if (koPatalpa < nami_apacioje)
-                            nami_apacioje = koPatalpa;
+                        var aukstis = attribValues[vvRaktas].ToMyDouble(out isSucces);
+                        if (aukstis < zemiausiasAukstis)
+                            zemiausiasAukstis = aukstis;
                     }
                 }
-                gylis = G - nami_apacioje;
+                gylis = altitude - zemiausiasAukstis;
 
                 Gylis = gylis.AsString();
             }

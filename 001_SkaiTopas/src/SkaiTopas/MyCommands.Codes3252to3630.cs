@@ -7,7 +7,7 @@ namespace SkaiTopas
 {
     public partial class MyCommands : IExtensionApplication
     {
-        #region  ENTITIES BLOCKedutsin 
+        #region ENTITIES BLOCK start
         /// <summary>
         /// Every command in this region follows one pattern, and three spellings of its code must
         /// agree: the global name in this attribute, the method name, and the string passed to

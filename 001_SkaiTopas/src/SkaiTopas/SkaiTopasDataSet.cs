@@ -303,16 +303,16 @@ namespace SkaiTopas
 
             public ODLenteles_Row FindByKodas(int Kodas)
             {
-                foreach (ODLenteles_Row tios_row in ODLenteles_Rows)
-                    if (tios_row.Kodas == Kodas)
-                        return tios_row;
+                foreach (ODLenteles_Row row in ODLenteles_Rows)
+                    if (row.Kodas == Kodas)
+                        return row;
                 return null;
             }
 
             public bool ContainsCode(int Kodas)
             {
-                foreach (ODLenteles_Row tios_row in ODLenteles_Rows)
-                    if (tios_row.Kodas == Kodas)
+                foreach (ODLenteles_Row row in ODLenteles_Rows)
+                    if (row.Kodas == Kodas)
                         return true;
                 return false;
             }
@@ -342,11 +342,11 @@ namespace SkaiTopas
 
             public Ataskaitos_Row FindById(int Id)
             {
-                foreach (Ataskaitos_Row tioplanas_row in Ataskaitos_Rows)
+                foreach (Ataskaitos_Row row in Ataskaitos_Rows)
                 {
-                    if (tioplanas_row.ID == Id)
+                    if (row.ID == Id)
                     {
-                        return tioplanas_row;
+                        return row;
                     }
                 }
                 return null;
@@ -364,11 +364,11 @@ namespace SkaiTopas
 
             public PlanoTipai_Row FindById(int Id)
             {
-                foreach (PlanoTipai_Row tioplanas_row in PlanoTipai_Rows)
+                foreach (PlanoTipai_Row row in PlanoTipai_Rows)
                 {
-                    if (tioplanas_row.ID == Id)
+                    if (row.ID == Id)
                     {
-                        return tioplanas_row;
+                        return row;
                     }
                 }
                 return null;
@@ -524,9 +524,9 @@ namespace SkaiTopas
             /// </summary>
             public TIO_Row FindByKodas(string Kodas)
             {
-                foreach (TIO_Row tios_row in TIO_Rows)
-                    if (tios_row.Kodas == Kodas)
-                        return tios_row;
+                foreach (TIO_Row row in TIO_Rows)
+                    if (row.Kodas == Kodas)
+                        return row;
                 return null;
             }
 
@@ -794,13 +794,13 @@ namespace SkaiTopas
                 List<TIOS_Row> result = new List<TIOS_Row>();
                 if (Savybes.Count > 0 && Kodas.Length > 0)
                 {
-                    int Tikrinimas;
-                    if (int.TryParse(Kodas.Substring(0, 1), out Tikrinimas))
+                    int pirmasSkaitmuo;
+                    if (int.TryParse(Kodas.Substring(0, 1), out pirmasSkaitmuo))
                     {
                         bool IsGyvasis = true;
                         // Codes starting with 3 are not "gyvasis". Any other leading digit is
                         // treated as "gyvasis".
-                        if (Tikrinimas == 3)
+                        if (pirmasSkaitmuo == 3)
                             IsGyvasis = false;
                         foreach (TIOS_Row tios_row in TIOS_table.TIOS_Rows)
                         {
@@ -1291,8 +1291,8 @@ namespace SkaiTopas
             {
                 bool result = true;
                 ErrorMessage = "";
-                bool YraDMisor = true;
-                bool YraDVid = true;
+                bool DMisorTuscias = true;
+                bool DVidTuscias = true;
                 var messageList = new List<string>();
                 foreach (var field in FieldValidatorCollection.Keys)
                 {
@@ -1316,20 +1316,20 @@ namespace SkaiTopas
                     // A diameter key missing from Data counts as empty, just like a key with an
                     // empty value.
                     if (Data.ContainsKey(Diamisor))
-                        YraDMisor = Data[Diamisor].Length == 0;
+                        DMisorTuscias = Data[Diamisor].Length == 0;
 
                     if (Data.ContainsKey(Diamvid))
-                        YraDVid = Data[Diamvid].Length == 0;
+                        DVidTuscias = Data[Diamvid].Length == 0;
 
                     // An error is raised only when both diameters are empty. One filled diameter
                     // is enough.
-                    if (YraDMisor && YraDVid)
+                    if (DMisorTuscias && DVidTuscias)
                     {
                         dmMessage = "abiejų savybių „" + Diamisor + "“ ir „" + Diamvid + "“ reikšmės negali būti tuščios";
                     }
                     else
                     {
-                        if (!YraDMisor)
+                        if (!DMisorTuscias)
                         {
                             // Looking up a diameter's validator throws if FieldValidatorCollection
                             // has no entry for that field and Data holds a non-empty value for it.
@@ -1344,7 +1344,7 @@ namespace SkaiTopas
                             // added to messageList, so the result becomes false.
                             dmMessage = "Įspėjimas:  savybės „" + Diamisor + "“ reikšmė yra tuščia";
                         }
-                        if (!YraDVid)
+                        if (!DVidTuscias)
                         {
                             if (!FieldValidatorCollection[Diamvid].IsValid(Data[Diamvid], out var message))
                             {
@@ -1446,8 +1446,8 @@ namespace SkaiTopas
                     // rejects "0.00". Otherwise the strings must match exactly.
                     if (NotEqual.IsNumeric() && Value.IsNumeric())
                     {
-                        double ne = NotEqual.ToMyDouble(out bool zneIsDoubleConverter);
-                        double v = Value.ToMyDouble(out bool zIsDoubleConverter);
+                        double ne = NotEqual.ToMyDouble(out _);
+                        double v = Value.ToMyDouble(out _);
                         if (ne == v)
                         {
                             yraNE = true;

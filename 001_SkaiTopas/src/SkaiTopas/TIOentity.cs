@@ -158,10 +158,10 @@ namespace SkaiTopas
                                     // Property 227 is stored in thousandths in 2014 data. For
                                     // example, 1500 is divided down to 1.5 and then formatted with
                                     // AsString(2). Text that does not parse is kept as it is.
-                                    if (TIOSrow.ID == 227 && double.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double kk))
+                                    if (TIOSrow.ID == 227 && double.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out double number))
                                     {
-                                        kk /= 1000.0;
-                                        value = kk.AsString(2);
+                                        number /= 1000.0;
+                                        value = number.AsString(2);
                                     }
                                 }
                             }
@@ -330,14 +330,14 @@ namespace SkaiTopas
         /// </summary>
         private void FillAttributesCollections(BlockReference BlockRef)
         {
-            List<string> visibleAttribs = [];
+            List<string> foundAttribs = [];
             foreach (ObjectId AttRefId in BlockRef.AttributeCollection)
             {
                 AttributeReference TheAttribRef = (AttributeReference)m_acTrans.GetObject(AttRefId, OpenMode.ForRead);
                 string currentAttRefName = TheAttribRef.Tag;
                 if (m_TIOrow.SavybiuSarasas.Contains(currentAttRefName))
                 {
-                    visibleAttribs.Add(currentAttRefName);
+                    foundAttribs.Add(currentAttRefName);
                     AttributesVisibilityCollection[currentAttRefName] = !TheAttribRef.Invisible;
                     m_InitialAttribRefValues2020[currentAttRefName] = TheAttribRef.TextString;
                 }
@@ -346,17 +346,17 @@ namespace SkaiTopas
                     string currentAttRefName2020 = m_TIOrow.Savybes2014_2020[currentAttRefName];
                     AttributesVisibilityCollection[currentAttRefName2020] = !TheAttribRef.Invisible;
                     m_InitialAttribRefValues2020by2014[currentAttRefName2020] = TheAttribRef.TextString;
-                    visibleAttribs.Add(currentAttRefName2020);
+                    foundAttribs.Add(currentAttRefName2020);
                 }
             }
             // When only some attributes are present, the absent ones fall back to the class
             // default visibility. When none are present, the visibility set earlier is left
             // untouched.
-            if (visibleAttribs.Count > 0 && visibleAttribs.Count != m_TIOrow.SavybiuSarasas.Count)
+            if (foundAttribs.Count > 0 && foundAttribs.Count != m_TIOrow.SavybiuSarasas.Count)
             {
                 foreach (string name in m_TIOrow.SavybiuSarasas)
                 {
-                    if (!visibleAttribs.Contains(name))
+                    if (!foundAttribs.Contains(name))
                     {
                         AttributesVisibilityCollection[name] = m_TIOrow.FindTIOSrowByPavadinimas(name).Matoma;
                     }
@@ -1130,8 +1130,8 @@ namespace SkaiTopas
                 // The default scale 0.5 is used when the original had no id block. Otherwise the
                 // scale comes from the last erased id block.
                 double newPointScale = 0.5;
-                bool oseteIdPoint = m_IdPoints2020.Count > 0;
-                if (oseteIdPoint)
+                bool hadIdPoint = m_IdPoints2020.Count > 0;
+                if (hadIdPoint)
                 {
                     foreach (IdPointsAnnotations.IdPoint2020 ip in m_IdPoints2020) //feitai yra viena
                     {
@@ -1153,7 +1153,7 @@ namespace SkaiTopas
                         // The last piece's GUID stays in m_LinkGUID.
                         m_LinkGUID = System.Guid.NewGuid().ToString("N");
                         lineN.SaveLinkGuidGKTR2020(m_acTrans, m_LinkGUID);
-                        if (oseteIdPoint)
+                        if (hadIdPoint)
                         {
                             Point3d pt = lineN.GetPointAtParameter(lineN.GetParameterAtDistance(lineN.Length / 2.0));
                             IdBlockRefGeometry geom = new()
