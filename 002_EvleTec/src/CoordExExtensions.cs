@@ -276,20 +276,20 @@ namespace EvleTec
         {
 
             //Insert block reference to current dwg
-            BlockReference pBlkRes = new BlockReference(Position, BlockDef.ObjectId);
-            pBlkRes.ScaleFactors = new Scale3d(CoordExSettings.BlockRefScale);
+            BlockReference pBlkRef = new BlockReference(Position, BlockDef.ObjectId);
+            pBlkRef.ScaleFactors = new Scale3d(CoordExSettings.BlockRefScale);
             // SetDatabaseDefaults applies the current layer, color and linetype, so the
             // environment setup must run first.
-            pBlkRes.SetDatabaseDefaults();
-            CurSpace.AppendEntity(pBlkRes);
-            acTrans.AddNewlyCreatedDBObject(pBlkRes, true);
+            pBlkRef.SetDatabaseDefaults();
+            CurSpace.AppendEntity(pBlkRef);
+            acTrans.AddNewlyCreatedDBObject(pBlkRef, true);
 
             // Attributes are added after the reference is in the database, since they need an
             // owner in the transaction.
-            pBlkRes.NewBlockRefAppendAttribFromBlockDef(acTrans, BlockDef);
+            pBlkRef.NewBlockRefAppendAttribFromBlockDef(acTrans, BlockDef);
 
             //Assign attrib values
-            pBlkRes.CoordEx_SetBlockRefAttribRefsValues(acTrans, ID, CODE, STATION, TYPE);
+            pBlkRef.CoordEx_SetBlockRefAttribRefsValues(acTrans, ID, CODE, STATION, TYPE);
         }
         
         public static void CoordEx_SetBlockRefAttribRefsValues(this BlockReference b,Transaction acTrans, string ID, string CODE, string STATION, string TYPE)

@@ -129,7 +129,7 @@ namespace RenraVo
                         // Only entities on layers listed as features are cleaned.
                         if (DwgSubroutines.DataSet.Features.ContainsKey(LayerName))
                         {
-                            KELDDataSet.FeatureClass feature = (KELDDataSet.FeatureClass)DwgSubroutines.DataSet.Features[LayerName];
+                            KELDDataSet.FeatureClass feature = DwgSubroutines.DataSet.Features[LayerName];
 
                             var rbIter = ent.XData.GetEnumerator();
                             while (rbIter.MoveNext())
@@ -517,7 +517,7 @@ namespace RenraVo
         /// </summary>
         public static List<Point2d> ToPoint2dList(this Hatch H, out int[] parts)
         {
-            List<int> Interiors = new List<int>();
+            List<int> ringStarts = new List<int>();
 
             int LoopCount = H.NumberOfLoops;
             if (LoopCount == 1)
@@ -535,7 +535,7 @@ namespace RenraVo
                 return result;
             }
 
-            List<Point2d> LastFirstPoints = new List<Point2d>();
+            List<Point2d> allRingPoints = new List<Point2d>();
 
             List<Point2d> outerPts = new List<Point2d>();
             bool firstLoop = true;
@@ -636,16 +636,16 @@ namespace RenraVo
                 // The start index is taken before this ring is appended.
                 if (i == 0)
                 {
-                    Interiors.Add(0);
+                    ringStarts.Add(0);
                 }
                 else
                 {
-                    Interiors.Add(LastFirstPoints.Count);
+                    ringStarts.Add(allRingPoints.Count);
                 }
-                LastFirstPoints.AddRange(loopPts);
+                allRingPoints.AddRange(loopPts);
             }
-            parts = Interiors.ToArray();
-            return LastFirstPoints;
+            parts = ringStarts.ToArray();
+            return allRingPoints;
         }
 
         public static bool IsPositive(this List<Point2d> polygon)

@@ -231,8 +231,8 @@ namespace RenraVo.Classes
                 if (this.CodedValues.Count > 0)
                 {
                     // The comparison is exact and case-sensitive against Code, not Name.
-                    var containsCodedValue = this.CodedValues.FirstOrDefault(cv => cv.Code == this.Value);
-                    if (containsCodedValue == null)
+                    var matchingCodedValue = this.CodedValues.FirstOrDefault(cv => cv.Code == this.Value);
+                    if (matchingCodedValue == null)
                     {
                         retVal = false;
                         Error = "Reikšmė '" + this.Value + "' nėra klasifikatoriaus reikšmių sąraše.";
