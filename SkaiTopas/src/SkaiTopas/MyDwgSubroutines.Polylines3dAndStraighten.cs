@@ -246,7 +246,6 @@ namespace SkaiTopas
 
                     if (segmentCount > 1)
                     {
-                        double vidutinisPolitinijosKampas = 0;
                         Vector2d kampuVektoriuSuma = new Vector2d();
                         double polilinijosIlgis = parinktaPolilinija.Length;
 
@@ -261,7 +260,7 @@ namespace SkaiTopas
 
                         // The mean direction of the per-segment values from DKXY, taken from the
                         // sum of their unit vectors, is used as the direction of the straight line.
-                        vidutinisPolitinijosKampas = kampuVektoriuSuma.Angle;
+                        double vidutinisPolitinijosKampas = kampuVektoriuSuma.Angle;
                         // The vector is as long as the whole polyline, so the trial segment
                         // reaches at least as far as the last vertex's projection.
                         Vector2d krypties_Vektorius = new Vector2d(polilinijosIlgis, 0).RotateBy(vidutinisPolitinijosKampas);

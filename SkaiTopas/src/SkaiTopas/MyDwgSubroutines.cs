@@ -342,7 +342,7 @@ namespace SkaiTopas
                     acBlkTbl = (Autodesk.AutoCAD.DatabaseServices.BlockTable)acTrans.GetObject(acCurDb.BlockTableId,
                                                                      Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
                     cancelled = !acBlkTbl.Has(BlockName);
-                    if (acBlkTbl.Has(BlockName))
+                    if (!cancelled)
                     {
                         Autodesk.AutoCAD.DatabaseServices.ObjectId blockId = acBlkTbl[BlockName];
 
@@ -419,7 +419,7 @@ namespace SkaiTopas
                     acBlkTbl = (Autodesk.AutoCAD.DatabaseServices.BlockTable)acTrans.GetObject(acCurDb.BlockTableId,
                                                                 Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
                     cancelled = !acBlkTbl.Has(BlockName);
-                    if (acBlkTbl.Has(BlockName))
+                    if (!cancelled)
                     {
                         Autodesk.AutoCAD.DatabaseServices.ObjectId blockId = acBlkTbl[BlockName];
 
@@ -472,7 +472,7 @@ namespace SkaiTopas
                     acBlkTbl = (Autodesk.AutoCAD.DatabaseServices.BlockTable)acTrans.GetObject(acCurDb.BlockTableId,
                                                                 Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
                     cancelled = !acBlkTbl.Has(BlockName);
-                    if (acBlkTbl.Has(BlockName))
+                    if (!cancelled)
                     {
                         Autodesk.AutoCAD.DatabaseServices.ObjectId blockId = acBlkTbl[BlockName];
 

@@ -71,13 +71,6 @@ namespace SkaiTopas
                                     // deleted after the import, even if it ends up holding no
                                     // shapefile.
                                     zipdirs.Add(newDir);
-                                    if (Directory.Exists(newDir))
-                                    {
-                                        // A leftover folder at the chosen path is deleted with all
-                                        // its contents first, because ExtractToDirectory throws
-                                        // when a target file already exists.
-                                        Directory.Delete(newDir, true);
-                                    }
                                     Directory.CreateDirectory(newDir);
                                     ZipFile.ExtractToDirectory(f, newDir);
                                     List<string> foundfiles = Directory.GetFiles(newDir).ToList();

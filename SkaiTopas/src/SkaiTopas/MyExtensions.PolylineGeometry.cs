@@ -547,9 +547,8 @@ namespace SkaiTopas
                 // Each arc left by curve fitting is replaced by chords within 0.02. The marker is
                 // set only after this step.
                 acPline.RemoveBulges(0.02);
+                // ToFitPolyline has already erased pline.
                 acPline.SetIsFitNoBulges(acTrans);
-                // ToFitPolyline has already erased pline, so it is only erased here if still live.
-                if (!pline.IsErased) { pline.Erase(); }
             }
         }
 
