@@ -192,5 +192,25 @@ namespace SkaiTopas.Tests
 
             Assert.Equal("Topologijų klaidų nėra", group.Header);
         }
+
+        [Fact]
+        public void TopologyCheck_PointInsideNestedBoundaries_CountsForEachBoundary()
+        {
+            Plugin.Start();
+            Polyline outer = Pline(0, 0, 20, 0, 20, 20, 0, 20);
+            Polyline inner = Pline(5, 5, 10, 5, 10, 10, 5, 10);
+            outer.Closed = inner.Closed = true;
+            Plugin.Add(outer);
+            Plugin.Add(inner);
+            AddBlockRef("TASKAS", new Point3d(7, 7, 0));
+
+            using (Transaction tr = Plugin.Db.TransactionManager.StartTransaction())
+            {
+                var ms = (BlockTableRecord)tr.GetObject(Plugin.Db.CurrentSpaceId, OpenMode.ForWrite);
+                var points = new ObjectIdCollection(Plugin.ModelSpace().OfType<BlockReference>().Select(b => b.ObjectId).ToArray());
+
+                Assert.Empty(new ObjectIdCollection(new[] { outer.ObjectId, inner.ObjectId }).Topology_BoundaryMustHaveAtLeast1Point(points, 0.001, tr, ms));
+            }
+        }
     }
 }

@@ -234,9 +234,8 @@ namespace SkaiTopas
         }
 
         /// <summary>
-        /// Reports closed polylines that contain no point. Each point is consumed by the first
-        /// boundary found to hold it. A single point lying inside two overlapping boundaries
-        /// therefore satisfies only one of them, and the other is reported.
+        /// Reports closed polylines that contain no point. A single point lying inside two
+        /// overlapping boundaries satisfies both of them.
         /// </summary>
         public static HashSet<TopologyRuleError> Topology_BoundaryMustHaveAtLeast1Point(this ObjectIdCollection M_ClosedPolylineObjects, ObjectIdCollection G_PointObjects
     , double Tolerance, Transaction acTrans, BlockTableRecord CurSpace)
@@ -258,8 +257,8 @@ namespace SkaiTopas
                 }
 
                 double GInflateV = (Tolerance * Constants.DefaulDoubleToLongMultiplier);
-                // Both loops run backwards because items are removed from both lists while
-                // iterating.
+                // The outer loop runs backwards because boundaries that hold a point are removed
+                // while iterating.
                 for (int i = PolylinesHashSet.Count - 1; i >= 0; i--)
                 {
                     for (int n = pointsHashSet.Count - 1; n >= 0; n--)
@@ -269,7 +268,6 @@ namespace SkaiTopas
                             // The break is required. After RemoveAt(i), index i no longer refers
                             // to the same polyline, so the inner loop must not continue with it.
                             PolylinesHashSet.RemoveAt(i);
-                            pointsHashSet.RemoveAt(n);//remove once found a point to accelerate
                             break;
                         }
                     }
