@@ -323,17 +323,17 @@ namespace SkaiTopas
             XHatchCommands.HatchProperties hatchProperties,
             Point2d? origin = null)
         {
-            // The comparison is case-sensitive. Any other name is loaded as a custom pattern, and
-            // only then are scale and angle applied.
+            // The comparison is case-sensitive. Any other name is loaded as a custom pattern, with
+            // scale and angle set first, since the pattern builds its lines from them.
             if (hatchProperties.PatternName == "SOLID")
             {
                 hatch.SetHatchPattern(HatchPatternType.PreDefined, "SOLID");
             }
             else
             {
-                hatch.SetHatchPattern(HatchPatternType.CustomDefined, hatchProperties.PatternName);
                 hatch.PatternScale = hatchProperties.Scale;
                 hatch.PatternAngle = hatchProperties.Angle;
+                hatch.SetHatchPattern(HatchPatternType.CustomDefined, hatchProperties.PatternName);
             }
             hatch.Color = hatchProperties.Color;
             hatch.BackgroundColor = hatchProperties.BackgroundColor;

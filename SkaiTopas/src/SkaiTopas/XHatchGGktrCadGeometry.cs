@@ -177,11 +177,12 @@ namespace SkaiTopas
                     hatch.UpgradeOpen();
                     double angle = hatch.PatternAngle;
                     Point2d origin = hatch.Origin;
-                    // Angle and origin are read before the pattern change and written back after,
-                    // keeping the existing pattern alignment.
-                    hatch.SetHatchPattern(HatchPatternType.CustomDefined, item.Name);
+                    // Angle and origin are read before the pattern change and written back,
+                    // keeping the existing pattern alignment. Scale and angle are set before the
+                    // pattern, which builds its lines from them.
                     hatch.PatternScale = scale;
                     hatch.PatternAngle = angle;
+                    hatch.SetHatchPattern(HatchPatternType.CustomDefined, item.Name);
                     hatch.Origin = origin;
                     hatch.LayerId = idPoint.LayerId;
                     hatch.LinetypeId = idPoint.LinetypeId;
