@@ -97,7 +97,10 @@ namespace SkaiTopas
                     bool reopenedLockedLayer = layer.IsLocked;
                     if (reopenedLockedLayer)
                     {
-                        layer.UpgradeOpen();
+                        if (!layer.IsWriteEnabled)
+                        {
+                            layer.UpgradeOpen();
+                        }
                         layer.IsLocked = false;
                     }
 
