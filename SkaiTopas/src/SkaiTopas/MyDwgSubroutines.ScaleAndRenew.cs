@@ -47,7 +47,7 @@ namespace SkaiTopas
                                 Polyline polyline = new Polyline();
                                 // ConvertFrom brings the vertices and entity properties across, so
                                 // no property copying is needed on this branch.
-                                polyline.ConvertFrom(polyline2d, closeFit: false);
+                                polyline.ConvertFrom(polyline2d, transferId: false);
 
                                 btr.AppendEntity(polyline);
                                 trans.AddNewlyCreatedDBObject(polyline, true);

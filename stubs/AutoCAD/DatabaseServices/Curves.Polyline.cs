@@ -216,7 +216,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void Explode(DBObjectCollection entitySet) => LwMath.Explode(Path(), _normal, this, entitySet);
 
         // Takes over an old-style 2d polyline (simple or curve-fit): vertices, plane and entity properties.
-        public void ConvertFrom(Entity entity, bool closeFit)
+        public void ConvertFrom(Entity entity, bool transferId)
         {
             if (!(entity is Polyline2d p)) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.InvalidInput);
             if (p._polyType != Poly2dType.SimplePoly && p._polyType != Poly2dType.FitCurvePoly)
